@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DontDestroyOnLoad : MonoBehaviour {
+  public void Awake() {
+    DontDestroyOnLoad(gameObject);
+  }
+}

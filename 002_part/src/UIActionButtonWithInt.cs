@@ -1,0 +1,4 @@
+public class UIActionButtonWithInt : UIActionButton
+{
+    public int IntValue { get; set; }
+}
