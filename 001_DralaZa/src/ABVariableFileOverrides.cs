@@ -228,7 +228,7 @@ public class ABVariableFileOverrides : Singleton<ABVariableFileOverrides>
 
 		try
 		{
-			File.WriteAllText(output_file_name, JSONFormatter.format(export_values[0], "    "));
+			File.WriteAllText(output_file_name, JSONFormatter.format(export_values[0]));
 			return output_file_name;
 		}
 		catch (Exception)

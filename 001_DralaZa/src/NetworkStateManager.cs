@@ -310,7 +310,7 @@ public class NetworkStateManager : MonoBehaviour
 
 		try
 		{
-			Dns.BeginGetHostAddresses(hostname, on_dns_query_complete, hostname);
+			Dns.BeginGetHostAddresses(HostMap.get_host(hostname), on_dns_query_complete, hostname);
 		}
 		catch (Exception e)
 		{
@@ -428,7 +428,7 @@ public class NetworkStateManager : MonoBehaviour
 			// the server is reachable.
 			network_object.Socket = new Socket(address.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
 			network_object.Socket.SendBufferSize = SOCKET_BUFFER_SIZE;
-			network_object.Socket.BeginConnect(address, UDP_PORT_NUMBER, on_connect_complete, network_object);
+			network_object.Socket.BeginConnect(address, HostMap.get_port(s_current_ntp_hostname, UDP_PORT_NUMBER), on_connect_complete, network_object);
 		}
 		catch (Exception e)
 		{

@@ -1,0 +1,9 @@
+namespace CyleBex
+{
+	public enum TimerType
+	{
+		Date,
+		Network,
+		Stopwatch,
+	}
+}

@@ -1,0 +1,8 @@
+public enum Platform
+{
+	Android,
+	ANDROID = Android,
+	IPhone,
+	IPad,
+	Tablet,
+}
