@@ -10,17 +10,10 @@ namespace CyleBex
 	public static class TimerManager
 	{
 		private static Dictionary<string, Timer> s_timers = new Dictionary<string, Timer>();
-		private static bool s_is_initialized = false;
-
 		public static void init()
 		{
-			if (s_is_initialized)
-			{
-				return;
-			}
-
+			UnityEventManager.Instance.on_unity_update_event -= on_unity_update_listener;
 			UnityEventManager.Instance.on_unity_update_event += on_unity_update_listener;
-			s_is_initialized = true;
 		}
 
 		public static void add_date_timer(string timer_id, DateTime target_date_utc, bool persists = true)
