@@ -110,7 +110,7 @@ namespace UnityEngine
 			foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
 				if (GetComponent(required.m_Type0) == null)
-					AddComponent(required.m_Type0);
+					AddComponent(required.m_Type0 == typeof(Collider) ? typeof(BoxCollider) : required.m_Type0);
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_game_object = this;

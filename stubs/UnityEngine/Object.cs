@@ -163,7 +163,7 @@ namespace UnityEngine
 				bool own_assembly = t.Assembly == typeof(Object).Assembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (own_assembly || f.IsPublic && !f.IsNotSerialized || f.IsDefined(typeof(SerializeField), false))
+					if (own_assembly || f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsDefined(typeof(SerializeField), false))
 						f.SetValue(dst, copy_value(f.GetValue(src), map));
 				}
 			}
@@ -190,7 +190,7 @@ namespace UnityEngine
 					copy.Add(copy_value(item, map));
 				return copy;
 			}
-			if (type.IsClass && type != typeof(string) && type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type)
+			if (type.IsClass && type != typeof(string) && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type)
 				&& type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
 				object copy = Activator.CreateInstance(type, true);
