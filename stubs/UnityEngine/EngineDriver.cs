@@ -126,6 +126,7 @@ namespace UnityEngine
 		static void run_frame()
 		{
 			s_in_frame = true;
+			WWW.wait_for_downloads(FrameSeconds);
 			s_keys_up = new HashSet<KeyCode>(s_keys_pressed);
 			s_keys_pressed.Clear();
 			s_unscaled_delta_time = FrameSeconds;
@@ -133,9 +134,9 @@ namespace UnityEngine
 			s_unscaled_time += s_unscaled_delta_time;
 			s_time += s_delta_time;
 			s_frame_count++;
+			start_all();
 			update_all("FixedUpdate");
 			run_coroutines(Coroutine.Phase.FIXED);
-			start_all();
 			update_all("Update");
 			run_invokes();
 			run_coroutines(Coroutine.Phase.UPDATE);
@@ -269,13 +270,20 @@ namespace UnityEngine
 
 		internal static void call(MonoBehaviour mb, MethodInfo m, object value)
 		{
+			ParameterInfo[] parameters = m.GetParameters();
+			if (parameters.Length == 1 && value == null && parameters[0].ParameterType.IsValueType)
+				value = Activator.CreateInstance(parameters[0].ParameterType);
 			try
 			{
-				m.Invoke(mb, m.GetParameters().Length == 0 ? null : new object[] { value });
+				m.Invoke(mb, parameters.Length == 0 ? null : new object[] { value });
 			}
 			catch (TargetInvocationException e)
 			{
 				Debug.LogError(e.InnerException.ToString(), mb);
+			}
+			catch (ArgumentException e)
+			{
+				Debug.LogError("Failed to call function " + m.Name + " of class " + mb.GetType().Name + ": " + e.Message, mb);
 			}
 		}
 
@@ -309,7 +317,7 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb && mb.m_awoken)
 			{
 				if (active && mb.m_enabled)
-					mb.disable();
+					send(mb, "OnDisable");
 				send(mb, "OnDestroy");
 			}
 			s_coroutines.FindAll(co => co.m_owner == c).ForEach(co => co.finish());

@@ -95,8 +95,12 @@ namespace UnityEngine
 		{
 			foreach (Component c in m_components.ToArray())
 			{
-				if (c is MonoBehaviour mb && mb.m_awoken && mb.m_enabled)
-					mb.disable();
+				if (c is MonoBehaviour mb && mb.m_awoken)
+				{
+					if (mb.m_enabled)
+						EngineDriver.send(mb, "OnDisable");
+					mb.StopAllCoroutines();
+				}
 			}
 			foreach (Transform child in transform.m_children.ToArray())
 			{

@@ -18,12 +18,6 @@ namespace UnityEngine
 				EngineDriver.send(this, "OnEnable");
 		}
 
-		internal void disable()
-		{
-			EngineDriver.send(this, "OnDisable");
-			StopAllCoroutines();
-		}
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			return start(routine, null);

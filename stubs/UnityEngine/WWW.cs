@@ -12,6 +12,7 @@ namespace UnityEngine
 	public sealed class WWW : IDisposable
 	{
 		static readonly HttpClient s_client = new HttpClient();
+		internal static List<Task> s_pending = new List<Task>();
 
 		readonly string m_url;
 		readonly Uri m_uri;
@@ -33,7 +34,8 @@ namespace UnityEngine
 			if (target == null || cache_entry != null && Caching.IsVersionCached(url, cache_entry.Value.Item2))
 				m_done = true;
 			else
-				Task.Run(() => download(target));
+				lock (s_pending)
+					s_pending.Add(Task.Run(() => download(target)));
 		}
 
 		static Uri map(Uri uri, out string error)
@@ -75,6 +77,18 @@ namespace UnityEngine
 				m_error = e.Message;
 			}
 			m_done = true;
+		}
+
+		internal static void wait_for_downloads(float seconds)
+		{
+			Task[] pending;
+			lock (s_pending)
+			{
+				s_pending.RemoveAll(t => t.IsCompleted);
+				pending = s_pending.ToArray();
+			}
+			if (pending.Length > 0)
+				Task.WaitAny(pending, TimeSpan.FromSeconds(seconds));
 		}
 
 		public static WWW LoadFromCacheOrDownload(string url, int version)
