@@ -136,11 +136,6 @@ namespace UnityEngine
 		{
 			m_textures[name] = value;
 		}
-
-		public Texture GetTexture(string name)
-		{
-			return m_textures.TryGetValue(name, out Texture t) ? t : null;
-		}
 	}
 
 	public sealed class AudioClip : Object

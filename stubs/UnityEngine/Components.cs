@@ -46,7 +46,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f;
-		public float pitch = 1f;
 		public AudioClip LastPlayedClip;
 
 		public void Play()
@@ -74,7 +73,6 @@ namespace UnityEngine
 		}
 
 		internal bool m_emission_enabled = true;
-		bool m_playing;
 		float m_alive_until;
 
 		public float duration
@@ -87,20 +85,13 @@ namespace UnityEngine
 			get { return new EmissionModule { m_system = this }; }
 		}
 
-		public bool isPlaying
-		{
-			get { return m_playing && IsAlive(); }
-		}
-
 		public void Play(bool withChildren = true)
 		{
-			m_playing = true;
 			m_alive_until = Time.time + duration;
 		}
 
 		public void Stop()
 		{
-			m_playing = false;
 		}
 
 		public void Clear()

@@ -3,7 +3,6 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0,
 		Return = 13,
 		Escape = 27,
 		Menu = 319,
@@ -74,11 +73,9 @@ namespace UnityEngine
 
 	public class TouchScreenKeyboard
 	{
-		public string text;
-
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default)
 		{
-			return new TouchScreenKeyboard { text = text };
+			return new TouchScreenKeyboard();
 		}
 	}
 

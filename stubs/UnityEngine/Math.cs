@@ -19,19 +19,9 @@ namespace UnityEngine
 			get { return new Vector2(0f, 0f); }
 		}
 
-		public float magnitude
-		{
-			get { return (float)Math.Sqrt(x * x + y * y); }
-		}
-
 		public static Vector2 operator -(Vector2 a, Vector2 b)
 		{
 			return new Vector2(a.x - b.x, a.y - b.y);
-		}
-
-		public static Vector2 operator +(Vector2 a, Vector2 b)
-		{
-			return new Vector2(a.x + b.x, a.y + b.y);
 		}
 
 		public static implicit operator Vector2(Vector3 v)
@@ -64,12 +54,16 @@ namespace UnityEngine
 		}
 
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
+
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
+
 		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
+
 		public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
+
 		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
+
 		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
-		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
 
 		public float magnitude
 		{
@@ -79,11 +73,6 @@ namespace UnityEngine
 		public Vector3 normalized
 		{
 			get { float m = magnitude; return m > 1E-05f ? this * (1f / m) : zero; }
-		}
-
-		public static float Distance(Vector3 a, Vector3 b)
-		{
-			return (a - b).magnitude;
 		}
 
 		public static float Dot(Vector3 a, Vector3 b)
@@ -102,14 +91,45 @@ namespace UnityEngine
 			return a + (b - a) * t;
 		}
 
-		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
-		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
-		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-		public static Vector3 operator *(float d, Vector3 a) { return a * d; }
-		public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
-		public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).magnitude < 1E-05f; }
-		public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
+		public static Vector3 operator +(Vector3 a, Vector3 b)
+		{
+			return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+		}
+
+		public static Vector3 operator -(Vector3 a, Vector3 b)
+		{
+			return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+		}
+
+		public static Vector3 operator -(Vector3 a)
+		{
+			return new Vector3(-a.x, -a.y, -a.z);
+		}
+
+		public static Vector3 operator *(Vector3 a, float d)
+		{
+			return new Vector3(a.x * d, a.y * d, a.z * d);
+		}
+
+		public static Vector3 operator *(float d, Vector3 a)
+		{
+			return a * d;
+		}
+
+		public static Vector3 operator /(Vector3 a, float d)
+		{
+			return new Vector3(a.x / d, a.y / d, a.z / d);
+		}
+
+		public static bool operator ==(Vector3 a, Vector3 b)
+		{
+			return (a - b).magnitude < 1E-05f;
+		}
+
+		public static bool operator !=(Vector3 a, Vector3 b)
+		{
+			return !(a == b);
+		}
 
 		public override bool Equals(object other)
 		{
@@ -219,10 +239,13 @@ namespace UnityEngine
 		}
 
 		public static Color red { get { return new Color(1f, 0f, 0f); } }
+
 		public static Color blue { get { return new Color(0f, 0f, 1f); } }
+
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
+
 		public static Color white { get { return new Color(1f, 1f, 1f); } }
-		public static Color black { get { return new Color(0f, 0f, 0f); } }
+
 		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
 		public static bool operator ==(Color x, Color y)
@@ -287,6 +310,7 @@ namespace UnityEngine
 	public struct Plane
 	{
 		public Vector3 normal { get; set; }
+
 		public float distance { get; set; }
 
 		public bool Raycast(Ray ray, out float enter)
@@ -307,19 +331,74 @@ namespace UnityEngine
 	{
 		public const float Rad2Deg = 57.29578f;
 
-		public static float Abs(float f) { return Math.Abs(f); }
-		public static bool Approximately(float a, float b) { return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), 1.1E-44f); }
-		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-		public static float Floor(float f) { return (float)Math.Floor(f); }
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
-		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
-		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
-		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
-		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
-		public static float Max(float a, float b) { return a > b ? a : b; }
-		public static int Max(int a, int b) { return a > b ? a : b; }
-		public static float Min(float a, float b) { return a < b ? a : b; }
-		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Abs(float f)
+		{
+			return Math.Abs(f);
+		}
+
+		public static bool Approximately(float a, float b)
+		{
+			return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), 1.1E-44f);
+		}
+
+		public static int CeilToInt(float f)
+		{
+			return (int)Math.Ceiling(f);
+		}
+
+		public static float Floor(float f)
+		{
+			return (float)Math.Floor(f);
+		}
+
+		public static int FloorToInt(float f)
+		{
+			return (int)Math.Floor(f);
+		}
+
+		public static int RoundToInt(float f)
+		{
+			return (int)Math.Round(f, MidpointRounding.ToEven);
+		}
+
+		public static float Sign(float f)
+		{
+			return f >= 0f ? 1f : -1f;
+		}
+
+		public static float Clamp(float value, float min, float max)
+		{
+			return value < min ? min : value > max ? max : value;
+		}
+
+		public static int Clamp(int value, int min, int max)
+		{
+			return value < min ? min : value > max ? max : value;
+		}
+
+		public static float Clamp01(float value)
+		{
+			return Clamp(value, 0f, 1f);
+		}
+
+		public static float Max(float a, float b)
+		{
+			return a > b ? a : b;
+		}
+
+		public static int Max(int a, int b)
+		{
+			return a > b ? a : b;
+		}
+
+		public static float Min(float a, float b)
+		{
+			return a < b ? a : b;
+		}
+
+		public static int Min(int a, int b)
+		{
+			return a < b ? a : b;
+		}
 	}
 }

@@ -76,16 +76,6 @@ namespace UnityEngine
 		{
 			EngineDriver.s_invokes.RemoveAll(i => i.m_owner == this && i.m_method == methodName);
 		}
-
-		public void CancelInvoke()
-		{
-			EngineDriver.s_invokes.RemoveAll(i => i.m_owner == this);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return EngineDriver.s_invokes.Exists(i => i.m_owner == this && i.m_method == methodName);
-		}
 	}
 
 	public class YieldInstruction
@@ -108,25 +98,6 @@ namespace UnityEngine
 
 	public sealed class WaitForFixedUpdate : YieldInstruction
 	{
-	}
-
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-
-		public object Current
-		{
-			get { return null; }
-		}
-
-		public bool MoveNext()
-		{
-			return keepWaiting;
-		}
-
-		public void Reset()
-		{
-		}
 	}
 
 	public sealed class Coroutine : YieldInstruction

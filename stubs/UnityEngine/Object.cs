@@ -80,11 +80,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			return FindObjectOfType(typeof(T)) as T;
-		}
-
 		public static Object Instantiate(Object original)
 		{
 			if (original is GameObject go)
