@@ -16,7 +16,27 @@ public class Metrics
 	private const string NEXT_EVENT_ID_SAVE_KEY = "Metrics::NextEventID";
 	private const string NEW_PLAYER_KEY = "NewPlayer";
 
-	public static event Action OnInitializedEvent;
+	private static Action s_on_initialized = null;
+
+	/// <summary>
+	/// A handler added after initialize() is called at once.
+	/// </summary>
+	public static event Action OnInitializedEvent
+	{
+		add
+		{
+			s_on_initialized += value;
+			if (IsInitialized)
+			{
+				value();
+			}
+		}
+
+		remove
+		{
+			s_on_initialized -= value;
+		}
+	}
 
 	public static Metrics Instance { get; private set; }
 
@@ -51,9 +71,9 @@ public class Metrics
 		SessionManager.OnApplicationPauseEvent += on_application_pause_listener;
 		SessionManager.OnApplicationQuitEvent += write_packet;
 
-		if (OnInitializedEvent != null)
+		if (s_on_initialized != null)
 		{
-			OnInitializedEvent();
+			s_on_initialized();
 		}
 	}
 

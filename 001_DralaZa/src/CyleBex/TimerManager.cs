@@ -10,6 +10,7 @@ namespace CyleBex
 	public static class TimerManager
 	{
 		private static Dictionary<string, Timer> s_timers = new Dictionary<string, Timer>();
+
 		public static void init()
 		{
 			UnityEventManager.Instance.on_unity_update_event -= on_unity_update_listener;

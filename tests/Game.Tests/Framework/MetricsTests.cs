@@ -15,6 +15,9 @@ namespace Game.Tests.Framework
 			if (Directory.Exists(GCMetricsAdapter.SaveDirectory))
 				Directory.Delete(GCMetricsAdapter.SaveDirectory, true);
 			Metrics.initialize("advertiser", true, false);
+			bool reported = false;
+			Metrics.OnInitializedEvent += () => reported = true;
+			Assert.True(reported);
 			Metrics.add_global_event_data("CoinBalance", "500");
 			Metrics.track_event(new MetricEventData("Gained", "Resources", "Coins", new Dictionary<string, string> { { "Type", "Debug" } }, 5));
 			Metrics.track_event(new MetricEventData("Debug", "CyleBex", "CrossPromo", new Dictionary<string, string>()), MetricsLevel.Debug);
