@@ -57,7 +57,7 @@ public static class PritezaSaveHelper
 		{
 			return UnityEngine.Application.persistentDataPath;
 		}
-		var extPath = DeviceUtilities.internal_storage_path;
+		var extPath = DeviceUtilities.get_internal_storage_path();
 		return String.IsNullOrEmpty(extPath) ? UnityEngine.Application.persistentDataPath : extPath;
 	}
 
