@@ -1,0 +1,31 @@
+// Stand-in for the NGUI UI toolkit's NGUITools, written for this project; not the vendor's code.
+using UnityEngine;
+
+public static class NGUITools
+{
+	public static AudioClip LastPlayedClip { get; private set; }
+
+	public static float LastPlayedVolume { get; private set; }
+
+	public static void PlaySound(AudioClip clip, float volume)
+	{
+		LastPlayedClip = clip;
+		LastPlayedVolume = volume;
+	}
+
+	public static void SetActive(GameObject go, bool state)
+	{
+		if (go != null)
+		{
+			go.SetActive(state);
+		}
+	}
+
+	public static void SetActiveChildren(GameObject go, bool state)
+	{
+		foreach (Transform child in go.transform)
+		{
+			SetActive(child.gameObject, state);
+		}
+	}
+}
