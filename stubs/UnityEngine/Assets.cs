@@ -53,11 +53,22 @@ namespace UnityEngine
 		public bool LoadImage(byte[] data)
 		{
 			m_image = data;
-			if (!is_png(data))
-				return false;
-			m_width = big_endian(data, 16);
-			m_height = big_endian(data, 20);
-			return true;
+			if (is_png(data))
+			{
+				m_width = big_endian(data, 16);
+				m_height = big_endian(data, 20);
+				return true;
+			}
+			for (int at = 2; data != null && data.Length > at + 8 && data[0] == 0xFF && data[1] == 0xD8 && data[at] == 0xFF; at += 2 + (data[at + 2] << 8 | data[at + 3]))
+			{
+				if (data[at + 1] >= 0xC0 && data[at + 1] <= 0xC3)
+				{
+					m_height = data[at + 5] << 8 | data[at + 6];
+					m_width = data[at + 7] << 8 | data[at + 8];
+					return true;
+				}
+			}
+			return false;
 		}
 
 		static bool is_png(byte[] data)

@@ -45,10 +45,10 @@ namespace UnityEngine
 
 		public static void reset()
 		{
-			foreach (GameObject go in s_objects.ToArray())
+			for (int round = 0; round < 10 && s_objects.Count > 0; round++)
 			{
-				if (go.transform.m_parent == null)
-					destroy_now(go);
+				foreach (GameObject go in s_objects.ToArray())
+					destroy_now(go.transform.root.gameObject);
 			}
 			s_objects.Clear();
 			s_pending_destroy.Clear();

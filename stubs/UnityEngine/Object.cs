@@ -82,6 +82,8 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
+			if (original == null)
+				throw new ArgumentException("The Object you want to instantiate is null.");
 			if (original is GameObject go)
 				return clone_hierarchy(go, null);
 			if (original is Component c)
@@ -158,10 +160,30 @@ namespace UnityEngine
 				bool own_assembly = t.Assembly == typeof(Object).Assembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (own_assembly || f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsDefined(typeof(SerializeField), false))
+					if (typeof(Delegate).IsAssignableFrom(f.FieldType))
+						continue;
+					if (own_assembly || serialized(f))
 						f.SetValue(dst, copy_value(f.GetValue(src), map));
 				}
 			}
+		}
+
+		static bool serialized(FieldInfo f)
+		{
+			bool marked = f.IsPublic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsDefined(typeof(SerializeField), false);
+			return marked && serializable(f.FieldType);
+		}
+
+		static bool serializable(Type t)
+		{
+			if (t.IsArray)
+				return t.GetArrayRank() == 1 && serializable(t.GetElementType());
+			if (t.IsGenericType)
+				return t.GetGenericTypeDefinition() == typeof(List<>) && serializable(t.GetGenericArguments()[0]);
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t))
+				return true;
+			return t.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(t)
+				&& (t.IsDefined(typeof(SerializableAttribute), false) || t.IsValueType && t.Namespace == "UnityEngine");
 		}
 
 		static object copy_value(object value, Dictionary<object, object> map)
@@ -171,7 +193,7 @@ namespace UnityEngine
 			if (value is Object)
 				return map.TryGetValue(value, out object mapped) ? mapped : value;
 			Type type = value.GetType();
-			if (value is Array array)
+			if (value is Array array && array.Rank == 1)
 			{
 				Array copy = Array.CreateInstance(type.GetElementType(), array.Length);
 				for (int i = 0; i < array.Length; i++)
@@ -185,7 +207,7 @@ namespace UnityEngine
 					copy.Add(copy_value(item, map));
 				return copy;
 			}
-			if (type.IsClass && type != typeof(string) && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type)
+			if (type.IsClass && type != typeof(string) && serializable(type)
 				&& type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
 				object copy = Activator.CreateInstance(type, true);
