@@ -31,6 +31,7 @@ namespace UnityEngine
 	public sealed class Texture2D : Texture
 	{
 		byte[] m_image;
+		Color[] m_pixels;
 
 		public Texture2D(int width, int height)
 		{
@@ -50,9 +51,35 @@ namespace UnityEngine
 		{
 		}
 
+		Color[] pixels
+		{
+			get { return m_pixels ?? (m_pixels = new Color[m_width * m_height]); }
+		}
+
+		public Color[] GetPixels()
+		{
+			return (Color[])pixels.Clone();
+		}
+
+		public void SetPixels(Color[] colors)
+		{
+			m_pixels = (Color[])colors.Clone();
+			m_image = null;
+		}
+
+		public bool Resize(int width, int height)
+		{
+			m_width = width;
+			m_height = height;
+			m_pixels = null;
+			m_image = null;
+			return true;
+		}
+
 		public bool LoadImage(byte[] data)
 		{
 			m_image = data;
+			m_pixels = null;
 			if (is_png(data))
 			{
 				m_width = big_endian(data, 16);
@@ -93,12 +120,30 @@ namespace UnityEngine
 			header[8] = 8;
 			header[9] = 6;
 			chunk(png, "IHDR", header);
-			MemoryStream pixels = new MemoryStream();
-			using (ZLibStream z = new ZLibStream(pixels, CompressionLevel.Fastest, true))
-				z.Write(new byte[(m_width * 4 + 1) * m_height]);
-			chunk(png, "IDAT", pixels.ToArray());
+			byte[] rows = new byte[(m_width * 4 + 1) * m_height];
+			for (int y = 0; y < m_height; y++)
+			{
+				for (int x = 0; x < m_width; x++)
+				{
+					Color c = pixels[(m_height - 1 - y) * m_width + x];
+					int at = y * (m_width * 4 + 1) + 1 + x * 4;
+					rows[at] = channel(c.r);
+					rows[at + 1] = channel(c.g);
+					rows[at + 2] = channel(c.b);
+					rows[at + 3] = channel(c.a);
+				}
+			}
+			MemoryStream compressed = new MemoryStream();
+			using (ZLibStream z = new ZLibStream(compressed, CompressionLevel.Fastest, true))
+				z.Write(rows);
+			chunk(png, "IDAT", compressed.ToArray());
 			chunk(png, "IEND", new byte[0]);
 			return png.ToArray();
+		}
+
+		static byte channel(float value)
+		{
+			return (byte)Math.Round(Mathf.Clamp01(value) * 255f);
 		}
 
 		static void put(byte[] data, int at, uint value)

@@ -112,6 +112,8 @@ namespace UnityEngine
 
 		public void SetParent(Transform p, bool worldPositionStays = true)
 		{
+			if ((object)m_parent == p)
+				return;
 			Vector3 pos = position;
 			Quaternion rot = rotation;
 			Vector3 scale = lossyScale;

@@ -55,17 +55,29 @@ namespace UnityEngine
 		public static void Log(object message, Object context = null)
 		{
 			Console.WriteLine(message);
+			Application.log(message, LogType.Log);
 		}
 
 		public static void LogWarning(object message, Object context = null)
 		{
 			Console.WriteLine("Warning: " + message);
+			Application.log(message, LogType.Warning);
 		}
 
 		public static void LogError(object message, Object context = null)
 		{
 			Console.WriteLine("Error: " + message);
+			Application.log(message, LogType.Error);
 		}
+	}
+
+	public enum LogType
+	{
+		Error,
+		Assert,
+		Warning,
+		Log,
+		Exception,
 	}
 
 	public sealed class PlayerPrefs
@@ -161,6 +173,20 @@ namespace UnityEngine
 
 	public sealed class Application
 	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		public static event LogCallback logMessageReceived;
+
+		internal static void log(object message, LogType type)
+		{
+			logMessageReceived?.Invoke(message?.ToString(), new System.Diagnostics.StackTrace(2, true).ToString(), type);
+		}
+
+		internal static void reset()
+		{
+			logMessageReceived = null;
+		}
+
 		public static string persistentDataPath
 		{
 			get

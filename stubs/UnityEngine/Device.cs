@@ -73,9 +73,16 @@ namespace UnityEngine
 
 	public class TouchScreenKeyboard
 	{
+		public string text { get; set; }
+
+		public bool done
+		{
+			get { return false; }
+		}
+
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default)
 		{
-			return new TouchScreenKeyboard();
+			return new TouchScreenKeyboard { text = text };
 		}
 	}
 

@@ -68,6 +68,7 @@ namespace UnityEngine
 			QuitRequested = false;
 			LastOpenedUrl = null;
 			PlayerPrefs.reset();
+			Application.reset();
 			Caching.CleanCache();
 		}
 
