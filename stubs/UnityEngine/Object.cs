@@ -88,7 +88,7 @@ namespace UnityEngine
 				return clone_hierarchy(go, null);
 			if (original is Component c)
 			{
-				Dictionary<object, object> map = new Dictionary<object, object>();
+				Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 				clone_hierarchy(c.gameObject, map);
 				return (Object)map[c];
 			}
@@ -106,7 +106,7 @@ namespace UnityEngine
 
 		static GameObject clone_hierarchy(GameObject original, Dictionary<object, object> map)
 		{
-			map = map ?? new Dictionary<object, object>();
+			map = map ?? new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			List<GameObject> created = new List<GameObject>();
 			GameObject root = clone_object(original, null, map, created);
 			root.m_name = original.m_name + "(Clone)";
