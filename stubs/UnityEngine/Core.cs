@@ -69,6 +69,12 @@ namespace UnityEngine
 			Console.WriteLine("Error: " + message);
 			Application.log(message, LogType.Error);
 		}
+
+		internal static void log_exception(Exception e)
+		{
+			Console.WriteLine("Exception: " + e);
+			Application.log(e.GetType().Name + ": " + e.Message, LogType.Exception, e.StackTrace);
+		}
 	}
 
 	public enum LogType
@@ -177,9 +183,9 @@ namespace UnityEngine
 
 		public static event LogCallback logMessageReceived;
 
-		internal static void log(object message, LogType type)
+		internal static void log(object message, LogType type, string stack_trace = null)
 		{
-			logMessageReceived?.Invoke(message?.ToString(), new System.Diagnostics.StackTrace(2, true).ToString(), type);
+			logMessageReceived?.Invoke(message?.ToString(), stack_trace ?? new System.Diagnostics.StackTrace(2, true).ToString(), type);
 		}
 
 		internal static void reset()

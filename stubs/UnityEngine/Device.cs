@@ -75,10 +75,7 @@ namespace UnityEngine
 	{
 		public string text { get; set; }
 
-		public bool done
-		{
-			get { return false; }
-		}
+		public bool done { get; set; }
 
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default)
 		{

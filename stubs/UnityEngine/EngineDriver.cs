@@ -280,7 +280,7 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				Debug.LogError(e.InnerException.ToString(), mb);
+				Debug.log_exception(e.InnerException);
 			}
 			catch (ArgumentException e)
 			{

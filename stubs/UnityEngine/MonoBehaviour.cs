@@ -139,7 +139,7 @@ namespace UnityEngine
 			}
 			catch (Exception e)
 			{
-				Debug.LogError(e.ToString(), m_owner);
+				Debug.log_exception(e);
 				finish();
 				return;
 			}
