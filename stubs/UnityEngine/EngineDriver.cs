@@ -321,8 +321,8 @@ namespace UnityEngine
 					send(mb, "OnDisable");
 				send(mb, "OnDestroy");
 			}
-			s_coroutines.FindAll(co => co.m_owner == c).ForEach(co => co.finish());
-			s_invokes.RemoveAll(i => i.m_owner == c);
+			s_coroutines.FindAll(co => (object)co.m_owner == c).ForEach(co => co.finish());
+			s_invokes.RemoveAll(i => (object)i.m_owner == c);
 			c.m_destroyed = true;
 		}
 	}

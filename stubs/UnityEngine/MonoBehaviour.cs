@@ -49,12 +49,12 @@ namespace UnityEngine
 
 		public void StopCoroutine(string methodName)
 		{
-			EngineDriver.s_coroutines.FindAll(c => c.m_owner == this && c.m_method == methodName).ForEach(c => c.finish());
+			EngineDriver.s_coroutines.FindAll(c => (object)c.m_owner == this && c.m_method == methodName).ForEach(c => c.finish());
 		}
 
 		public void StopCoroutine(IEnumerator routine)
 		{
-			EngineDriver.s_coroutines.FindAll(c => c.m_owner == this && c.m_routine == routine).ForEach(c => c.finish());
+			EngineDriver.s_coroutines.FindAll(c => (object)c.m_owner == this && c.m_routine == routine).ForEach(c => c.finish());
 		}
 
 		public void StopCoroutine(Coroutine routine)
@@ -64,7 +64,7 @@ namespace UnityEngine
 
 		public void StopAllCoroutines()
 		{
-			EngineDriver.s_coroutines.FindAll(c => c.m_owner == this).ForEach(c => c.finish());
+			EngineDriver.s_coroutines.FindAll(c => (object)c.m_owner == this).ForEach(c => c.finish());
 		}
 
 		public void Invoke(string methodName, float time)
@@ -74,7 +74,7 @@ namespace UnityEngine
 
 		public void CancelInvoke(string methodName)
 		{
-			EngineDriver.s_invokes.RemoveAll(i => i.m_owner == this && i.m_method == methodName);
+			EngineDriver.s_invokes.RemoveAll(i => (object)i.m_owner == this && i.m_method == methodName);
 		}
 	}
 
