@@ -1,6 +1,5 @@
 using System.Threading;
 using System.IO;
-using CyleBex;
 using DralaZa;
 using System;
 

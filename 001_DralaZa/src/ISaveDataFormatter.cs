@@ -1,0 +1,6 @@
+public interface ISaveDataFormatter<T>
+	where T : class
+{
+	byte[] format(T data);
+	T unformat(byte[] raw_bytes);
+}

@@ -1,0 +1,7 @@
+using System.Collections;
+
+public interface ISaveDataTarget
+{
+	IEnumerator save_bytes(byte[] save_data);
+	IEnumerator delete_target();
+}
