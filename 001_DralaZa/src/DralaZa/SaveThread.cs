@@ -115,6 +115,7 @@ namespace DralaZa
 			// The thread must be created before the queue, because the queue's owner id comes from
 			// ManagedThreadId.
 			s_save_thread = new Thread(thread_func);
+			s_save_thread.IsBackground = true;
 			s_command_queue = new ConcurrentCommandQueue<ISaveThreadRequest>(COMMAND_QUEUE_CAPACITY, ManagedThreadId);
 			// The thread starts last, so it never sees a null queue.
 			s_save_thread.Start();
