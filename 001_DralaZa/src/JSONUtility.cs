@@ -2,15 +2,23 @@ using System.Collections;
 using System.Text.Json;
 
 /// <summary>
-/// JSON text to and from Hashtable (objects), ArrayList (arrays), double, string, bool and null.
+/// JSON text to and from Hashtable (objects), ArrayList (arrays), double, string, bool and null;
+/// text that is not JSON decodes to null.
 /// </summary>
 public static class JSONUtility
 {
 	public static object decode_json(string json)
 	{
-		using (JsonDocument document = JsonDocument.Parse(json))
+		try
 		{
-			return to_object(document.RootElement);
+			using (JsonDocument document = JsonDocument.Parse(json))
+			{
+				return to_object(document.RootElement);
+			}
+		}
+		catch (JsonException)
+		{
+			return null;
 		}
 	}
 
