@@ -452,7 +452,7 @@ public class AdSystem4Pics : MonoBehaviour
         if (!IAPSaleGeneric.SalePopupShown)
         {
             // Stops the resume that follows the ad from starting a new session.
-            SessionManager.start_new_session_on_resume = false;
+            SessionManager.set_start_new_session_on_resume(false);
             show_interstitial(ABVariables.GAME_LAUNCH_PLACEMENT);
         }
     }
@@ -606,7 +606,7 @@ public class AdSystem4Pics : MonoBehaviour
 
     private void puzzle_screen_banner_hide(GameUIManager.PanelScreenTypes screen_we_switched_to)
     {
-        if (screen_we_switched_to == GameUIManager.PanelScreenTypes.GameScreen)
+        if (screen_we_switched_to == GameUIManager.PanelScreenTypes.PuzzleScreen)
         {
             AdSystem.hide_banner();
         }
@@ -614,9 +614,9 @@ public class AdSystem4Pics : MonoBehaviour
 
     private void sub_screen_dismissal_banner_hide(GameUIManager.PanelScreenTypes main_screen_type, GameUIManager.PanelScreenTypes sub_screen_type)
     {
-        // GameScreen with no sub screen means a sub screen was just dismissed over gameplay, so
-        // the banner is hidden there.
-        if (main_screen_type == GameUIManager.PanelScreenTypes.GameScreen &&
+        // The puzzle screen with no sub screen means a sub screen was just dismissed over
+        // gameplay, so the banner is hidden there.
+        if (main_screen_type == GameUIManager.PanelScreenTypes.PuzzleScreen &&
             sub_screen_type == GameUIManager.PanelScreenTypes.None)
         {
             AdSystem.hide_banner();
@@ -647,7 +647,7 @@ public class AdSystem4Pics : MonoBehaviour
                 m_idle_interstitial_counter = 0.0f;
                 
                 // No interstitials when switching to setup tile screen
-                SessionManager.start_new_session_on_resume = false;
+                SessionManager.set_start_new_session_on_resume(false);
 
                 show_interstitial(ABVariables.IDLE_PLACEMENT);
             }
@@ -667,14 +667,14 @@ public class AdSystem4Pics : MonoBehaviour
     void on_interstitial_dismissed_listener (string provider, string placement)
     {
         // Resume session. Special case to prevent game setup screen from disabling banners
-        SessionManager.start_new_session_on_resume = true;
+        SessionManager.set_start_new_session_on_resume(true);
         m_idle_timer_paused = false;
     }
 
     void on_interstitial_failed_listener(string provider, string placement)
     {
         // Resume session. Special case to prevent game setup screen from disabling banners
-        SessionManager.start_new_session_on_resume = true;
+        SessionManager.set_start_new_session_on_resume(true);
         m_idle_timer_paused = false;
     }
 

@@ -350,7 +350,7 @@ public class DebugMenu : MonoBehaviour
 
 		time_info_menu.insert_into_menu("Current Time: " + NetworkTime.ProjectedDate.ToString("G"));
 
-		if(MonoBehaviourSingleton<CoinRegenManager>.Instance.RegenType != CoinRegenManager.RegenTypes.None)
+		if(MonoBehaviourSingleton<CoinRegenManager>.Instance.RegenType != CoinRegenManager.RegenTypes.Disabled)
 		{
 			time_info_menu.insert_into_menu("Regen Time Remaining: " + TimeHelper.format_time_variable_format(MonoBehaviourSingleton<CoinRegenManager>.Instance.get_time_remaining()));
 		}

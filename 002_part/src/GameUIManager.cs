@@ -53,6 +53,10 @@ public class GameUIManager : MonoBehaviour
 	private GameObject m_background_anchor;
 	[SerializeField]
 	private float m_platinum_retry_time;
+	[SerializeField]
+	private PopupTheme m_theme_popup;
+	[SerializeField]
+	private ThemeScreen m_theme_screen;
 	
 	public float PlatinumRetryTime
 	{
@@ -569,6 +573,27 @@ public class GameUIManager : MonoBehaviour
 		}
 	}
 		
+	public void show_theme_message(string message, Theme theme, bool goto_theme_shop)
+	{
+		if (m_theme_popup != null)
+		{
+			m_theme_popup.show(message, theme, goto_theme_shop);
+		}
+	}
+
+	public void refresh_theme_screen()
+	{
+		if (m_theme_screen != null)
+		{
+			m_theme_screen.refresh();
+		}
+	}
+
+	public void show_sale_popup()
+	{
+		PopupUIManager.Instance.show_popup(PopupBase.PopupType.CoinSale);
+	}
+
 	public bool is_internet_available()
 	{
 		return NetworkStateManager.isConnected;

@@ -43,7 +43,7 @@ public class HintManager : MonoBehaviour
 				// The first access builds, registers and initializes the manager, so callers never
 				// see an uninitialized instance.
 				s_instance = UnityHelper.instantiate_singleton<HintManager>(UIPrefabReferences.HintManager);
-				GameUIManager.Instance.register_display_object(s_instance.gameObject, GameUIManager.PanelScreenTypes.None);
+				GameUIManager.Instance.register_display_object(s_instance.gameObject, GameUIManager.PanelScreenTypes.None, true);
 				s_instance.init();
 				s_instance.gameObject.SetActive(true);
 			}

@@ -13,6 +13,9 @@ public class MathHelper : MonoBehaviour
     const float SECONDS_PER_MINUTE = 60f;
     const float SECONDS_PER_HOUR = 60f * SECONDS_PER_MINUTE;
 
+    public static readonly Vector3 VECTOR3_ZERO = Vector3.zero;
+    public static readonly Vector3 VECTOR3_ONE = Vector3.one;
+
     /*=================================================================================================
     STATIC METHODS
     =================================================================================================*/
@@ -52,6 +55,16 @@ public class MathHelper : MonoBehaviour
         {
            return 0f;
         }
+    }
+
+    /// <summary>
+    /// The latest moment at or before the given time whose time of day is hour:minute:second; with
+    /// 11:00:00, 10:59 gives 11:00 of the day before.
+    /// </summary>
+    public static DateTime floor_to_time( DateTime time, int hour, int minute, int second )
+    {
+        DateTime floored = time.Date.Add( new TimeSpan( hour, minute, second ) );
+        return ( floored > time ) ? floored.AddDays( -1 ) : floored;
     }
 
     public static float hours_to_seconds( float hours )

@@ -16,6 +16,9 @@ public class PluginPrefabReferences : MonoBehaviour
     [SerializeField]
     private GameObject m_song_plugin_hookups;
 
+    [SerializeField]
+    private GameObject m_case_study_manager;
+
     /// <summary>
     /// Looks up the GameObject named "Plugins" when Awake has not yet set the instance. It throws
     /// if that object is absent.
@@ -49,6 +52,11 @@ public class PluginPrefabReferences : MonoBehaviour
     public static GameObject SongPluginHookups
     {
         get { return s_instance.m_song_plugin_hookups; }
+    }
+
+    public static GameObject CaseStudyManager
+    {
+        get { return s_instance.m_case_study_manager; }
     }
 
     private void Awake()

@@ -78,12 +78,17 @@ public class PopupHint : PopupTimed
     }
 
     /// <summary>
-    /// Its signature fits both the puzzle-completed event and the quit event. Both arguments are
-    /// ignored.
+    /// Handles the puzzle-completed event; the overload below handles the quit event. Both
+    /// arguments are ignored.
     /// </summary>
     void desired_action_not_performed_before_completing_puzzle_or_quitting(PuzzleGroup unused = null, int wrong_guess_count = 0)
     {
         dismiss_if_not_already_dismissed_and_perform_cleanup(false);
+    }
+
+    void desired_action_not_performed_before_completing_puzzle_or_quitting()
+    {
+        desired_action_not_performed_before_completing_puzzle_or_quitting(null, 0);
     }
 
     /// <summary>

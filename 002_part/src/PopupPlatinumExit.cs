@@ -10,7 +10,7 @@ public class PopupPlatinumExit : PopupBase {
 		if (PuzzleGroupManager.Instance.CurrentPuzzleGroup != null) {
 			PuzzleGroupManager.Instance.CurrentPuzzleGroup.reset_platinum_status();
 		}
-		GameUIManager.Instance.switch_to_core_screen(GameUIManager.PanelScreenTypes.MainScreen, dont_dismiss_popup_ads:true);
+		GameUIManager.Instance.switch_to_core_screen(GameUIManager.PanelScreenTypes.MainScreen, true);
 
 		dismiss();
 	}

@@ -58,7 +58,7 @@ public class PopupTheme : PopupBase {
 		} else {
 			m_title_label.text = theme.Name;
 			Theme.State state = m_theme_ref.get_state();
-			bool can_buy = PowerManager.Instance.can_spend_currency_amount(m_theme_ref.Price);
+			bool can_buy = PlayerResourceManager.Instance.can_spend_currency_amount(m_theme_ref.Price);
 			// SHOW_BUY_COINS is always true, so this reads as buyable and affordable.
 			m_confirm_button.SetActive(state == Theme.State.Buyable && can_buy == SHOW_BUY_COINS);
 			m_coins_button.SetActive(state == Theme.State.Buyable && !can_buy);
@@ -87,7 +87,7 @@ public class PopupTheme : PopupBase {
 			SoundManager.play_sound_static(SoundItem.SoundEnum.IAP_SUCCESSFUL, 0f);
 			ThemeManager.buy_theme(m_theme_ref);
 			ThemeManager.set_current_theme(m_theme_ref);
-			PowerManager.Instance.spend_currency(m_theme_ref.Price, false, false, PowerManager.CurrencySpendSource.Theme);
+			PlayerResourceManager.Instance.spend_currency(m_theme_ref.Price, false, false, PlayerResourceManager.CurrencySpendSource.Theme);
 		}
 		GameUIManager.Instance.open_shop(ShopScreen.ShopPage.ThemeShopScreen);
 	}

@@ -16,7 +16,7 @@ public sealed class PritezaSaveDataTarget : ISaveDataTargetSynchronous
 		m_save_file_name = save_file_name;
 	}
 
-	public PritezaSaveDataTarget(PritezaSaveHelper.SaveFileAppendixType target_override)
+	public PritezaSaveDataTarget(PritezaSaveHelper.SaveFileAppendixType target_override) : this()
 	{
 		m_target_override = target_override;
 	}

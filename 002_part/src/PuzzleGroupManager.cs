@@ -531,7 +531,7 @@ public class PuzzleGroupManager : MonoBehaviour
 				{
 					if (CurrentPuzzleGroup.IsPlatinumMode)
 					{
-						PlayerResourceManager.Instance.change_platinum_record_amount(CurrentPuzzleGroup.CurrentPlatinumRecords);
+						PlayerResourceManager.Instance.change_platinum_record_amount(CurrentPuzzleGroup.CurrentPlatinumRecords, false, true);
 						PopupPlatinumComplete reward_popup = PopupUIManager.Instance.get_popup(PopupBase.PopupType.PlatinumStartOrFinish) as PopupPlatinumComplete;
 						if (reward_popup != null)
 						{
@@ -1356,13 +1356,13 @@ public class PuzzleGroupManager : MonoBehaviour
 	public void decrement_groups_completed_count()
 	{
 		s_num_completed_groups--;
-		CrossPromo.progression_level = PuzzleGroupsCompleted;
+		CrossPromo.set_progression_level(PuzzleGroupsCompleted);
 	}
 	
 	public void increment_groups_completed_count()
 	{
 		s_num_completed_groups++;
-		CrossPromo.progression_level = PuzzleGroupsCompleted;
+		CrossPromo.set_progression_level(PuzzleGroupsCompleted);
 	}
 	
 	//save instance data

@@ -28,6 +28,7 @@ public class PuzzleMain : MonoBehaviour
 
     public static int NumberOfRuns { get; private set; }
     public static bool StarterPackIAPAvailable { get; private set; }
+    public static bool IsGameBuilding { get; set; }
     private static PopupSpecialIAP.PopupPlacement s_starter_pack_iap_popup_placement =
         PopupSpecialIAP.PopupPlacement.GameStart;
     public static PopupSpecialIAP.PopupPlacement StarterPackIAPPopupPlacement
@@ -77,7 +78,7 @@ public class PuzzleMain : MonoBehaviour
     {
         load_instance_data();
         SessionManager.OnApplicationPauseEvent += save_instance_data;
-        SessionManager.OnApplicationQuitEvent += save_instance_data;
+        SessionManager.OnApplicationQuitEvent += () => save_instance_data();
         // Instantiate song metrics in PuzzleMain's scene since it has to be
         // destroyed when this scene is exited. This call is done here to make
         // sure it happens before media manager creates its connection

@@ -37,7 +37,7 @@ public class PuzzleMapButton : UIActionButtonWithInt
 
     public PuzzleGroup PuzzleGroup { get; protected set; }
 
-    public virtual void init(Action<UIActionButton> button_pressed_event, int group_index, int page_number, bool is_setlist)
+    public virtual void init(Action<UIActionButton> button_pressed_event, int group_index, int page_number, bool is_setlist = false)
     {
         // Unhooks the texture listener from the previous group so a reused button does not follow
         // it.

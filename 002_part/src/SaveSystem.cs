@@ -131,7 +131,7 @@ public class SaveSystem : MonoBehaviour {
 
 		try {
 			// save a copy to the backup file when we quit, this will protect against a corrupt local save file
-			SaveManager.save_blocking<DefaultSaveFile>(m_save_file, new PritezaBinaryFormatter(), new PritezaSaveDataTarget(PritezaSaveHelper.SaveFileAppendixType.CLOUD_BACKUP));
+			SaveManager.save_blocking<DefaultSaveFile>(m_save_file, new PritezaBinaryFormatter(), new PritezaSaveDataTarget(PritezaSaveHelper.SaveFileAppendixType.Tertiary));
 
 		} catch (Exception) {
 		}
@@ -195,7 +195,7 @@ public class SaveSystem : MonoBehaviour {
 	/// <summary>
 	/// Every getter logs and returns the caller's default when the save file can't be reached.
 	/// </summary>
-	static public bool get_bool(string variable_name, bool default_value) {
+	static public bool get_bool(string variable_name, bool default_value = false) {
 		if (Instance != null && Instance.m_save_file != null) {
 			return Instance.m_save_file.get_bool(variable_name, default_value);
 		}
@@ -205,7 +205,7 @@ public class SaveSystem : MonoBehaviour {
 		}
 	}
 
-	static public int get_int(string variable_name, int default_value) {
+	static public int get_int(string variable_name, int default_value = 0) {
 		if (Instance != null && Instance.m_save_file != null) {
 			return Instance.m_save_file.get_int(variable_name, default_value);
 		}
@@ -235,7 +235,7 @@ public class SaveSystem : MonoBehaviour {
 		}
 	}
 
-	static public string get_string(string variable_name, string default_value) {
+	static public string get_string(string variable_name, string default_value = "") {
 		if (Instance != null && Instance.m_save_file != null) {
 			return Instance.m_save_file.get_string(variable_name, default_value);
 		}
@@ -340,7 +340,7 @@ public class SaveSystem : MonoBehaviour {
 
 	static public bool has_key(string key) {
 		// The Unity object bool conversion is false for a null or destroyed instance.
-		return Instance && Instance.m_save_file.has_key(key, DefaultSaveFile.SaveKeyType.PLAYER);
+		return Instance && Instance.m_save_file.has_key(key, DefaultSaveFile.SaveKeyType.Other);
 	}
 
 	static public bool save_system_has_key(string key) {
@@ -352,7 +352,7 @@ public class SaveSystem : MonoBehaviour {
 	/// </summary>
 	static public void delete_key(string key) {
 		if (Instance) {
-			Instance.m_save_file.delete_key(key, DefaultSaveFile.SaveKeyType.PLAYER);
+			Instance.m_save_file.delete_key(key, DefaultSaveFile.SaveKeyType.Other);
 		}
 
 		PlayerPrefs.DeleteKey(key);

@@ -166,7 +166,7 @@ public class SongAdLogic
             popup_message.show(reward_info.m_reward_amount);
 
             PlayerResourceManager.Instance.gain_currency(reward_info.m_reward_amount,
-                source:PlayerResourceManager.CurrencyGainSource.Offerwall);
+                false, false, PlayerResourceManager.CurrencyGainSource.Offerwall);
 
             if (s_offerwall_offer_completed_event != null)
             {
@@ -184,7 +184,7 @@ public class SongAdLogic
             if (PuzzleGroupManager.Instance != null)
             {
                 PuzzleGroupManager.Instance.unlock_puzzle_group(s_puzzle_group_to_unlock,
-                    PuzzleGroup.GroupUnlockMethod.Video, autoplay: true);
+                    PuzzleGroup.GroupUnlockMethod.Video, 0, true);
 
                 if (s_on_group_unlocked_event != null)
                 {
@@ -200,7 +200,7 @@ public class SongAdLogic
             popup_message.show(ABVariables.COINS_REWARDED_PER_VIDEO_AD.Value);
 
             PlayerResourceManager.Instance.gain_currency(ABVariables.COINS_REWARDED_PER_VIDEO_AD.Value,
-                source:PlayerResourceManager.CurrencyGainSource.Video);
+                false, false, PlayerResourceManager.CurrencyGainSource.Video);
 
             if (s_on_coins_earned_event != null)
             {

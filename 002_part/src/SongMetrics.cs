@@ -215,11 +215,11 @@ public class SongMetrics : MonoBehaviour
                 { PARAM_GROUPS_COMPLETED, PuzzleGroupManager.PuzzleGroupsCompleted.ToString() }
             });
         }
-        else if(screen == GameUIManager.PanelScreenTypes.SongSelectionScreen)
+        else if(screen == GameUIManager.PanelScreenTypes.PuzzleScreen)
         {
             PuzzleGroup group = PuzzleGroupManager.Instance.CurrentPuzzleGroup;
 
-            // The song selection screen can become active before a current puzzle group has been
+            // The puzzle screen can become active before a current puzzle group has been
             // assigned. In that case the state change is deferred rather than skipped.
             if (group != null)
             {

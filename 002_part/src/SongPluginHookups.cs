@@ -40,7 +40,7 @@ public class SongPluginHookups : MonoBehaviour {
 
 	// Is there a better way to do this?
 	private void on_popup_dismiss_event_listener(PopupBase dismissed_popup) {
-		if (dismissed_popup.popup_type != PopupBase.PopupType.GroupSuccess && dismissed_popup.popup_type != PopupBase.PopupType.PlatinumSuccess) {
+		if (dismissed_popup.popup_type != PopupBase.PopupType.Success && dismissed_popup.popup_type != PopupBase.PopupType.PlatinumSuccess) {
 			return;
 		}
 

@@ -51,8 +51,8 @@ public class SpecialPuzzleGroupUIParent : PuzzleGroupUIParent
 
         //setup events
         PuzzleGroupManager.s_puzzle_completed_event += special_puzzle_completed_or_updated_listener;
-        PuzzleGroup.s_puzzle_group_platinum_records_reset += special_puzzle_completed_or_updated_listener;
-        PuzzleGroup.s_puzzle_group_progress_reset += special_puzzle_completed_or_updated_listener;
+        PuzzleGroup.s_puzzle_group_platinum_records_reset += group => special_puzzle_completed_or_updated_listener(group);
+        PuzzleGroup.s_puzzle_group_progress_reset += group => special_puzzle_completed_or_updated_listener(group);
         PuzzleGroupManager.s_puzzle_group_completed_and_popup_dismissed_event += special_puzzle_group_completed_and_popup_dismissed_listener;
 
         for (int i = 0; i < m_special_pages.Length && i < m_special_ui_snap_drag_panel.NumTotalPages; ++i)

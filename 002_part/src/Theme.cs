@@ -116,6 +116,6 @@ public class Theme : MonoBehaviour {
 
 	public bool is_buyable() {
 		// A requirement of 0 makes the theme buyable from the start.
-		return PowerManager.Instance.get_display_platinum_records() >= m_platinum_requirement;
+		return PlayerResourceManager.Instance.get_display_platinum_records() >= m_platinum_requirement;
 	}
 }

@@ -38,7 +38,7 @@ public class ThemeScreen : MonoBehaviour {
 			switch (theme_button.State) {
 			case Theme.State.Buyable:
 				if (PowerManager.Instance != null) {
-					if (PowerManager.Instance.can_spend_currency_amount(theme_button.Price)) {
+					if (PlayerResourceManager.Instance.can_spend_currency_amount(theme_button.Price)) {
 						GameUIManager.Instance.show_theme_message(string.Format(PopupTheme.CONFIRM_PURCHASE, theme_button.Price), theme_button.Theme, false);
 					} else {
 						if (GameUIManager.Instance != null) {

@@ -55,6 +55,11 @@ public class UILockedTimer : MonoBehaviour
 		m_next_update_time = 0;
 	}
 
+	private void update_timers()
+	{
+		update_timers(false);
+	}
+
 	private void OnDestroy()
 	{
 		SessionManager.OnApplicationResumeEvent -= update_timers;
