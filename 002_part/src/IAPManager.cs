@@ -15,11 +15,11 @@ public class IAPManager : MonoBehaviourSingleton<IAPManager>
 	// Name, store SKU, price text, then each action as "ActionName=initialize value".
 	private static readonly string[][] OFFERS = new string[][]
 	{
-		new string[] { "Coins Tier1", "coins_tier1", "$0.99", "CoinsVariable=IAPAmount.Coins.TierOne" },
-		new string[] { "Coins Tier2", "coins_tier2", "$1.99", "CoinsVariable=IAPAmount.Coins.TierTwo" },
-		new string[] { "Coins Tier3", "coins_tier3", "$4.99", "CoinsVariable=IAPAmount.Coins.TierThree" },
-		new string[] { "Coins Tier4", "coins_tier4", "$9.99", "CoinsVariable=IAPAmount.Coins.TierFour" },
-		new string[] { "Coins Tier2 Sale", "coins_tier2_sale", "$1.99", "CoinsVariable=IAPAmount.Coins.TierTwo", "VariableCoinBonus=IAPBonus.Coins.TierTwo" },
+		new string[] { "Coins Tier1", "coins_tier1", "$0.99", "CoinsVariable=TierOne", "VariableCoinBonus=TierOne" },
+		new string[] { "Coins Tier2", "coins_tier2", "$1.99", "CoinsVariable=TierTwo", "VariableCoinBonus=TierTwo" },
+		new string[] { "Coins Tier3", "coins_tier3", "$4.99", "CoinsVariable=TierThree", "VariableCoinBonus=TierThree" },
+		new string[] { "Coins Tier4", "coins_tier4", "$9.99", "CoinsVariable=TierFour", "VariableCoinBonus=TierFour" },
+		new string[] { "Coins Tier2 Sale", "coins_tier2_sale", "$0.99", "CoinsVariable=TierTwo", "VariableCoinBonus=TierTwo" },
 		new string[] { "Ad Disabler", "ad_disabler", "$1.99", "RemoveAds=" },
 		new string[] { "Wait Disabler", "wait_disabler", "$1.99", "WaitDisabler=" },
 		new string[] { "StarterPack", "starterpack_new_buyer", "$4.99", "NewBuyer=", "UnlockAllGroups=" },
@@ -159,7 +159,7 @@ public class IAPManager : MonoBehaviourSingleton<IAPManager>
 			on_purchase_initiated_event(offer.OfferID);
 		}
 
-		BillingStore.purchase(offer.OfferID, () =>
+		BillingStore.purchase(offer.OfferID, (string product_id) =>
 		{
 			foreach (IAPOfferAction action in offer.GetComponents<IAPOfferAction>())
 			{
@@ -187,14 +187,17 @@ public class IAPManager : MonoBehaviourSingleton<IAPManager>
 	/// </summary>
 	public void restore_transactions()
 	{
-		BillingStore.restore((string product_id) =>
+		BillingStore.restore((IEnumerable<string> product_ids) =>
 		{
-			IAPOffer offer = get_offer_by_offer_id(product_id);
-			if (offer != null)
+			foreach (string product_id in product_ids)
 			{
-				foreach (IAPOfferActionEntitlement entitlement in offer.GetComponents<IAPOfferActionEntitlement>())
+				IAPOffer offer = get_offer_by_offer_id(product_id);
+				if (offer != null)
 				{
-					entitlement.unlock_from_update();
+					foreach (IAPOfferActionEntitlement entitlement in offer.GetComponents<IAPOfferActionEntitlement>())
+					{
+						entitlement.unlock_from_update();
+					}
 				}
 			}
 		});
