@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Player_Data;
 
 /// <summary>
 /// An A/B test whose variants are child Case components; a player's chosen variant is stored under

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Player_Data;
 
 /// <summary>
 /// Singleton that loads every A/B test under it and forwards their events.

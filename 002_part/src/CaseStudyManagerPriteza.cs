@@ -1,5 +1,4 @@
 using UnityEngine;
-using Player_Data;
 
 /// <summary>
 /// Adds each chosen variant as global metrics data when starting up.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using GameParameters;
 
 /// <summary>
 /// Request fields read from a loosely typed table; each one keeps its empty default if missing or

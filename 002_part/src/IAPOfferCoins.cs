@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using EvmeLix.Common;
 
 [IAPOfferActionNameAttribute( "Coins" )]
 public class IAPOfferCoins : IAPOfferActionConsumable

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using EvmeLix.Common;
 
 [IAPOfferActionNameAttribute( "CoinsVariable" )]
 public class IAPOfferCoinsVariable : IAPOfferActionConsumable

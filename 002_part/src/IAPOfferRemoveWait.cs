@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using EvmeLix.Common;
 
 [IAPOfferActionNameAttribute("WaitDisabler")]
 public class IAPOfferRemoveWait : IAPOfferActionEntitlement

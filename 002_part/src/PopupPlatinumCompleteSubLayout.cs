@@ -1,4 +1,3 @@
-using ABTest;
 using UnityEngine;
 
 /// <summary>

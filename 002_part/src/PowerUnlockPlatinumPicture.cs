@@ -1,6 +1,4 @@
 using UnityEngine;
-using GC.Shared.Services.TheBankService;
-using GC.Shared.User.BalanceManager;
 
 /// <summary>
 /// Power that reveals the next platinum picture early for a currency price instead of waiting for

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using EvmeLix.Common;
 
 public static class TimeUtility
 {

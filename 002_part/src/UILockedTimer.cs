@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Rejected.Utils;
 
 public class UILockedTimer : MonoBehaviour 
 {

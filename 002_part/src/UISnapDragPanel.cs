@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using BraleTiaEnums;
 
 [RequireComponent( typeof( UIScrollView ) )]
 public class UISnapDragPanel : MonoBehaviour 

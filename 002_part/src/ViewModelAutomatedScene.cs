@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Diagnostics;
 using EZData;
-using Player_Data;
 
 public class ViewModelAutomatedScene : MonoBehaviour
 {
