@@ -68,7 +68,7 @@ public class SocialNetworkingManager : MonoBehaviour
         get{ return FACEBOOK_POST_LINK_PRITEZA; }
     }
 
-    private string MarketPlaceLink
+    internal string MarketPlaceLink
     {
         get { return Platforms.IsAmazon ? AMAZON_LINK_PRITEZA : GOOGLE_PLAY_LINK_PRITEZA; }
     }

@@ -1,0 +1,4 @@
+public static class DebugManager
+{
+	public static LogLevel LogLevel { get; set; }
+}

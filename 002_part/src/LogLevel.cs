@@ -1,0 +1,7 @@
+public enum LogLevel
+{
+	Error,
+	Warning,
+	Info,
+	Debug,
+}
