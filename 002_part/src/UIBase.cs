@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Base of the UI screens: show and dismiss turn the object on and off, play and stop its
-/// particle systems and its additional input, and call the hooks in order.
+/// Base of the UI screens: show and dismiss turn the object, its particle systems and its
+/// additional input on and off, and call the hooks around that.
 /// </summary>
 public abstract class UIBase : MonoBehaviour
 {
