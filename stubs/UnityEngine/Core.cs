@@ -55,17 +55,35 @@ namespace UnityEngine
 		public static void Log(object message, Object context = null)
 		{
 			Console.WriteLine(message);
+			Application.log(message, LogType.Log);
 		}
 
 		public static void LogWarning(object message, Object context = null)
 		{
 			Console.WriteLine("Warning: " + message);
+			Application.log(message, LogType.Warning);
 		}
 
 		public static void LogError(object message, Object context = null)
 		{
 			Console.WriteLine("Error: " + message);
+			Application.log(message, LogType.Error);
 		}
+
+		internal static void log_exception(Exception e)
+		{
+			Console.WriteLine("Exception: " + e);
+			Application.log(e.GetType().Name + ": " + e.Message, LogType.Exception, e.StackTrace);
+		}
+	}
+
+	public enum LogType
+	{
+		Error,
+		Assert,
+		Warning,
+		Log,
+		Exception,
 	}
 
 	public sealed class PlayerPrefs
@@ -161,6 +179,20 @@ namespace UnityEngine
 
 	public sealed class Application
 	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		public static event LogCallback logMessageReceived;
+
+		internal static void log(object message, LogType type, string stack_trace = null)
+		{
+			logMessageReceived?.Invoke(message?.ToString(), stack_trace ?? new System.Diagnostics.StackTrace(2, true).ToString(), type);
+		}
+
+		internal static void reset()
+		{
+			logMessageReceived = null;
+		}
+
 		public static string persistentDataPath
 		{
 			get

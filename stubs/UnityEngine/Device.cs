@@ -73,9 +73,13 @@ namespace UnityEngine
 
 	public class TouchScreenKeyboard
 	{
+		public string text { get; set; }
+
+		public bool done { get; set; }
+
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default)
 		{
-			return new TouchScreenKeyboard();
+			return new TouchScreenKeyboard { text = text };
 		}
 	}
 

@@ -45,10 +45,10 @@ namespace UnityEngine
 
 		public static void reset()
 		{
-			foreach (GameObject go in s_objects.ToArray())
+			for (int round = 0; round < 10 && s_objects.Count > 0; round++)
 			{
-				if (go.transform.m_parent == null)
-					destroy_now(go);
+				foreach (GameObject go in s_objects.ToArray())
+					destroy_now(go.transform.root.gameObject);
 			}
 			s_objects.Clear();
 			s_pending_destroy.Clear();
@@ -68,6 +68,7 @@ namespace UnityEngine
 			QuitRequested = false;
 			LastOpenedUrl = null;
 			PlayerPrefs.reset();
+			Application.reset();
 			Caching.CleanCache();
 		}
 
@@ -279,7 +280,7 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				Debug.LogError(e.InnerException.ToString(), mb);
+				Debug.log_exception(e.InnerException);
 			}
 			catch (ArgumentException e)
 			{
@@ -320,8 +321,8 @@ namespace UnityEngine
 					send(mb, "OnDisable");
 				send(mb, "OnDestroy");
 			}
-			s_coroutines.FindAll(co => co.m_owner == c).ForEach(co => co.finish());
-			s_invokes.RemoveAll(i => i.m_owner == c);
+			s_coroutines.FindAll(co => (object)co.m_owner == c).ForEach(co => co.finish());
+			s_invokes.RemoveAll(i => (object)i.m_owner == c);
 			c.m_destroyed = true;
 		}
 	}
