@@ -113,6 +113,7 @@ namespace UnityEngine
 					AddComponent(required.m_Type0 == typeof(Collider) ? typeof(BoxCollider) : required.m_Type0);
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
+			Object.apply_serialized_defaults(c);
 			c.m_game_object = this;
 			m_components.Add(c);
 			if (c is MonoBehaviour mb && activeInHierarchy)

@@ -168,6 +168,29 @@ namespace UnityEngine
 			}
 		}
 
+		internal static void apply_serialized_defaults(object obj)
+		{
+			for (Type t = obj.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!serialized(f) || f.GetValue(obj) != null || typeof(Object).IsAssignableFrom(f.FieldType))
+						continue;
+					if (f.FieldType == typeof(string))
+						f.SetValue(obj, "");
+					else if (f.FieldType.IsArray)
+						f.SetValue(obj, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+					else if (f.FieldType.IsClass && f.FieldType.GetConstructor(Type.EmptyTypes) != null)
+					{
+						object value = Activator.CreateInstance(f.FieldType);
+						if (!f.FieldType.IsGenericType)
+							apply_serialized_defaults(value);
+						f.SetValue(obj, value);
+					}
+				}
+			}
+		}
+
 		static bool serialized(FieldInfo f)
 		{
 			bool marked = f.IsPublic && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsDefined(typeof(SerializeField), false);
