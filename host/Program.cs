@@ -16,12 +16,7 @@ public static class Program
 		bool finished = false;
 		PuzzleMain.on_game_finished_initializing_event += () => finished = true;
 
-		EngineDriver.register_scene(GAME_SCENE, load_game_scene);
-
-		GameObject save_system = new GameObject("SaveSystem");
-		save_system.AddComponent<SaveSystem>();
-		save_system.AddComponent<DontDestroyOnLoad>();
-		new GameObject("Loading").AddComponent<Loading>();
+		create_launch_scene();
 
 		bool done = EngineDriver.run_until(() => finished, MAX_FRAMES);
 		Debug.Log(done ? "Host: the game finished initialising." : "Host: frame limit reached before the game finished initialising.");
@@ -31,7 +26,17 @@ public static class Program
 		return done ? 0 : 1;
 	}
 
-	private static void load_game_scene()
+	public static void create_launch_scene()
+	{
+		EngineDriver.register_scene(GAME_SCENE, load_game_scene);
+
+		GameObject save_system = new GameObject("SaveSystem");
+		save_system.AddComponent<SaveSystem>();
+		save_system.AddComponent<DontDestroyOnLoad>();
+		new GameObject("Loading").AddComponent<Loading>();
+	}
+
+	public static void load_game_scene()
 	{
 		GameObject game_ui = new GameObject("GameUIManager");
 		game_ui.AddComponent<UIPrefabReferences>();
