@@ -49,6 +49,12 @@ public class GCFacebookManager : MonoBehaviour
 		s_test_can_log_in = can_log_in;
 	}
 
+	public static void test_reset()
+	{
+		s_test_can_log_in = false;
+		s_posts.Clear();
+	}
+
 	public void initialize(bool option)
 	{
 	}

@@ -26,6 +26,13 @@ namespace Prime31
 			s_test_user_name = user_name;
 		}
 
+		public static void test_reset()
+		{
+			s_test_user_name = null;
+			s_logged_in = false;
+			s_posts.Clear();
+		}
+
 		public static void init(string consumer_key, string consumer_secret, string callback_scheme)
 		{
 		}
