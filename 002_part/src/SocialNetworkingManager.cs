@@ -20,7 +20,7 @@ public class SocialNetworkingManager : MonoBehaviour
     private const string HASHTAG_PRITEZA = "#4pics1song";
 
     private const string TWITTER_STRING = "Do you know music? Help me figure out this puzzle! {0} {1}";
-    private const string TWITTER_STRING_SOCIAL_BRAG = "I got {0} {1} in group {2}! Can you beat my best time of {3}? {4} {5}";
+    private const string TWITTER_STRING_SOCIAL_BRAG = "I got {1} {0} in group {2}! Can you beat my best time of {3}? {4} {5}";
     private const string TWITTER_USER_CANCELLED_STRING = "cancelled";
     private const string TWITTER_USER_CANCELED_STRING = "canceled";
     private const int TWITTER_RESIZE_HEIGHT_LIMIT = 500;
