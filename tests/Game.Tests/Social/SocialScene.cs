@@ -68,6 +68,8 @@ namespace Game.Tests.Social
 			PuzzleGroup group = TestScene.make<PuzzleGroup>(name);
 			Puzzle puzzle = TestScene.make<Puzzle>(solution, group.gameObject);
 			TestScene.set(puzzle, "m_puzzle_data", new Puzzle.PuzzleData { solution = solution, artist_name = artist, facebook_image_filename = "song.jpg" });
+			TestScene.set(puzzle, "m_original_solution_no_spaces", solution.Replace(" ", string.Empty));
+			TestScene.set(puzzle, "m_solved_letter_indices", new BitArray(solution.Replace(" ", string.Empty).Length));
 			TestScene.set(puzzle, "m_jumbled_solution", solution.Replace(" ", string.Empty) + "XQ");
 			TestScene.set(puzzle, "m_original_jumbled_pool", solution.Replace(" ", string.Empty) + "XQ");
 			TestScene.set(group, "m_puzzles", new[] { puzzle });
