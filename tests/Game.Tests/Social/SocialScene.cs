@@ -13,6 +13,7 @@ namespace Game.Tests.Social
 		public void Dispose()
 		{
 			EngineDriver.reset();
+			((IList)typeof(Metrics).GetField("s_pending_events", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 			SocialScene.set_online(false);
 			System.Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", null);
 			System.Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", null);
@@ -79,6 +80,13 @@ namespace Game.Tests.Social
 			groups.Add(group);
 			TestScene.set(PuzzleGroupManager.Instance, "m_current_puzzle_group_index", groups.Count - 1);
 			return group;
+		}
+
+		/// <summary>An A/B value as the service would give it; null goes back to the service's value.</summary>
+		public static void set_ab(ABVariableInt variable, int? value)
+		{
+			TestScene.set(variable, "<OverrideEnabled>k__BackingField", value.HasValue);
+			TestScene.set(variable, "m_value", value ?? variable.DefaultValue);
 		}
 
 		public static T popup<T>(PopupBase.PopupType type) where T : PopupBase
