@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Game.Tests.Framework;
 using UnityEngine;
 using Xunit;
@@ -65,6 +64,7 @@ namespace Game.Tests.Social
 		[Fact]
 		public void the_cross_promotion_popup_sends_to_the_campaigns_store_link_and_the_icon_counts_an_impression()
 		{
+			SocialScene.clear_cross_promo();
 			string folder = Path.Combine(Path.GetTempPath(), "crosspromo-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Path.Combine(folder, "Version1", "Arcade"));
 			File.WriteAllText(Path.Combine(folder, "Version1", "Arcade", "Arcade.json"), CAMPAIGN_JSON);
@@ -102,8 +102,7 @@ namespace Game.Tests.Social
 			Assert.Equal("com.example.arcade", PlayerPrefs.GetString("CrossPromo::LastDownload"));
 			Assert.True(popup.IsDismissed);
 
-			typeof(CrossPromo).GetMethod("clear_incomplete_campaign_setup", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-			Loopback.set_static(typeof(CrossPromo), "IsCrossPromotionReady", false);
+			SocialScene.clear_cross_promo();
 		}
 
 		static void make_cross_promo_prefab()

@@ -15,6 +15,7 @@ namespace Game.Tests.Social
 			EngineDriver.reset();
 			((IList)typeof(Metrics).GetField("s_pending_events", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 			SocialScene.set_online(false);
+			Metrics.Instance.MetricsLevel = MetricsLevel.NORMAL;
 			System.Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", null);
 			System.Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", null);
 		}
@@ -36,7 +37,16 @@ namespace Game.Tests.Social
 			TwitterAndroid.test_reset();
 			LocalNotificationService.cancel_all();
 			LocalNotificationService.test_open_from(null);
+			Loopback.set_static(typeof(PuzzleGroupManager), "s_puzzle_completed_event", null);
+			Loopback.set_static(typeof(ButtonMetricsCall), "on_button_pressed_event", null);
 			set_online(true);
+		}
+
+		/// <summary>Forgets the campaign an earlier test left chosen, as the code does before a new walk.</summary>
+		public static void clear_cross_promo()
+		{
+			typeof(CrossPromo).GetMethod("clear_incomplete_campaign_setup", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+			Loopback.set_static(typeof(CrossPromo), "IsCrossPromotionReady", false);
 		}
 
 		public static void load_game_scene(System.Action scene_data = null)
