@@ -86,6 +86,24 @@ namespace Game.Tests.Social
 		}
 
 		[Fact]
+		public void a_stuck_player_gets_the_hint_reminder_instead_of_the_next_day_one_and_a_timed_unlock_its_own()
+		{
+			SocialScene.load_game_scene(() => make_manager());
+			PuzzleGroup stuck = SocialScene.add_current_group("Group 5", "Artist", "NEW SONG");
+			TestScene.set(stuck.CurrentPuzzle, "m_time_elapsed", 200f);
+			TestScene.set(PuzzleGroupManager.Instance, "<LastPuzzleGroupStarted>k__BackingField", stuck);
+			PuzzleGroup locked = SocialScene.add_current_group("Group 6", "Artist", "OTHER SONG");
+			TestScene.set(locked, "m_puzzle_groups_to_complete_before_unlocking", 1);
+			TestScene.set(locked, "m_time_to_unlock", DateTime.Now.AddHours(30));
+
+			EngineDriver.pause_application(true);
+			var bodies = LocalNotificationService.Scheduled.Select(n => n.Body).ToList();
+			Assert.Equal(new[] { "", "Unlocked", "Need a hint? The first letter is N" }, bodies);
+			Assert.InRange(LocalNotificationService.Scheduled[1].FireTime, DateTime.Now.AddHours(29.9), DateTime.Now.AddHours(46));
+			Assert.InRange(LocalNotificationService.Scheduled[1].FireTime.Hour, 9, 17);
+		}
+
+		[Fact]
 		public void the_fire_time_moves_into_the_daily_window()
 		{
 			DateTime min = DateTime.Today.AddHours(9), max = DateTime.Today.AddHours(17);
