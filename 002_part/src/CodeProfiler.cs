@@ -203,7 +203,7 @@ public class CodeProfiler {
 	} // get_qualified_calling_function_name()
 
 	private static void reset_profiles() {
-		IDictionaryEnumerator function_enum = (IDictionaryEnumerator)s_function_table.GetEnumerator();
+		IDictionaryEnumerator function_enum = ((IDictionary)s_function_table).GetEnumerator();
 		while (function_enum.MoveNext()) {
 			FunctionProfile profile = function_enum.Value as FunctionProfile;
 			if (profile != null) {
