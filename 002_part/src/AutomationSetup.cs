@@ -38,14 +38,6 @@ public class AutomationSetup : MonoBehaviour
 		Instance = this;
 	}
 
-	private void OnDestroy()
-	{
-		if (Instance == this)
-		{
-			Instance = null;
-		}
-	}
-
 	private void Update()
 	{
 		if (s_keyboard_input != null && s_keyboard_input.done)
