@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -63,12 +62,14 @@ namespace Game.Tests.Debugging
 		}
 
 		[Fact]
-		public void back_and_escape_navigate_info_rows_do_nothing_and_release_builds_drop_the_menu()
+		public void hints_packets_back_and_escape_and_release_builds_drop_the_menu()
 		{
 			DebugMenu menu = launch(true);
 			pick("COINS !--");
 			pick("HINTS !--");
-			Assert.Contains("+10 hints", s_popup.items);
+			int hints = PlayerResourceManager.Instance.CurrentHints;
+			pick("+10 hints");
+			Assert.Equal(hints + 10, SaveSystem.get_int("RM::hints_amount", -1));
 			pick("----------");
 			Assert.True(s_popup.isOpen);
 			pick("--! BACK");
@@ -78,6 +79,13 @@ namespace Game.Tests.Debugging
 			pick("--! BACK");
 			Assert.False(s_popup.isOpen);
 			Assert.Contains("COINS !--", s_popup.items);
+
+			pick("METRICS !--");
+			pick("gen 500 fake disk packets");
+			string[] packets = System.IO.Directory.GetFiles(GCMetricsAdapter.SaveDirectory);
+			Assert.Equal(500, packets.Length);
+			Assert.Contains(GCMetricsAdapter.SaveDirectory + "10499", packets);
+			pick("--! BACK");
 
 			pick("TIME !--");
 			Assert.True(s_popup.isOpen);
