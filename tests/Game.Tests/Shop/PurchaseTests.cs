@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Shop
+{
+	public class PurchaseTests : ShopTest
+	{
+		static UIShopButton shop_for(IAPOffer offer)
+		{
+			PurchaseUX ux = TestScene.make<PurchaseUX>("PurchaseUX");
+			UIShopButton button = TestScene.make<UIShopButton>("ShopButton", ux.gameObject);
+			TestScene.set(ux, "m_shop_buttons", new[] { button });
+			ux.init(offer);
+			return button;
+		}
+
+		[Fact]
+		public void a_paid_purchase_grants_coins_and_ad_removal_and_is_saved()
+		{
+			string data_path = ShopScene.start();
+			IAPManager.Instance.initialize();
+			int coins = PlayerResourceManager.Instance.CurrentCurrency;
+			BillingStore.test_set_paid("coins_tier2");
+			BillingStore.test_set_paid("ad_disabler");
+			try
+			{
+				shop_for(IAPManager.Instance.get_offer_by_name("Coins Tier2")).SendMessage("OnClick");
+				shop_for(IAPIDs.IAPAdDisabler).SendMessage("OnClick");
+			}
+			finally
+			{
+				BillingStore.test_set_paid("coins_tier2", false);
+				BillingStore.test_set_paid("ad_disabler", false);
+			}
+
+			Assert.Equal(coins + 600, PlayerResourceManager.Instance.CurrentCurrency);
+			Assert.True(AdSystem4Pics.is_ad_disabler_purchased());
+			ShopScene.start(data_path);
+			Assert.True(SaveSystem.get_bool(IAPOfferRemoveAds.AD_DISABLER_PURCHASED));
+			Assert.True(SaveSystem.get_bool(StarterPackManager.SAVE_STRING_HAS_EVER_MADE_IAP));
+		}
+
+		[Fact]
+		public void an_unpaid_purchase_grants_nothing_and_frees_the_purchase_lock()
+		{
+			ShopScene.start();
+			IAPManager.Instance.initialize();
+			int coins = PlayerResourceManager.Instance.CurrentCurrency;
+			string failure = null;
+			IAPManager.Instance.on_purchase_failed_event += error => failure = error;
+			UIShopButton button = shop_for(IAPIDs.IAPAdDisabler);
+
+			button.SendMessage("OnClick");
+			Assert.Equal(BillingStore.UNPAID_ERROR, failure);
+			Assert.False(AdSystem4Pics.is_ad_disabler_purchased());
+			Assert.False(SaveSystem.get_bool(StarterPackManager.SAVE_STRING_HAS_EVER_MADE_IAP));
+			Assert.Equal(coins, PlayerResourceManager.Instance.CurrentCurrency);
+
+			BillingStore.test_set_paid("ad_disabler");
+			try
+			{
+				button.SendMessage("OnClick");
+			}
+			finally
+			{
+				BillingStore.test_set_paid("ad_disabler", false);
+			}
+			Assert.True(AdSystem4Pics.is_ad_disabler_purchased());
+		}
+
+		[Fact]
+		public void restore_grants_again_the_entitlements_the_store_lists_but_no_coins()
+		{
+			ShopScene.start();
+			int coins = PlayerResourceManager.Instance.CurrentCurrency;
+			PurchaseUX ux = TestScene.make<PurchaseUX>("PurchaseUX");
+			BillingStore.test_set_paid("wait_disabler");
+			BillingStore.test_set_paid("coins_tier4");
+			try
+			{
+				ux.restore_transactions();
+			}
+			finally
+			{
+				BillingStore.test_set_paid("wait_disabler", false);
+				BillingStore.test_set_paid("coins_tier4", false);
+			}
+
+			Assert.True(IAPOfferRemoveWait.HasPurchased);
+			Assert.True(PuzzleMain.IsWaitDisablerPurchased);
+			Assert.True(SaveSystem.get_bool(IAPOfferRemoveWait.WAIT_DISABLER_PURCHASED));
+			Assert.Equal(coins, PlayerResourceManager.Instance.CurrentCurrency);
+		}
+
+		[Fact]
+		public void a_bought_offer_is_on_cooldown_and_a_repeat_click_does_not_reach_the_store()
+		{
+			ShopScene.start();
+			IAPManager.Instance.initialize();
+			var cooldown = (ABVariable<float>)ABVariableBase.find("IAPCooldown.Ad Disabler");
+			float old = ShopScene.ab(cooldown, 600f);
+			var asked = new List<string>();
+			IAPManager.Instance.on_purchase_initiated_event += id => asked.Add(id);
+			UIShopButton button = shop_for(IAPIDs.IAPAdDisabler);
+			BillingStore.test_set_paid("ad_disabler");
+			try
+			{
+				button.SendMessage("OnClick");
+				button.SendMessage("OnClick");
+			}
+			finally
+			{
+				BillingStore.test_set_paid("ad_disabler", false);
+				ShopScene.ab(cooldown, old);
+			}
+
+			Assert.Equal(new[] { "ad_disabler" }, asked);
+			Assert.True(CyleBex.TimerManager.get_time_remaining("Ad Disabler_Cooldown").TotalSeconds > 590);
+			CyleBex.TimerManager.clear_timer("Ad Disabler_Cooldown");
+		}
+	}
+}

@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+namespace Game.Tests.Shop
+{
+	/// <summary>Each test leaves no scene, listener or save folder setting behind.</summary>
+	public abstract class ShopTest : IDisposable
+	{
+		private readonly string m_old_data_path = Environment.GetEnvironmentVariable("PRITEZA_DATA_PATH");
+
+		public void Dispose()
+		{
+			EngineDriver.reset();
+			ShopScene.detach_dead_listeners();
+			ShopScene.set_static(typeof(NetworkStateManager), "s_currently_connected", false);
+			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", m_old_data_path);
+		}
+	}
+
+	/// <summary>The game scene as the host builds it, over a fresh save folder, online, with the catalogue ready.</summary>
+	static class ShopScene
+	{
+		/// <summary>saved: what the save holds before the game scene loads (see returning_player).</summary>
+		public static string start(string data_path = null, Action saved = null)
+		{
+			EngineDriver.reset();
+			detach_dead_listeners();
+			data_path = data_path ?? Path.Combine(Path.GetTempPath(), "shop_tests_" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", data_path);
+			ABVariables.initialize();
+			set_static(typeof(NetworkStateManager), "s_currently_connected", true);
+			set_static(typeof(TutorialManager), "s_tutorial_tips_completion_status", null);
+			foreach (Type entitlement in new[] { typeof(IAPOfferRemoveAds), typeof(IAPOfferRemoveWait), typeof(IAPOfferNewBuyer) })
+				set_static(entitlement, "s_has_purchased", false);
+			new GameObject("SaveSystem").AddComponent<SaveSystem>();
+			if (saved != null)
+				saved();
+			Program.load_game_scene();
+			TestScene.set(GameUIManager.Instance, "m_main_screen", TestScene.make<MainScreen>("MainScreen"));
+			IAPManager.Instance.ToString();
+			return data_path;
+		}
+
+		/// <summary>First launched two days ago, tutorial done.</summary>
+		public static void returning_player()
+		{
+			SaveSystem.set_int(PuzzleMain.SAVE_STRING_NUMBER_OF_RUNS, 3);
+			TimeUtility.save_date_with_key("PuzzleMain::FirstRunTime", DateTime.Now.AddDays(-2));
+			var tips = new System.Collections.BitArray((int)TutorialManager.TutorialTipCategories.SIZE, true);
+			SaveSystem.set_bit_array("Tutorial::CS", tips);
+		}
+
+		/// <summary>The popup prefab the scene's UIPrefabReferences field names.</summary>
+		public static T popup<T>(string field, PopupBase.PopupType type) where T : PopupBase
+		{
+			GameObject prefab = new GameObject(typeof(T).Name);
+			EngineDriver.register_resource("Prefabs/" + typeof(T).Name, prefab);
+			T popup = prefab.AddComponent<T>();
+			TestScene.set(popup, "m_popup_type", type);
+			TestScene.set(UIPrefabReferences.Instance, field, prefab);
+			return popup;
+		}
+
+		/// <summary>What the A/B server would report for the variable; the previous value is given back.</summary>
+		public static T ab<T>(ABVariable<T> variable, T value)
+		{
+			T old = variable.Value;
+			var sdk = (LeanplumSDK.Var<T>)typeof(ABVariable<T>).GetField("m_internal_variable", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(variable);
+			typeof(LeanplumSDK.Var<T>).GetProperty("Value").SetValue(sdk, value);
+			((Action)typeof(LeanplumSDK.Var).GetField("ValueChanged", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sdk))();
+			return old;
+		}
+
+		/// <summary>
+		/// Takes out of every static event the handlers of destroyed objects and of SongAdLogic, so the
+		/// scenes of earlier tests do not answer (static events outlive the scene).
+		/// </summary>
+		public static void detach_dead_listeners()
+		{
+			foreach (Assembly assembly in new[] { typeof(PuzzleMain).Assembly, typeof(AdSystem).Assembly })
+				foreach (Type type in assembly.GetTypes())
+					foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+					{
+						if (!typeof(Delegate).IsAssignableFrom(field.FieldType) || field.FieldType.ContainsGenericParameters || type.ContainsGenericParameters)
+							continue;
+						Delegate list = (Delegate)field.GetValue(null);
+						if (list == null)
+							continue;
+						foreach (Delegate handler in list.GetInvocationList())
+						{
+							UnityEngine.Object owner = handler.Target as UnityEngine.Object;
+							if ((handler.Target is UnityEngine.Object && owner == null) || handler.Method.DeclaringType == typeof(SongAdLogic))
+								list = Delegate.Remove(list, handler);
+						}
+						field.SetValue(null, list);
+					}
+		}
+
+		public static void set_static(Type type, string name, object value)
+		{
+			const BindingFlags flags = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+			FieldInfo field = type.GetField(name, flags);
+			if (field != null)
+				field.SetValue(null, value);
+			else
+				type.GetProperty(name, flags).SetValue(null, value);
+		}
+	}
+}

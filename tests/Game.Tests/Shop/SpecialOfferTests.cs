@@ -1,0 +1,38 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Shop
+{
+	public class SpecialOfferTests : ShopTest
+	{
+		static void special_iap_prefab()
+		{
+			PopupSpecialIAP popup = ShopScene.popup<PopupSpecialIAP>("m_special_iap_popup", PopupBase.PopupType.SpecialIAP);
+			TestScene.set(popup, "m_purchase_ux", popup.gameObject.AddComponent<PurchaseUX>());
+			var labels = new UILabel[3];
+			for (int i = 0; i < labels.Length; i++)
+				labels[i] = TestScene.make<UILabel>("Price" + i, popup.gameObject);
+			TestScene.set(popup, "m_price_labels", labels);
+		}
+
+		[Fact]
+		public void the_game_start_placement_shows_at_most_one_special_offer_a_day()
+		{
+			ShopScene.start(saved: ShopScene.returning_player);
+			special_iap_prefab();
+			int shown = 0;
+			PopupSpecialIAP.on_popup_shown_event += name => shown++;
+
+			PuzzleMain puzzle_main = GameObject.Find("PuzzleMain").GetComponent<PuzzleMain>();
+			for (int i = 0; i < 30; i++)
+			{
+				puzzle_main.on_iap_manager_initialized_listener();
+				if (PopupUIManager.Instance.is_popup_active(PopupBase.PopupType.SpecialIAP))
+					PopupUIManager.Instance.get_popup(PopupBase.PopupType.SpecialIAP).dismiss();
+			}
+
+			Assert.Equal(1, shown);
+			Assert.Equal(1, PopupSpecialIAP.get_times_popup_shown(IAPIDs.IAPAdDisabler));
+		}
+	}
+}
