@@ -25,21 +25,29 @@ namespace Game.Tests.Shop
 		/// <summary>saved: what the save holds before the game scene loads (see returning_player).</summary>
 		public static string start(string data_path = null, Action saved = null)
 		{
+			data_path = fresh_process(data_path);
+			set_static(typeof(NetworkStateManager), "s_currently_connected", true);
+			new GameObject("SaveSystem").AddComponent<SaveSystem>();
+			if (saved != null)
+				saved();
+			Program.load_game_scene();
+			TestScene.set(GameUIManager.Instance, "m_screens_root", new GameObject("Screens"));
+			TestScene.set(GameUIManager.Instance, "m_main_screen", TestScene.make<MainScreen>("MainScreen"));
+			IAPManager.Instance.ToString();
+			return data_path;
+		}
+
+		/// <summary>No scene, and the statics a new process would have, over a save folder (a fresh one if none is given).</summary>
+		public static string fresh_process(string data_path = null)
+		{
 			EngineDriver.reset();
 			detach_dead_listeners();
 			data_path = data_path ?? Path.Combine(Path.GetTempPath(), "shop_tests_" + Guid.NewGuid().ToString("N"));
 			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", data_path);
 			ABVariables.initialize();
-			set_static(typeof(NetworkStateManager), "s_currently_connected", true);
 			set_static(typeof(TutorialManager), "s_tutorial_tips_completion_status", null);
 			foreach (Type entitlement in new[] { typeof(IAPOfferRemoveAds), typeof(IAPOfferRemoveWait), typeof(IAPOfferNewBuyer) })
 				set_static(entitlement, "s_has_purchased", false);
-			new GameObject("SaveSystem").AddComponent<SaveSystem>();
-			if (saved != null)
-				saved();
-			Program.load_game_scene();
-			TestScene.set(GameUIManager.Instance, "m_main_screen", TestScene.make<MainScreen>("MainScreen"));
-			IAPManager.Instance.ToString();
 			return data_path;
 		}
 
@@ -50,6 +58,26 @@ namespace Game.Tests.Shop
 			TimeUtility.save_date_with_key("PuzzleMain::FirstRunTime", DateTime.Now.AddDays(-2));
 			var tips = new System.Collections.BitArray((int)TutorialManager.TutorialTipCategories.SIZE, true);
 			SaveSystem.set_bit_array("Tutorial::CS", tips);
+		}
+
+		/// <summary>The ad system prefab the Plugins object names, with the game's AdSystemPriteza on it.</summary>
+		public static GameObject ad_system_prefab()
+		{
+			GameObject prefab = new GameObject("AdSystem");
+			EngineDriver.register_resource("Prefabs/AdSystem", prefab);
+			prefab.AddComponent<AdSystemPriteza>();
+			TestScene.set(GameObject.Find("Plugins").GetComponent<PluginPrefabReferences>(), "m_ad_system", prefab);
+			return prefab;
+		}
+
+		public static void special_iap_prefab()
+		{
+			PopupSpecialIAP popup = popup<PopupSpecialIAP>("m_special_iap_popup", PopupBase.PopupType.SpecialIAP);
+			TestScene.set(popup, "m_purchase_ux", popup.gameObject.AddComponent<PurchaseUX>());
+			var labels = new UILabel[3];
+			for (int i = 0; i < labels.Length; i++)
+				labels[i] = TestScene.make<UILabel>("Price" + i, popup.gameObject);
+			TestScene.set(popup, "m_price_labels", labels);
 		}
 
 		/// <summary>The popup prefab the scene's UIPrefabReferences field names.</summary>

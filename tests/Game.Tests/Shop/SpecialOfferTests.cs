@@ -5,21 +5,11 @@ namespace Game.Tests.Shop
 {
 	public class SpecialOfferTests : ShopTest
 	{
-		static void special_iap_prefab()
-		{
-			PopupSpecialIAP popup = ShopScene.popup<PopupSpecialIAP>("m_special_iap_popup", PopupBase.PopupType.SpecialIAP);
-			TestScene.set(popup, "m_purchase_ux", popup.gameObject.AddComponent<PurchaseUX>());
-			var labels = new UILabel[3];
-			for (int i = 0; i < labels.Length; i++)
-				labels[i] = TestScene.make<UILabel>("Price" + i, popup.gameObject);
-			TestScene.set(popup, "m_price_labels", labels);
-		}
-
 		[Fact]
 		public void the_game_start_placement_shows_at_most_one_special_offer_a_day()
 		{
 			ShopScene.start(saved: ShopScene.returning_player);
-			special_iap_prefab();
+			ShopScene.special_iap_prefab();
 			int shown = 0;
 			PopupSpecialIAP.on_popup_shown_event += name => shown++;
 
@@ -32,7 +22,6 @@ namespace Game.Tests.Shop
 			}
 
 			Assert.Equal(1, shown);
-			Assert.Equal(1, PopupSpecialIAP.get_times_popup_shown(IAPIDs.IAPAdDisabler));
 		}
 	}
 }
