@@ -119,5 +119,75 @@ namespace Game.Tests.Shop
 			Assert.True(CyleBex.TimerManager.get_time_remaining("Ad Disabler_Cooldown").TotalSeconds > 590);
 			CyleBex.TimerManager.clear_timer("Ad Disabler_Cooldown");
 		}
+
+		[Fact]
+		public void clicks_reach_the_store_only_when_online_and_billing_is_ready()
+		{
+			ShopScene.start();
+			var asked = new List<string>();
+			IAPManager.Instance.on_purchase_initiated_event += id => asked.Add(id);
+			UIShopButton button = shop_for(IAPIDs.IAPAdDisabler);
+			ShopScene.popup<PopupError>("m_error_message", PopupBase.PopupType.ErrorMessage);
+
+			button.SendMessage("OnClick");
+			IAPManager.Instance.initialize();
+			ShopScene.set_static(typeof(NetworkStateManager), "s_currently_connected", false);
+			button.SendMessage("OnClick");
+			Assert.Empty(asked);
+
+			ShopScene.set_static(typeof(NetworkStateManager), "s_currently_connected", true);
+			button.SendMessage("OnClick");
+			Assert.Equal(new[] { "ad_disabler" }, asked);
+		}
+
+		[Fact]
+		public void the_new_buyer_pack_gives_its_coins_once_and_ends_the_starter_pack_offer()
+		{
+			ShopScene.start(saved: ShopScene.returning_player);
+			IAPManager.Instance.initialize();
+			int level = ShopScene.ab(ABVariables.STARTER_PACK_UNLOCK_LEVEL, 0);
+			int coins = PlayerResourceManager.Instance.CurrentCurrency;
+			BillingStore.test_set_paid("starterpack_b");
+			try
+			{
+				Assert.True(StarterPackManager.IsStarterPackAvailable);
+				Assert.Equal("StarterPackC", StarterPackManager.StarterPackName);
+				UIShopButton button = shop_for(IAPManager.Instance.get_offer_by_name("StarterPackB"));
+				button.SendMessage("OnClick");
+				button.SendMessage("OnClick");
+				Assert.False(StarterPackManager.IsStarterPackAvailable);
+			}
+			finally
+			{
+				BillingStore.test_set_paid("starterpack_b", false);
+				ShopScene.ab(ABVariables.STARTER_PACK_UNLOCK_LEVEL, level);
+			}
+
+			Assert.Equal(coins + 2000, PlayerResourceManager.Instance.CurrentCurrency);
+			Assert.True(IAPOfferNewBuyer.HasPurchased && IAPOfferUnlockAllGroups.HasPurchased && AdSystem4Pics.is_ad_disabler_purchased());
+		}
+
+		[Fact]
+		public void on_the_first_run_offers_marked_for_it_start_on_cooldown()
+		{
+			ShopScene.start();
+			var marked = (ABVariable<bool>)ABVariableBase.find("IAPCooldown.Wait Disabler.EnabledAtStart");
+			var cooldown = (ABVariable<float>)ABVariableBase.find("IAPCooldown.Wait Disabler");
+			bool old_marked = ShopScene.ab(marked, true);
+			float old_cooldown = ShopScene.ab(cooldown, 60f);
+			try
+			{
+				shop_for(IAPIDs.IAPWaitDisabler);
+			}
+			finally
+			{
+				ShopScene.ab(marked, old_marked);
+				ShopScene.ab(cooldown, old_cooldown);
+			}
+
+			Assert.True(CyleBex.TimerManager.get_time_remaining("Wait Disabler_Cooldown").TotalSeconds > 50);
+			Assert.True(CyleBex.TimerManager.get_time_remaining("Ad Disabler_Cooldown").TotalSeconds <= 0);
+			CyleBex.TimerManager.clear_timer("Wait Disabler_Cooldown");
+		}
 	}
 }
