@@ -26,7 +26,7 @@ namespace Game.Tests.Shop
 		static void group_completed_and_popup_dismissed()
 		{
 			var raise = (Action)typeof(PuzzleGroupManager).GetField("s_puzzle_group_completed_and_popup_dismissed_event", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-			raise();
+			raise?.Invoke();
 		}
 
 		[Fact]
@@ -80,6 +80,73 @@ namespace Game.Tests.Shop
 			Assert.Equal(coins + ABVariables.COINS_REWARDED_PER_VIDEO_AD.Value + 40, PlayerResourceManager.Instance.CurrentCurrency);
 			Assert.Equal(new[] { "show_incentivized:Video_Coins", "show_incentivized:OfferWallShopScreen" }, AdSystem.Requests.Skip(seen));
 			Assert.Equal("+40 coins!", TestScene.get<UILabel>(PopupUIManager.Instance.get_popup(PopupBase.PopupType.CoinRewardMessage), "m_label").text);
+		}
+
+		[Fact]
+		public void no_interstitial_before_the_install_delay_nor_within_the_cooldown_after_one_was_shown()
+		{
+			ShopScene.start();
+			int seen = AdSystem.Requests.Count;
+			start_ads();
+			group_completed_and_popup_dismissed();
+			Assert.DoesNotContain(AdSystem.Requests.Skip(seen), r => r.StartsWith("show_interstitial") || r.StartsWith("cache_interstitial:" + ABVariables.GAME_LAUNCH_PLACEMENT));
+
+			ShopScene.start(saved: returning_player_past_the_install_delay);
+			start_ads();
+			AdSystem.test_fill_ads("Network");
+			try
+			{
+				seen = AdSystem.Requests.Count;
+				group_completed_and_popup_dismissed();
+				group_completed_and_popup_dismissed();
+			}
+			finally
+			{
+				AdSystem.test_fill_ads(null);
+			}
+			Assert.Equal(1, AdSystem.Requests.Skip(seen).Count(r => r.StartsWith("show_interstitial")));
+		}
+
+		[Fact]
+		public void a_saved_ad_removal_keeps_banners_and_regular_interstitials_off_at_the_next_start()
+		{
+			ShopScene.start(saved: () =>
+			{
+				returning_player_past_the_install_delay();
+				SaveSystem.set_bool(IAPOfferRemoveAds.AD_DISABLER_PURCHASED, true);
+			});
+			int seen = AdSystem.Requests.Count;
+			start_ads();
+			group_completed_and_popup_dismissed();
+			EngineDriver.FrameSeconds = 1f;
+			EngineDriver.step(ABVariables.IDLE_INTERSTITIAL_TIME.Value + 2);
+
+			List<string> asked = AdSystem.Requests.Skip(seen).ToList();
+			Assert.DoesNotContain(asked, r => r.Contains("banner") && !r.StartsWith("hide") || r.StartsWith("show_interstitial"));
+			Assert.Contains("cache_interstitial:" + AdSystem4Pics.MORE_GAMES_SETTINGS, asked);
+		}
+
+		[Fact]
+		public void an_unlock_video_that_does_not_fill_says_so_and_a_granted_reward_unlocks_the_group()
+		{
+			ShopScene.start();
+			PopupError error = ShopScene.popup<PopupError>("m_error_message", PopupBase.PopupType.ErrorMessage);
+			TestScene.set(error, "m_error_label", TestScene.make<UILabel>("Label", error.gameObject));
+			PuzzleGroup group = TestScene.make<PuzzleGroup>("Group");
+			TestScene.set(group, "m_puzzle_group_identifier", 5);
+			TestScene.set(group, "m_is_locked", true);
+			SongAdLogic.initialize();
+			int coins = PlayerResourceManager.Instance.CurrentCurrency;
+
+			SongAdLogic.show_group_unlock_video(group);
+			Assert.Equal("No videos currently available.", TestScene.get<UILabel>(PopupUIManager.Instance.get_popup(PopupBase.PopupType.ErrorMessage), "m_error_label").text);
+			AdSystem.test_grant_reward("Video", 0);
+			Assert.True(group.IsPuzzleGroupLocked);
+
+			AdSystem.test_grant_reward("Video", 1);
+			Assert.False(group.IsPuzzleGroupLocked);
+			Assert.Equal(0, SaveSystem.get_int("PG_5::is_locked", 1));
+			Assert.Equal(coins, PlayerResourceManager.Instance.CurrentCurrency);
 		}
 	}
 }

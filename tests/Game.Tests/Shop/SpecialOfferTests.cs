@@ -23,5 +23,21 @@ namespace Game.Tests.Shop
 
 			Assert.Equal(1, shown);
 		}
+
+		[Fact]
+		public void no_special_offer_in_the_first_day_or_while_the_first_tutorial_is_pending()
+		{
+			var tutorial_pending = new System.Collections.BitArray((int)TutorialManager.TutorialTipCategories.SIZE, false);
+			foreach (System.Action saved in new System.Action[]
+			{
+				() => { ShopScene.returning_player(); TimeUtility.save_date_with_key("PuzzleMain::FirstRunTime", System.DateTime.Now.AddHours(-20)); },
+				() => { ShopScene.returning_player(); SaveSystem.set_bit_array("Tutorial::CS", tutorial_pending); },
+			})
+			{
+				ShopScene.start(saved: saved);
+				for (int i = 0; i < 30; i++)
+					Assert.False(PopupSpecialIAP.can_show_popup(PopupSpecialIAP.PopupPlacement.GameStart));
+			}
+		}
 	}
 }
