@@ -16,12 +16,18 @@ namespace Game.Tests.Shop
 			ShopScene.detach_dead_listeners();
 			ShopScene.set_static(typeof(NetworkStateManager), "s_currently_connected", false);
 			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", m_old_data_path);
+			foreach (string folder in ShopScene.Folders)
+				if (Directory.Exists(folder))
+					Directory.Delete(folder, true);
+			ShopScene.Folders.Clear();
 		}
 	}
 
 	/// <summary>The game scene as the host builds it, over a fresh save folder, online, with the catalogue ready.</summary>
 	static class ShopScene
 	{
+		public static readonly System.Collections.Generic.List<string> Folders = new System.Collections.Generic.List<string>();
+
 		/// <summary>saved: what the save holds before the game scene loads (see returning_player).</summary>
 		public static string start(string data_path = null, Action saved = null)
 		{
@@ -32,6 +38,7 @@ namespace Game.Tests.Shop
 				saved();
 			Program.load_game_scene();
 			TestScene.set(GameUIManager.Instance, "m_screens_root", new GameObject("Screens"));
+			// What GameUIManager.late_init would create; its screens are not scene data here.
 			TestScene.set(GameUIManager.Instance, "m_main_screen", TestScene.make<MainScreen>("MainScreen"));
 			IAPManager.Instance.ToString();
 			return data_path;
@@ -42,7 +49,8 @@ namespace Game.Tests.Shop
 		{
 			EngineDriver.reset();
 			detach_dead_listeners();
-			data_path = data_path ?? Path.Combine(Path.GetTempPath(), "shop_tests_" + Guid.NewGuid().ToString("N"));
+			if (data_path == null)
+				Folders.Add(data_path = Path.Combine(Path.GetTempPath(), "shop_tests_" + Guid.NewGuid().ToString("N")));
 			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", data_path);
 			ABVariables.initialize();
 			set_static(typeof(TutorialManager), "s_tutorial_tips_completion_status", null);
