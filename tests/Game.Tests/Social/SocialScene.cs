@@ -7,16 +7,19 @@ using UnityEngine;
 
 namespace Game.Tests.Social
 {
-	/// <summary>Leaves the device offline and the settings unset for the tests that follow.</summary>
+	/// <summary>Leaves the device offline, no host map, and the data folder setting as it was for the tests that follow.</summary>
 	public abstract class SocialTest : System.IDisposable
 	{
+		private readonly string m_old_data_path = System.Environment.GetEnvironmentVariable("PRITEZA_DATA_PATH");
+
 		public void Dispose()
 		{
 			EngineDriver.reset();
 			((IList)typeof(Metrics).GetField("s_pending_events", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 			SocialScene.set_online(false);
 			Metrics.Instance.MetricsLevel = MetricsLevel.NORMAL;
-			System.Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", null);
+			SocialScene.delete_data_path();
+			System.Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", m_old_data_path);
 			System.Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", null);
 		}
 	}
@@ -29,8 +32,7 @@ namespace Game.Tests.Social
 		public static void reset()
 		{
 			EngineDriver.reset();
-			if (s_data_path != null && System.IO.Directory.Exists(s_data_path))
-				System.IO.Directory.Delete(s_data_path, true);
+			delete_data_path();
 			s_data_path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "social-" + System.Guid.NewGuid().ToString("N"));
 			System.Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", s_data_path);
 			GCFacebookManager.test_reset();
@@ -47,6 +49,12 @@ namespace Game.Tests.Social
 		{
 			typeof(CrossPromo).GetMethod("clear_incomplete_campaign_setup", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
 			Loopback.set_static(typeof(CrossPromo), "IsCrossPromotionReady", false);
+		}
+
+		public static void delete_data_path()
+		{
+			if (s_data_path != null && System.IO.Directory.Exists(s_data_path))
+				System.IO.Directory.Delete(s_data_path, true);
 		}
 
 		public static void load_game_scene(System.Action scene_data = null)
