@@ -28,7 +28,7 @@ namespace Game.Tests.Social
 			SocialScene.instantiate_plugins();
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(SocialNetworkingManager)));
 			NotificationsManager manager = NotificationsManager.Instance;
-			Assert.NotNull(manager.GetComponent<RewardNotification>());
+			Assert.Same(manager, TestScene.get<NotificationsManager>(UnityEngine.Object.FindObjectOfType(typeof(PuzzleMain)), "s_notification_instance"));
 			SocialScene.add_current_group("Group 5", "Artist", "SONG");
 
 			EngineDriver.pause_application(true);
@@ -68,7 +68,7 @@ namespace Game.Tests.Social
 		}
 
 		[Fact]
-		public void bad_reward_payloads_grant_nothing_and_disabled_notifications_schedule_nothing()
+		public void bad_reward_payloads_grant_nothing_and_the_legacy_disabled_setting_schedules_nothing()
 		{
 			NotificationsManager manager = null;
 			SocialScene.load_game_scene(() => manager = make_manager());
@@ -80,7 +80,10 @@ namespace Game.Tests.Social
 			Assert.Equal(coins, PlayerResourceManager.Instance.CurrentCurrency);
 			Assert.Equal(0, SaveSystem.get_int(RewardNotification.REWARD_SAVE_STRING, 0));
 
-			manager.NotificationsEnabled = false;
+			PlayerPrefs.SetInt("notifications_enabled", 0);
+			SocialScene.instantiate_plugins();
+			Assert.False(manager.NotificationsEnabled);
+			Assert.False(PlayerPrefs.HasKey("notifications_enabled"));
 			EngineDriver.pause_application(true);
 			Assert.Empty(LocalNotificationService.Scheduled);
 		}
