@@ -105,6 +105,29 @@ namespace Game.Tests.Social
 			SocialScene.clear_cross_promo();
 		}
 
+		[Fact]
+		public void offline_the_cross_promotion_button_shows_the_no_internet_message_and_opens_no_popup()
+		{
+			SocialScene.load_game_scene(() =>
+			{
+				GameObject prefab = new GameObject("ErrorMessage");
+				UILabel label = TestScene.make<UILabel>("Label", prefab);
+				EngineDriver.register_resource("ErrorMessage", prefab);
+				PopupError error = prefab.AddComponent<PopupError>();
+				TestScene.set(error, "m_error_label", label);
+				TestScene.set(error, "m_popup_type", PopupBase.PopupType.ErrorMessage);
+				TestScene.set(prefab.AddComponent<PopupMessagePriteza>(), "m_popup_error", error);
+				TestScene.set(UnityEngine.Object.FindObjectOfType(typeof(UIPrefabReferences)), "m_error_message", prefab);
+			});
+			EngineDriver.step_seconds(6f);
+			SocialScene.set_online(false);
+			TestScene.make<InternalCrossPromoUI>("CrossPromoButton").show_cross_promo_popup();
+
+			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(InternalCrossPromoPopUp)));
+			var shown = (PopupError)UnityEngine.Object.FindObjectOfType(typeof(PopupError));
+			Assert.Equal("Internet Connection Required", shown.GetComponentInChildren<UILabel>().text);
+		}
+
 		static void make_cross_promo_prefab()
 		{
 			GameObject prefab = new GameObject("InternalCrossPromo");
