@@ -57,6 +57,26 @@ namespace Game.Tests.Social
 		}
 
 		[Fact]
+		public void a_completed_group_reports_its_milestone_and_level_to_attribution_except_a_setlist()
+		{
+			SocialScene.load_game_scene();
+			EngineDriver.step();
+			PuzzleGroup group = SocialScene.add_current_group("Group 5", "Artist", "NEW SONG");
+			var completed = typeof(PuzzleGroupManager).GetField("s_puzzle_group_completed_event", BindingFlags.Static | BindingFlags.NonPublic);
+			int events = AppsFlyer.Events.Count;
+			pending().Clear();
+
+			((Action<PuzzleGroup>)completed.GetValue(null))(group);
+			Assert.Equal("SongGroup5", AppsFlyer.Events.Last());
+			Assert.Equal(5, AppsFlyer.PlayerLevel);
+			Assert.Contains(pending(), e => (string)e["name"] == "PuzzleGroups:GroupCompleted" && data(e)["GroupNumber"] == "04");
+
+			TestScene.set(group, "m_is_special_pack", true);
+			((Action<PuzzleGroup>)completed.GetValue(null))(group);
+			Assert.Equal(events + 1, AppsFlyer.Events.Count);
+		}
+
+		[Fact]
 		public void a_metrics_button_tracks_its_name_and_only_debug_builds_can_suppress_metrics()
 		{
 			SocialScene.load_game_scene();

@@ -40,6 +40,7 @@ namespace Game.Tests.Social
 			LocalNotificationService.cancel_all();
 			LocalNotificationService.test_open_from(null);
 			Loopback.set_static(typeof(PuzzleGroupManager), "s_puzzle_completed_event", null);
+			Loopback.set_static(typeof(PuzzleGroupManager), "s_puzzle_group_completed_event", null);
 			Loopback.set_static(typeof(ButtonMetricsCall), "on_button_pressed_event", null);
 			set_online(true);
 		}
