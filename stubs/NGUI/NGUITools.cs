@@ -7,10 +7,14 @@ public static class NGUITools
 
 	public static float LastPlayedVolume { get; private set; }
 
-	public static void PlaySound(AudioClip clip, float volume)
+	public static AudioSource PlaySound(AudioClip clip, float volume)
 	{
 		LastPlayedClip = clip;
 		LastPlayedVolume = volume;
+		GameObject go = GameObject.Find("NGUI Sound") ?? new GameObject("NGUI Sound");
+		AudioSource source = go.GetComponent<AudioSource>() ?? go.AddComponent<AudioSource>();
+		source.PlayOneShot(clip, volume);
+		return source;
 	}
 
 	public static void SetActive(GameObject go, bool state)
