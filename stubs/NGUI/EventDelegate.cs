@@ -3,11 +3,20 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
 
-	private readonly Callback m_callback;
+	private Callback m_callback;
+
+	private MonoBehaviour m_target;
+
+	private string m_method_name;
+
+	private EventDelegate()
+	{
+	}
 
 	public EventDelegate(Callback call)
 	{
@@ -16,13 +25,18 @@ public class EventDelegate
 
 	public EventDelegate(MonoBehaviour target, string methodName)
 	{
-		MethodInfo method = target.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-		m_callback = () => method.Invoke(target, null);
+		m_target = target;
+		m_method_name = methodName;
 	}
 
 	public void Execute()
 	{
-		m_callback();
+		if (m_callback != null)
+		{
+			m_callback();
+			return;
+		}
+		m_target.GetType().GetMethod(m_method_name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(m_target, null);
 	}
 
 	public static void Execute(List<EventDelegate> list)
