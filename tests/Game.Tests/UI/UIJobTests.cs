@@ -1,0 +1,267 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using Screens = GameUIManager.PanelScreenTypes;
+
+namespace Game.Tests.UI
+{
+	public class UIJobTests : UIScene
+	{
+		private SettingsScreen settings_prefab()
+		{
+			GameObject p = prefab("m_settings_screen");
+			GameObject notifications = child(p, "Notifications");
+			GameObject auto_dl = child(p, "AutoDL");
+			add<GameUIPanel>(p, "m_screen_type", Screens.SettingsSubScreen);
+			SettingsScreen settings = add<SettingsScreen>(p,
+				"m_notification_toggle", notifications.AddComponent<UIToggle>(),
+				"m_auto_dl_toggle", auto_dl.AddComponent<UIToggle>(),
+				"m_default_layout", child(p, "Default"), "m_more_games_layout", child(p, "MoreGames"),
+				"m_version_number_labels", new[] { child(p, "Version").AddComponent<UILabel>() });
+			notifications.GetComponent<UIToggle>().onChange.Add(new EventDelegate(settings, "toggle_notifications"));
+			auto_dl.GetComponent<UIToggle>().onChange.Add(new EventDelegate(settings, "toggle_auto_dl_enabled"));
+			return settings;
+		}
+
+		[Fact]
+		public void J10_back_closes_the_top_popup_then_the_sub_screen_then_opens_the_exit_screen_whose_confirm_quits()
+		{
+			MainScreen main = main_screen();
+			settings_prefab();
+			add<PopupError>(prefab("m_error_message"), "m_seconds_to_show", -1f);
+			add<ExitScreen>(prefab("m_exit_screen"));
+			EngineDriver.step();
+
+			m_game_ui.open_settings();
+			m_game_ui.show_error_message(PopupError.ERROR_NO_INTERNET);
+			PopupBase error = PopupUIManager.Instance.get_popup(PopupBase.PopupType.ErrorMessage);
+			Assert.True(error.gameObject.activeSelf);
+
+			m_game_ui.hardware_button_pressed();
+			Assert.False(error.gameObject.activeSelf);
+			Assert.True(m_game_ui.sub_screen_is_showing("m_settings_screen"));
+
+			m_game_ui.hardware_button_pressed();
+			Assert.False(m_game_ui.is_a_sub_screen_showing());
+			Assert.True(main.gameObject.activeInHierarchy);
+			Assert.Equal(Screens.MainScreen, m_game_ui.CurrentCoreScreen);
+
+			m_game_ui.hardware_button_pressed();
+			ExitScreen exit = (ExitScreen)UnityEngine.Object.FindObjectOfType(typeof(ExitScreen));
+			Assert.True(exit.gameObject.activeInHierarchy);
+			exit.SendMessage("quit");
+			EngineDriver.step(2);
+			Assert.True(EngineDriver.QuitRequested);
+		}
+
+		private Theme theme(string name, int price, int records)
+		{
+			return add<Theme>(child(m_game_ui.gameObject, name), "m_name", name, "m_price", price, "m_platinum_requirement", records);
+		}
+
+		[Fact]
+		public void J28_a_theme_bought_with_coins_is_selected_and_saved_and_one_the_wallet_cannot_pay_stays_locked()
+		{
+			int coins = PlayerResourceManager.Instance.CurrentCurrency;
+			var themes = new List<Theme> { theme("Classic", 0, 0), theme("Night", coins, 0), theme("Gold", coins + 1, 0) };
+			TestScene.set(m_game_ui.GetComponent<ThemeManager>(), "m_themes", themes);
+			GameObject screen_go = new GameObject("ThemeScreen");
+			var buttons = new UIThemeButton[3];
+			for (int i = 0; i < 3; i++)
+			{
+				GameObject b = child(screen_go, "Theme" + i);
+				b.AddComponent<BoxCollider>();
+				child(b, "Label").AddComponent<UILabel>();
+				buttons[i] = b.AddComponent<UIThemeButton>();
+			}
+			ThemeScreen screen = screen_go.AddComponent<ThemeScreen>();
+			GameObject popup_go = new GameObject("PopupTheme");
+			popup_go.SetActive(false);
+			PopupTheme popup = add<PopupTheme>(popup_go, "m_confirm_button", child(popup_go, "Confirm"), "m_coins_button", child(popup_go, "Coins"),
+				"m_locked_button", child(popup_go, "Locked"), "m_shop_button", child(popup_go, "Shop"), "m_buy_all_themes_button", child(popup_go, "All"),
+				"m_title_label", child(popup_go, "Title").AddComponent<UILabel>(), "m_message_label", child(popup_go, "Message").AddComponent<UILabel>(),
+				"m_screen_shot", child(popup_go, "Shot").AddComponent<UITexture>());
+			TestScene.set(m_game_ui, "m_theme_popup", popup);
+			TestScene.set(m_game_ui, "m_theme_screen", screen);
+			EngineDriver.step();
+			screen.init();
+			screen.refresh();
+			Assert.Equal("Night", buttons[1].LabelText);
+
+			buttons[1].SendMessage("OnClick");
+			Assert.True(popup.gameObject.activeSelf);
+			Assert.Equal(string.Format(PopupTheme.CONFIRM_PURCHASE, coins), TestScene.get<UILabel>(popup, "m_message_label").text);
+			popup.SendMessage("confirm_purchase");
+
+			Assert.Same(themes[1], ThemeManager.get_current_theme());
+			Assert.Equal(Theme.State.Current, buttons[1].State);
+			Assert.Equal(0, PlayerResourceManager.Instance.CurrentCurrency);
+			Assert.Equal(1, SaveSystem.get_int("THEME::Current"));
+			Assert.True(SaveSystem.get_bool("THEME::1"));
+
+			buttons[2].SendMessage("OnClick");
+			Assert.Equal(PopupTheme.NOT_ENOUGH_COINS, TestScene.get<UILabel>(popup, "m_message_label").text);
+			Assert.False(TestScene.get<GameObject>(popup, "m_confirm_button").activeSelf);
+			Assert.True(TestScene.get<GameObject>(popup, "m_coins_button").activeSelf);
+			Assert.False(themes[2].is_purchased());
+			Assert.Same(themes[1], ThemeManager.get_current_theme());
+		}
+
+		[Fact]
+		public void J29_each_setting_toggled_is_saved_and_read_back()
+		{
+			main_screen();
+			settings_prefab();
+			EngineDriver.step();
+			m_game_ui.open_settings();
+			SettingsScreen screen = (SettingsScreen)UnityEngine.Object.FindObjectOfType(typeof(SettingsScreen));
+			UIToggle notifications = TestScene.get<UIToggle>(screen, "m_notification_toggle");
+			UIToggle auto_dl = TestScene.get<UIToggle>(screen, "m_auto_dl_toggle");
+			Assert.True(notifications.value);
+			Assert.Equal("V" + AppInfo.Instance.Version + "." + AppInfo.Instance.Revision, TestScene.get<UILabel[]>(screen, "m_version_number_labels")[0].text);
+
+			notifications.value = false;
+			auto_dl.value = !auto_dl.value;
+			bool auto_dl_value = auto_dl.value;
+			SaveSystem.save_game_state();
+
+			build();
+			Assert.False(NotificationsManager.Instance.NotificationsEnabled);
+			Assert.Equal(auto_dl_value, SaveSystem.get_bool("PGM::AutoDL", !auto_dl_value));
+			main_screen();
+			settings_prefab();
+			m_game_ui.open_settings();
+			screen = (SettingsScreen)UnityEngine.Object.FindObjectOfType(typeof(SettingsScreen));
+			Assert.False(TestScene.get<UIToggle>(screen, "m_notification_toggle").value);
+		}
+
+		private static object tip_set(TutorialManager.TutorialTipCategories category, PopupTutorial[] tips)
+		{
+			object set = Activator.CreateInstance(typeof(TutorialManager).GetNestedType("TutorialTipSet", System.Reflection.BindingFlags.NonPublic));
+			TestScene.set(set, "m_tutorial_tips", tips);
+			TestScene.set(set, "m_category", category);
+			return set;
+		}
+
+		private PopupTutorial[] tutorial_prefab(TutorialManager.TutorialTipCategories category)
+		{
+			GameObject p = prefab("m_tutorial_tips");
+			var tips = new PopupTutorial[] { child(p, "Tip0").AddComponent<PopupTutorial>(), child(p, "Tip1").AddComponent<PopupTutorial>() };
+			Array sets = Array.CreateInstance(typeof(TutorialManager).GetNestedType("TutorialTipSet", System.Reflection.BindingFlags.NonPublic), 1);
+			sets.SetValue(tip_set(category, tips), 0);
+			add<TutorialManager>(p, "m_tutorial_tip_sets", sets);
+			return tips;
+		}
+
+		private static PopupTutorial[] tips_of(TutorialManager manager)
+		{
+			return manager.GetComponentsInChildren<PopupTutorial>(true);
+		}
+
+		[Fact]
+		public void J30_a_tip_set_plays_in_order_and_its_completion_is_saved()
+		{
+			tutorial_prefab(TutorialManager.TutorialTipCategories.ClearPuzzle);
+			Assert.True(PopupUIManager.Instance.show_tutorial_popup(TutorialManager.TutorialTipCategories.ClearPuzzle));
+			PopupTutorial[] tips = tips_of(TutorialManager.Instance);
+			Assert.True(tips[0].gameObject.activeInHierarchy);
+			Assert.False(tips[1].gameObject.activeInHierarchy);
+
+			tips[0].dismiss();
+			Assert.False(tips[0].gameObject.activeInHierarchy);
+			Assert.True(tips[1].gameObject.activeInHierarchy);
+
+			tips[1].dismiss();
+			Assert.False(TutorialManager.Instance.is_tutorial_showing());
+			Assert.True(SaveSystem.get_bit_array("Tutorial::CS", (int)TutorialManager.TutorialTipCategories.SIZE)[(int)TutorialManager.TutorialTipCategories.ClearPuzzle]);
+
+			build();
+			tutorial_prefab(TutorialManager.TutorialTipCategories.ClearPuzzle);
+			Assert.False(PopupUIManager.Instance.show_tutorial_popup(TutorialManager.TutorialTipCategories.ClearPuzzle));
+			Assert.False(TutorialManager.Instance.is_tutorial_showing());
+		}
+
+		private PopupHint[] hint_prefab()
+		{
+			GameObject p = prefab("m_hints");
+			var hints = new PopupHint[(int)PopupHint.HintType.SIZE];
+			for (int i = 0; i < hints.Length; i++)
+			{
+				hints[i] = add<PopupHint>(child(p, "Hint" + i), "m_hint_type", (PopupHint.HintType)i, "m_seconds_to_show", -1f,
+					"m_object_to_attach_to_when_showing", p);
+			}
+			add<HintManager>(p, "m_popup_hints", hints);
+			return hints;
+		}
+
+		[Fact]
+		public void J31_a_contextual_hint_is_shown_once_and_its_reward_granted()
+		{
+			var shown = new BitArray((int)PopupHint.HintType.SIZE);
+			shown[(int)PopupHint.HintType.UsePower] = true;
+			SaveSystem.set_bit_array("HintManager::m_hint_popup_shown_status", shown);
+			PlayerResourceManager.Instance.spend_currency(450, false, true, PlayerResourceManager.CurrencySpendSource.Theme);
+			hint_prefab();
+			HintManager hints = HintManager.Instance;
+			for (int i = 0; i < 4; i++)
+			{
+				raise(typeof(Puzzle), "s_puzzle_loaded_event", new object[] { null });
+			}
+
+			hints.update_manager();
+			PopupHint visit_shop = hints.GetComponentsInChildren<PopupHint>(true)[(int)PopupHint.HintType.VisitShop];
+			Assert.True(visit_shop.gameObject.activeInHierarchy);
+
+			GameObject shop = new GameObject("ShopScreen");
+			shop.SetActive(false);
+			add<GameUIPanel>(shop, "m_screen_type", Screens.ShopSubScreen);
+			shop.SetActive(true);
+			Assert.False(visit_shop.gameObject.activeInHierarchy);
+			Assert.Equal(100, PlayerResourceManager.Instance.CurrentCurrency);
+
+			shop.SetActive(false);
+			for (int i = 0; i < 4; i++)
+			{
+				raise(typeof(Puzzle), "s_puzzle_loaded_event", new object[] { null });
+			}
+			hints.update_manager();
+			shop.SetActive(true);
+			Assert.False(hints.is_hint_showing());
+			Assert.Equal(100, PlayerResourceManager.Instance.CurrentCurrency);
+		}
+
+		[Fact]
+		public void J34_a_sound_id_plays_its_clip_through_the_audio_source()
+		{
+			GameObject sounds = new GameObject("SoundManager");
+			var click = new AudioClip();
+			add<NormalSoundItem>(child(sounds, "Close"), "m_sound_play_event", SoundItem.SoundEnum.BUTTON_CLOSE, "m_sound_file", click);
+			sounds.AddComponent<SoundManager>();
+			EngineDriver.step();
+			SoundManager.SuppressSounds = false;
+
+			SoundManager.play_sound_static(SoundItem.SoundEnum.BUTTON_CLOSE);
+			Assert.Same(click, GameObject.Find("NGUI Sound").GetComponent<AudioSource>().LastPlayedClip);
+		}
+
+		[Fact]
+		public void J19_the_HUD_shows_the_wallets_counts()
+		{
+			UILabel coins = new GameObject("Coins").AddComponent<UILabel>();
+			UILabel hints = new GameObject("Hints").AddComponent<UILabel>();
+			UILabel records = new GameObject("Records").AddComponent<UILabel>();
+			HUDUIManager.Instance.register_hud_element(coins, HUDUIManager.HudElements.Currency);
+			HUDUIManager.Instance.register_hud_element(hints, HUDUIManager.HudElements.Hints);
+			HUDUIManager.Instance.register_hud_element(records, HUDUIManager.HudElements.PlatinumRecords);
+			PlayerResourceManager.Instance.spend_currency(120, false, true, PlayerResourceManager.CurrencySpendSource.Power);
+			PlayerResourceManager.Instance.change_platinum_record_amount(2, false, true);
+			EngineDriver.step();
+
+			Assert.Equal("380", coins.text);
+			Assert.Equal("3", hints.text);
+			Assert.Equal("2", records.text);
+		}
+	}
+}

@@ -1,0 +1,98 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+namespace Game.Tests.UI
+{
+	/// <summary>
+	/// The game scene's named objects as Program.load_game_scene makes them (without PuzzleMain's start),
+	/// over a save file of their own, and prefabs registered as the engine holds them.
+	/// </summary>
+	public abstract class UIScene : IDisposable
+	{
+		protected readonly string m_dir = Path.Combine(Path.GetTempPath(), "ui_tests_" + Guid.NewGuid().ToString("N"));
+		private readonly string m_old_data_path = Environment.GetEnvironmentVariable("PRITEZA_DATA_PATH");
+		protected GameUIManager m_game_ui;
+
+		protected UIScene()
+		{
+			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", m_dir);
+			build();
+		}
+
+		public void Dispose()
+		{
+			EngineDriver.reset();
+			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", m_old_data_path);
+			if (Directory.Exists(m_dir))
+			{
+				Directory.Delete(m_dir, true);
+			}
+		}
+
+		/// <summary>Builds the scene again over the same save file (a restart).</summary>
+		protected void build()
+		{
+			EngineDriver.reset();
+			typeof(TutorialManager).GetField("s_tutorial_tips_completion_status", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			new GameObject("SaveSystem").AddComponent<SaveSystem>();
+			GameObject game_ui = new GameObject("GameUIManager");
+			game_ui.AddComponent<UIPrefabReferences>();
+			game_ui.AddComponent<ThemeManager>();
+			m_game_ui = game_ui.AddComponent<GameUIManager>();
+			TestScene.set(m_game_ui, "m_screens_root", new GameObject("Screens"));
+			TestScene.set(m_game_ui, "m_background_anchor", new GameObject("Background"));
+			new GameObject("PopupUIManager").AddComponent<PopupUIManager>();
+			new GameObject("PuzzleGroupManager").AddComponent<PuzzleGroupManager>();
+			new GameObject("PowerManager").AddComponent<PowerManager>();
+			new GameObject("HUDUIManager").AddComponent<HUDUIManager>();
+			PlayerResourceManager.Instance.load_instance_data();
+		}
+
+		/// <summary>What GameUIManager.late_init does with the main screen prefab.</summary>
+		protected MainScreen main_screen()
+		{
+			GameObject go = new GameObject("MainScreen");
+			go.SetActive(false);
+			TestScene.set(go.AddComponent<GameUIPanel>(), "m_screen_type", GameUIManager.PanelScreenTypes.MainScreen);
+			MainScreen main = go.AddComponent<MainScreen>();
+			TestScene.set(m_game_ui, "m_main_screen", main);
+			m_game_ui.register_display_object(go, GameUIManager.PanelScreenTypes.MainScreen, false);
+			m_game_ui.switch_to_core_screen(GameUIManager.PanelScreenTypes.MainScreen, false);
+			return main;
+		}
+
+		/// <summary>A prefab registered with the engine and named in UIPrefabReferences.</summary>
+		protected static GameObject prefab(string reference_field)
+		{
+			GameObject go = new GameObject(reference_field);
+			EngineDriver.register_resource(reference_field, go);
+			TestScene.set(UIPrefabReferences.Instance, reference_field, go);
+			return go;
+		}
+
+		protected static GameObject child(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = parent.transform;
+			return go;
+		}
+
+		protected static T add<T>(GameObject go, params object[] fields) where T : Component
+		{
+			T component = go.AddComponent<T>();
+			for (int i = 0; i < fields.Length; i += 2)
+			{
+				TestScene.set(component, (string)fields[i], fields[i + 1]);
+			}
+			return component;
+		}
+
+		protected static void raise(Type type, string static_event, params object[] args)
+		{
+			var handler = (Delegate)type.GetField(static_event, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
+			handler?.DynamicInvoke(args);
+		}
+	}
+}
