@@ -30,7 +30,7 @@ namespace Game.Tests.UI
 		{
 			MainScreen main = main_screen();
 			settings_prefab();
-			add<PopupError>(prefab("m_error_message"), "m_seconds_to_show", -1f);
+			add<PopupError>(prefab("m_error_message"), "m_popup_type", PopupBase.PopupType.ErrorMessage, "m_seconds_to_show", -1f);
 			add<ExitScreen>(prefab("m_exit_screen"));
 			EngineDriver.step();
 
