@@ -137,35 +137,12 @@ namespace Game.Tests.UI
 			Assert.False(TestScene.get<UIToggle>(screen, "m_notification_toggle").value);
 		}
 
-		private static object tip_set(TutorialManager.TutorialTipCategories category, PopupTutorial[] tips)
-		{
-			object set = Activator.CreateInstance(typeof(TutorialManager).GetNestedType("TutorialTipSet", System.Reflection.BindingFlags.NonPublic));
-			TestScene.set(set, "m_tutorial_tips", tips);
-			TestScene.set(set, "m_category", category);
-			return set;
-		}
-
-		private PopupTutorial[] tutorial_prefab(TutorialManager.TutorialTipCategories category)
-		{
-			GameObject p = prefab("m_tutorial_tips");
-			var tips = new PopupTutorial[] { child(p, "Tip0").AddComponent<PopupTutorial>(), child(p, "Tip1").AddComponent<PopupTutorial>() };
-			Array sets = Array.CreateInstance(typeof(TutorialManager).GetNestedType("TutorialTipSet", System.Reflection.BindingFlags.NonPublic), 1);
-			sets.SetValue(tip_set(category, tips), 0);
-			add<TutorialManager>(p, "m_tutorial_tip_sets", sets);
-			return tips;
-		}
-
-		private static PopupTutorial[] tips_of(TutorialManager manager)
-		{
-			return manager.GetComponentsInChildren<PopupTutorial>(true);
-		}
-
 		[Fact]
 		public void J30_a_tip_set_plays_in_order_and_its_completion_is_saved()
 		{
-			tutorial_prefab(TutorialManager.TutorialTipCategories.ClearPuzzle);
+			tutorial_prefab((TutorialManager.TutorialTipCategories.ClearPuzzle, 2, false));
 			Assert.True(PopupUIManager.Instance.show_tutorial_popup(TutorialManager.TutorialTipCategories.ClearPuzzle));
-			PopupTutorial[] tips = tips_of(TutorialManager.Instance);
+			PopupTutorial[] tips = tutorial_tips();
 			Assert.True(tips[0].gameObject.activeInHierarchy);
 			Assert.False(tips[1].gameObject.activeInHierarchy);
 
@@ -178,22 +155,9 @@ namespace Game.Tests.UI
 			Assert.True(SaveSystem.get_bit_array("Tutorial::CS", (int)TutorialManager.TutorialTipCategories.SIZE)[(int)TutorialManager.TutorialTipCategories.ClearPuzzle]);
 
 			build();
-			tutorial_prefab(TutorialManager.TutorialTipCategories.ClearPuzzle);
+			tutorial_prefab((TutorialManager.TutorialTipCategories.ClearPuzzle, 2, false));
 			Assert.False(PopupUIManager.Instance.show_tutorial_popup(TutorialManager.TutorialTipCategories.ClearPuzzle));
 			Assert.False(TutorialManager.Instance.is_tutorial_showing());
-		}
-
-		private PopupHint[] hint_prefab()
-		{
-			GameObject p = prefab("m_hints");
-			var hints = new PopupHint[(int)PopupHint.HintType.SIZE];
-			for (int i = 0; i < hints.Length; i++)
-			{
-				hints[i] = add<PopupHint>(child(p, "Hint" + i), "m_hint_type", (PopupHint.HintType)i, "m_seconds_to_show", -1f,
-					"m_object_to_attach_to_when_showing", p);
-			}
-			add<HintManager>(p, "m_popup_hints", hints);
-			return hints;
 		}
 
 		[Fact]
@@ -205,10 +169,7 @@ namespace Game.Tests.UI
 			PlayerResourceManager.Instance.spend_currency(450, false, true, PlayerResourceManager.CurrencySpendSource.Theme);
 			hint_prefab();
 			HintManager hints = HintManager.Instance;
-			for (int i = 0; i < 4; i++)
-			{
-				raise(typeof(Puzzle), "s_puzzle_loaded_event", new object[] { null });
-			}
+			puzzles_loaded(4);
 
 			hints.update_manager();
 			PopupHint visit_shop = hints.GetComponentsInChildren<PopupHint>(true)[(int)PopupHint.HintType.VisitShop];
@@ -222,10 +183,7 @@ namespace Game.Tests.UI
 			Assert.Equal(100, PlayerResourceManager.Instance.CurrentCurrency);
 
 			shop.SetActive(false);
-			for (int i = 0; i < 4; i++)
-			{
-				raise(typeof(Puzzle), "s_puzzle_loaded_event", new object[] { null });
-			}
+			puzzles_loaded(4);
 			hints.update_manager();
 			shop.SetActive(true);
 			Assert.False(hints.is_hint_showing());

@@ -15,20 +15,11 @@ namespace Game.Tests.UI
 		{
 			main_screen();
 			add<ExitScreen>(prefab("m_exit_screen"));
-			GameObject p = prefab("m_tutorial_tips");
-			GameObject fx = child(p, "Fx");
-			PopupTutorial tip = add<PopupTutorial>(child(p, "Tip"), "m_tutorial_fxs", new[] { fx.AddComponent<ParticleSystem>() });
-			Type set_type = typeof(TutorialManager).GetNestedType("TutorialTipSet", System.Reflection.BindingFlags.NonPublic);
-			object set = Activator.CreateInstance(set_type);
-			TestScene.set(set, "m_tutorial_tips", new[] { tip });
-			TestScene.set(set, "m_category", Tips.ClearPuzzle);
-			TestScene.set(set, "m_ignore_completion_status", true);
-			Array sets = Array.CreateInstance(set_type, 1);
-			sets.SetValue(set, 0);
-			add<TutorialManager>(p, "m_tutorial_tip_sets", sets);
-
+			tutorial_prefab((Tips.ClearPuzzle, 1, true));
+			PopupTutorial shown = tutorial_tips()[0];
+			GameObject fx = child(shown.gameObject, "Fx");
+			TestScene.set(shown, "m_tutorial_fxs", new[] { fx.AddComponent<ParticleSystem>() });
 			PopupUIManager.Instance.show_tutorial_popup(Tips.ClearPuzzle);
-			PopupTutorial shown = TutorialManager.Instance.GetComponentInChildren<PopupTutorial>();
 			m_game_ui.hardware_button_pressed();
 			Assert.False(TutorialManager.Instance.is_tutorial_showing());
 			Assert.False(m_game_ui.is_a_sub_screen_showing());
@@ -65,6 +56,32 @@ namespace Game.Tests.UI
 			{
 				GameUIManager.s_core_screen_and_sub_screen_when_sub_screen_changes_event -= on_change;
 			}
+		}
+
+		[Fact]
+		public void the_return_button_leaves_the_puzzle_screen_for_the_main_screen_but_not_during_a_tip()
+		{
+			MainScreen main = main_screen();
+			GameObject puzzle = new GameObject("PuzzleScreen");
+			puzzle.SetActive(false);
+			add<GameUIPanel>(puzzle, "m_screen_type", Screens.PuzzleScreen);
+			TestScene.set(m_game_ui, "m_solution_ui_manager", add<SolutionUIManager>(puzzle, "m_power_buttons", new UIPulsatingObject[0]));
+			m_game_ui.register_display_object(puzzle, Screens.PuzzleScreen, false);
+			tutorial_prefab((Tips.ClearPuzzle, 1, false));
+			GameObject button = new GameObject("Return");
+			button.AddComponent<BoxCollider>();
+			button.AddComponent<UISwitchToMainButton>();
+
+			m_game_ui.switch_to_core_screen(Screens.PuzzleScreen);
+			Assert.Equal(Screens.PuzzleScreen, m_game_ui.CurrentCoreScreen);
+			PopupUIManager.Instance.show_tutorial_popup(Tips.ClearPuzzle);
+			button.SendMessage("OnClick");
+			Assert.True(puzzle.activeSelf);
+			tutorial_tips()[0].dismiss();
+			button.SendMessage("OnClick");
+			Assert.True(main.gameObject.activeSelf);
+			Assert.False(puzzle.activeSelf);
+			Assert.Equal(Screens.MainScreen, m_game_ui.CurrentCoreScreen);
 		}
 
 		[Fact]
@@ -164,21 +181,8 @@ namespace Game.Tests.UI
 		[Fact]
 		public void the_first_launch_tips_start_with_the_tutorial_manager_and_a_set_that_ignores_completion_replays()
 		{
-			GameObject p = prefab("m_tutorial_tips");
-			Type set_type = typeof(TutorialManager).GetNestedType("TutorialTipSet", System.Reflection.BindingFlags.NonPublic);
-			Array sets = Array.CreateInstance(set_type, 2);
-			Tips[] categories = { Tips.FTUE, Tips.BuyMoreHints };
-			for (int i = 0; i < 2; i++)
-			{
-				object set = Activator.CreateInstance(set_type);
-				TestScene.set(set, "m_tutorial_tips", new[] { child(p, "Tip" + i).AddComponent<PopupTutorial>() });
-				TestScene.set(set, "m_category", categories[i]);
-				TestScene.set(set, "m_ignore_completion_status", i == 1);
-				sets.SetValue(set, i);
-			}
-			add<TutorialManager>(p, "m_tutorial_tip_sets", sets);
-
-			PopupTutorial[] tips = TutorialManager.Instance.GetComponentsInChildren<PopupTutorial>(true);
+			tutorial_prefab((Tips.FTUE, 1, false), (Tips.BuyMoreHints, 1, true));
+			PopupTutorial[] tips = tutorial_tips();
 			Assert.True(tips[0].gameObject.activeInHierarchy);
 			tips[0].dismiss();
 			Assert.False(TutorialManager.need_to_show_tutorial(Tips.FTUE));
@@ -192,26 +196,6 @@ namespace Game.Tests.UI
 			Assert.True(TutorialManager.need_to_show_tutorial(Tips.BuyMoreHints));
 		}
 
-		private HintManager hints()
-		{
-			GameObject p = prefab("m_hints");
-			var list = new PopupHint[(int)PopupHint.HintType.SIZE];
-			for (int i = 0; i < list.Length; i++)
-			{
-				list[i] = add<PopupHint>(child(p, "Hint" + i), "m_hint_type", (PopupHint.HintType)i, "m_seconds_to_show", -1f, "m_object_to_attach_to_when_showing", p);
-			}
-			add<HintManager>(p, "m_popup_hints", list);
-			return HintManager.Instance;
-		}
-
-		private static void puzzles_loaded(int count)
-		{
-			for (int i = 0; i < count; i++)
-			{
-				raise(typeof(Puzzle), "s_puzzle_loaded_event", new object[] { null });
-			}
-		}
-
 		[Fact]
 		public void a_hint_waits_for_enough_puzzles_pays_only_for_the_shop_and_its_shown_status_is_saved()
 		{
@@ -219,7 +203,8 @@ namespace Game.Tests.UI
 			shown[(int)PopupHint.HintType.UsePower] = true;
 			SaveSystem.set_bit_array("HintManager::m_hint_popup_shown_status", shown);
 			PlayerResourceManager.Instance.spend_currency(450, false, true, PlayerResourceManager.CurrencySpendSource.Theme);
-			HintManager manager = hints();
+			hint_prefab();
+			HintManager manager = HintManager.Instance;
 			puzzles_loaded(3);
 			manager.update_manager();
 			Assert.False(manager.is_hint_showing());

@@ -89,6 +89,54 @@ namespace Game.Tests.UI
 			return component;
 		}
 
+		/// <summary>The tutorial prefab: one tip set per entry, each with its number of tips.</summary>
+		protected static void tutorial_prefab(params (TutorialManager.TutorialTipCategories category, int tips, bool replay)[] defs)
+		{
+			GameObject p = prefab("m_tutorial_tips");
+			Type set_type = typeof(TutorialManager).GetNestedType("TutorialTipSet", BindingFlags.NonPublic);
+			Array sets = Array.CreateInstance(set_type, defs.Length);
+			for (int i = 0; i < defs.Length; i++)
+			{
+				var tips = new PopupTutorial[defs[i].tips];
+				for (int j = 0; j < tips.Length; j++)
+				{
+					tips[j] = child(p, "Tip" + i + j).AddComponent<PopupTutorial>();
+				}
+				object set = Activator.CreateInstance(set_type);
+				TestScene.set(set, "m_tutorial_tips", tips);
+				TestScene.set(set, "m_category", defs[i].category);
+				TestScene.set(set, "m_ignore_completion_status", defs[i].replay);
+				sets.SetValue(set, i);
+			}
+			add<TutorialManager>(p, "m_tutorial_tip_sets", sets);
+		}
+
+		protected static PopupTutorial[] tutorial_tips()
+		{
+			return TutorialManager.Instance.GetComponentsInChildren<PopupTutorial>(true);
+		}
+
+		/// <summary>The hint manager prefab: one hint per type, in type order, shown until dismissed.</summary>
+		protected static void hint_prefab()
+		{
+			GameObject p = prefab("m_hints");
+			var hints = new PopupHint[(int)PopupHint.HintType.SIZE];
+			for (int i = 0; i < hints.Length; i++)
+			{
+				hints[i] = add<PopupHint>(child(p, "Hint" + i), "m_hint_type", (PopupHint.HintType)i, "m_seconds_to_show", -1f,
+					"m_object_to_attach_to_when_showing", p);
+			}
+			add<HintManager>(p, "m_popup_hints", hints);
+		}
+
+		protected static void puzzles_loaded(int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				raise(typeof(Puzzle), "s_puzzle_loaded_event", new object[] { null });
+			}
+		}
+
 		protected static void raise(Type type, string static_event, params object[] args)
 		{
 			var handler = (Delegate)type.GetField(static_event, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null);
