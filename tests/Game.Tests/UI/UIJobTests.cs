@@ -56,17 +56,13 @@ namespace Game.Tests.UI
 			Assert.True(EngineDriver.QuitRequested);
 		}
 
-		private Theme theme(string name, int price, int records)
-		{
-			return add<Theme>(child(m_game_ui.gameObject, name), "m_name", name, "m_price", price, "m_platinum_requirement", records);
-		}
-
 		[Fact]
 		public void J28_a_theme_bought_with_coins_is_selected_and_saved_and_one_the_wallet_cannot_pay_stays_locked()
 		{
 			int coins = PlayerResourceManager.Instance.CurrentCurrency;
-			var themes = new List<Theme> { theme("Classic", 0, 0), theme("Night", coins, 0), theme("Gold", coins + 1, 0) };
-			TestScene.set(m_game_ui.GetComponent<ThemeManager>(), "m_themes", themes);
+			List<Theme> list = themes(("Classic", 0, 0), ("Night", coins, 0), ("Gold", coins + 1, 0));
+			UILabel title = child(m_game_ui.gameObject, "Title").AddComponent<UILabel>();
+			add<ThemeWidget>(title.gameObject, "m_theme_colors", new List<Color> { Color.white, Color.red, Color.blue });
 			GameObject screen_go = new GameObject("ThemeScreen");
 			var buttons = new UIThemeButton[3];
 			for (int i = 0; i < 3; i++)
@@ -77,13 +73,7 @@ namespace Game.Tests.UI
 				buttons[i] = b.AddComponent<UIThemeButton>();
 			}
 			ThemeScreen screen = screen_go.AddComponent<ThemeScreen>();
-			GameObject popup_go = new GameObject("PopupTheme");
-			popup_go.SetActive(false);
-			PopupTheme popup = add<PopupTheme>(popup_go, "m_confirm_button", child(popup_go, "Confirm"), "m_coins_button", child(popup_go, "Coins"),
-				"m_locked_button", child(popup_go, "Locked"), "m_shop_button", child(popup_go, "Shop"), "m_buy_all_themes_button", child(popup_go, "All"),
-				"m_title_label", child(popup_go, "Title").AddComponent<UILabel>(), "m_message_label", child(popup_go, "Message").AddComponent<UILabel>(),
-				"m_screen_shot", child(popup_go, "Shot").AddComponent<UITexture>());
-			TestScene.set(m_game_ui, "m_theme_popup", popup);
+			PopupTheme popup = theme_popup();
 			TestScene.set(m_game_ui, "m_theme_screen", screen);
 			EngineDriver.step();
 			screen.init();
@@ -95,9 +85,10 @@ namespace Game.Tests.UI
 			Assert.Equal(string.Format(PopupTheme.CONFIRM_PURCHASE, coins), TestScene.get<UILabel>(popup, "m_message_label").text);
 			popup.SendMessage("confirm_purchase");
 
-			Assert.Same(themes[1], ThemeManager.get_current_theme());
+			Assert.Same(list[1], ThemeManager.get_current_theme());
 			Assert.Equal(Theme.State.Current, buttons[1].State);
 			Assert.Equal(0, PlayerResourceManager.Instance.CurrentCurrency);
+			Assert.Equal(Color.red, title.color);
 			Assert.Equal(1, SaveSystem.get_int("THEME::Current"));
 			Assert.True(SaveSystem.get_bool("THEME::1"));
 
@@ -105,8 +96,8 @@ namespace Game.Tests.UI
 			Assert.Equal(PopupTheme.NOT_ENOUGH_COINS, TestScene.get<UILabel>(popup, "m_message_label").text);
 			Assert.False(TestScene.get<GameObject>(popup, "m_confirm_button").activeSelf);
 			Assert.True(TestScene.get<GameObject>(popup, "m_coins_button").activeSelf);
-			Assert.False(themes[2].is_purchased());
-			Assert.Same(themes[1], ThemeManager.get_current_theme());
+			Assert.False(list[2].is_purchased());
+			Assert.Same(list[1], ThemeManager.get_current_theme());
 		}
 
 		[Fact]

@@ -49,8 +49,7 @@ namespace Game.Tests.UI
 				m_game_ui.hardware_button_pressed();
 				Assert.True(PopupUIManager.Instance.is_popup_active(PopupBase.PopupType.ErrorMessage));
 				Assert.False(m_game_ui.is_a_sub_screen_showing());
-				Assert.Contains("MainScreen/ExitSubScreen", changes);
-				Assert.Equal("MainScreen/None", changes[changes.Count - 1]);
+				Assert.Equal(new[] { "MainScreen/ExitSubScreen", "MainScreen/None" }, changes);
 			}
 			finally
 			{
@@ -101,21 +100,10 @@ namespace Game.Tests.UI
 
 	public class ThemeRuleTests : UIScene
 	{
-		private List<Theme> themes(params (int price, int records)[] defs)
-		{
-			var list = new List<Theme>();
-			for (int i = 0; i < defs.Length; i++)
-			{
-				list.Add(add<Theme>(child(m_game_ui.gameObject, "Theme" + i), "m_name", "Theme" + i, "m_price", defs[i].price, "m_platinum_requirement", defs[i].records));
-			}
-			TestScene.set(m_game_ui.GetComponent<ThemeManager>(), "m_themes", list);
-			return list;
-		}
-
 		[Fact]
 		public void a_theme_is_locked_below_its_platinum_requirement_and_buyable_at_it_and_a_free_one_is_owned_at_once()
 		{
-			List<Theme> list = themes((0, 0), (300, 2), (0, 1));
+			List<Theme> list = themes(("A", 0, 0), ("B", 300, 2), ("C", 0, 1));
 			Assert.Equal(Theme.State.Current, list[0].get_state());
 			Assert.Equal(Theme.State.Locked, list[1].get_state());
 			Assert.Equal(Theme.State.Locked, list[2].get_state());
@@ -129,15 +117,39 @@ namespace Game.Tests.UI
 		}
 
 		[Fact]
+		public void a_theme_the_records_unlock_is_announced_once_after_the_platinum_completion_popup()
+		{
+			List<Theme> list = themes(("A", 0, 0), ("B", 300, 2));
+			PopupTheme announcement = theme_popup();
+			add<PopupPlatinumComplete>(prefab("m_platinum_start_and_congrats"), "m_popup_type", PopupBase.PopupType.PlatinumStartOrFinish);
+			Assert.Equal(Theme.State.Current, list[0].get_state());
+			PlayerResourceManager.Instance.change_platinum_record_amount(2, false, true);
+			PopupBase platinum = PopupUIManager.Instance.get_popup(PopupBase.PopupType.PlatinumStartOrFinish);
+			TestScene.set(platinum, "<ShowingCompletionPopup>k__BackingField", true);
+
+			platinum.show();
+			platinum.dismiss();
+			Assert.True(announcement.gameObject.activeSelf);
+			Assert.Equal(string.Format(PopupTheme.THEME_UNLOCKED, "B"), TestScene.get<UILabel>(announcement, "m_message_label").text);
+			Assert.True(TestScene.get<GameObject>(announcement, "m_shop_button").activeSelf);
+			Assert.True(SaveSystem.get_bit_array("THEME::Shown", 2)[1]);
+
+			announcement.dismiss();
+			platinum.show();
+			platinum.dismiss();
+			Assert.False(announcement.gameObject.activeSelf);
+		}
+
+		[Fact]
 		public void the_current_theme_is_restored_after_a_restart_and_buying_all_themes_owns_each()
 		{
-			themes((0, 0), (300, 0), (600, 0));
+			themes(("A", 0, 0), ("B", 300, 0), ("C", 600, 0));
 			ThemeManager.buy_theme(ThemeManager.get_theme(1));
 			ThemeManager.set_current_theme_index(1);
 			SaveSystem.save_game_state();
 
 			build();
-			List<Theme> list = themes((0, 0), (300, 0), (600, 0));
+			List<Theme> list = themes(("A", 0, 0), ("B", 300, 0), ("C", 600, 0));
 			Assert.Same(list[1], ThemeManager.get_current_theme());
 			Assert.False(ThemeManager.is_buy_themes_purchased());
 			ThemeManager.buy_all_themes();

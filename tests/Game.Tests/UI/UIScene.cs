@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -36,6 +37,12 @@ namespace Game.Tests.UI
 		{
 			EngineDriver.reset();
 			typeof(TutorialManager).GetField("s_tutorial_tips_completion_status", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			// Destroyed managers of earlier tests stay subscribed to these static events; a process starts without them.
+			foreach (var (type, name) in new[] { (typeof(PopupUIManager), "s_popup_dismiss_event"), (typeof(GameUIPanel), "s_panel_enabled"),
+				(typeof(GameUIPanel), "s_panel_disabled"), (typeof(GameUIManager), "s_sub_screen_activated_event") })
+			{
+				type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			}
 			new GameObject("SaveSystem").AddComponent<SaveSystem>();
 			GameObject game_ui = new GameObject("GameUIManager");
 			game_ui.AddComponent<UIPrefabReferences>();
@@ -135,6 +142,30 @@ namespace Game.Tests.UI
 			{
 				raise(typeof(Puzzle), "s_puzzle_loaded_event", new object[] { null });
 			}
+		}
+
+		protected List<Theme> themes(params (string name, int price, int records)[] defs)
+		{
+			var list = new List<Theme>();
+			foreach (var def in defs)
+			{
+				list.Add(add<Theme>(child(m_game_ui.gameObject, def.name), "m_name", def.name, "m_price", def.price, "m_platinum_requirement", def.records));
+			}
+			TestScene.set(m_game_ui.GetComponent<ThemeManager>(), "m_themes", list);
+			return list;
+		}
+
+		/// <summary>The theme popup the scene gives GameUIManager.</summary>
+		protected PopupTheme theme_popup()
+		{
+			GameObject go = new GameObject("PopupTheme");
+			go.SetActive(false);
+			PopupTheme popup = add<PopupTheme>(go, "m_confirm_button", child(go, "Confirm"), "m_coins_button", child(go, "Coins"),
+				"m_locked_button", child(go, "Locked"), "m_shop_button", child(go, "Shop"), "m_buy_all_themes_button", child(go, "All"),
+				"m_title_label", child(go, "Title").AddComponent<UILabel>(), "m_message_label", child(go, "Message").AddComponent<UILabel>(),
+				"m_screen_shot", child(go, "Shot").AddComponent<UITexture>());
+			TestScene.set(m_game_ui, "m_theme_popup", popup);
+			return popup;
 		}
 
 		protected static void raise(Type type, string static_event, params object[] args)
