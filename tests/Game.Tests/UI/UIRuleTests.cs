@@ -83,6 +83,30 @@ namespace Game.Tests.UI
 			Assert.Equal(Screens.MainScreen, m_game_ui.CurrentCoreScreen);
 		}
 
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void the_error_popup_is_ready_at_start_offline_or_five_seconds_later_online_and_carries_the_no_internet_message(bool online)
+		{
+			typeof(NetworkStateManager).GetField("s_currently_connected", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, online);
+			UnityEngine.Object.DestroyImmediate(GameObject.Find("PopupUIManager"));
+			GameObject p = prefab("m_error_message");
+			add<PopupError>(p, "m_popup_type", PopupBase.PopupType.ErrorMessage, "m_seconds_to_show", -1f, "m_error_label", child(p, "Label").AddComponent<UILabel>());
+			p.AddComponent<PopupMessage>();
+			PopupMessage.instance = null;
+			new GameObject("PopupUIManager").AddComponent<PopupUIManager>();
+			Assert.Equal(online, PopupMessage.instance == null);
+			EngineDriver.step_seconds(5.1f);
+			PopupError error = (PopupError)UnityEngine.Object.FindObjectOfType(typeof(PopupError));
+			Assert.True(error == null);
+
+			PopupMessage.instance.show_no_internet_message();
+			error = (PopupError)PopupUIManager.Instance.get_popup(PopupBase.PopupType.ErrorMessage);
+			Assert.True(error.gameObject.activeSelf);
+			Assert.Equal(PopupError.ERROR_NO_INTERNET, TestScene.get<UILabel>(error, "m_error_label").text);
+			typeof(NetworkStateManager).GetField("s_currently_connected", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+		}
+
 		[Fact]
 		public void the_exit_screens_dismiss_hides_it_without_quitting()
 		{
