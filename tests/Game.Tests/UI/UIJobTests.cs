@@ -41,7 +41,7 @@ namespace Game.Tests.UI
 
 			m_game_ui.hardware_button_pressed();
 			Assert.False(error.gameObject.activeSelf);
-			Assert.True(m_game_ui.sub_screen_is_showing("m_settings_screen"));
+			Assert.True(m_game_ui.sub_screen_is_showing("SettingsScreen"));
 
 			m_game_ui.hardware_button_pressed();
 			Assert.False(m_game_ui.is_a_sub_screen_showing());

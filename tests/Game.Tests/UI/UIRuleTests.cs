@@ -29,7 +29,7 @@ namespace Game.Tests.UI
 			TestScene.set(shown, "m_dismiss_on_hardware_button", false);
 			m_game_ui.hardware_button_pressed();
 			Assert.True(shown.gameObject.activeInHierarchy);
-			Assert.True(m_game_ui.sub_screen_is_showing("m_exit_screen"));
+			Assert.True(m_game_ui.sub_screen_is_showing("ExitScreen"));
 			Assert.False(TestScene.get<ParticleSystem[]>(shown, "m_tutorial_fxs")[0].gameObject.activeSelf);
 		}
 

@@ -73,8 +73,9 @@ namespace Game.Tests.UI
 		/// <summary>A prefab registered with the engine and named in UIPrefabReferences.</summary>
 		protected static GameObject prefab(string reference_field)
 		{
-			GameObject go = new GameObject(reference_field);
-			EngineDriver.register_resource(reference_field, go);
+			string name = string.Concat(Array.ConvertAll(reference_field.Substring(2).Split('_'), w => char.ToUpper(w[0]) + w.Substring(1)));
+			GameObject go = new GameObject(name);
+			EngineDriver.register_resource(name, go);
 			TestScene.set(UIPrefabReferences.Instance, reference_field, go);
 			return go;
 		}
