@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 
@@ -10,26 +9,13 @@ namespace Game.Tests.UI
 	/// The game scene's named objects as Program.load_game_scene makes them (without PuzzleMain's start),
 	/// over a save file of their own, and prefabs registered as the engine holds them.
 	/// </summary>
-	public abstract class UIScene : IDisposable
+	public abstract class UIScene : FreshDataPath
 	{
-		protected readonly string m_dir = Path.Combine(Path.GetTempPath(), "ui_tests_" + Guid.NewGuid().ToString("N"));
-		private readonly string m_old_data_path = Environment.GetEnvironmentVariable("PRITEZA_DATA_PATH");
 		protected GameUIManager m_game_ui;
 
 		protected UIScene()
 		{
-			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", m_dir);
 			build();
-		}
-
-		public void Dispose()
-		{
-			EngineDriver.reset();
-			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", m_old_data_path);
-			if (Directory.Exists(m_dir))
-			{
-				Directory.Delete(m_dir, true);
-			}
 		}
 
 		/// <summary>Builds the scene again over the same save file (a restart).</summary>
@@ -37,9 +23,11 @@ namespace Game.Tests.UI
 		{
 			EngineDriver.reset();
 			typeof(TutorialManager).GetField("s_tutorial_tips_completion_status", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-			// Destroyed managers of earlier tests stay subscribed to these static events; a process starts without them.
+			// Destroyed objects of earlier tests stay subscribed to these static events; a process starts without them.
 			foreach (var (type, name) in new[] { (typeof(PopupUIManager), "s_popup_dismiss_event"), (typeof(GameUIPanel), "s_panel_enabled"),
-				(typeof(GameUIPanel), "s_panel_disabled"), (typeof(GameUIManager), "s_sub_screen_activated_event") })
+				(typeof(GameUIPanel), "s_panel_disabled"), (typeof(GameUIManager), "s_sub_screen_activated_event"),
+				(typeof(PlayerResourceManager), "s_coins_gained_event"), (typeof(PlayerResourceManager), "s_coins_spent_event"),
+				(typeof(PlayerResourceManager), "s_hints_gained_event"), (typeof(PlayerResourceManager), "s_infinite_coins_changed") })
 			{
 				type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			}
