@@ -46,7 +46,7 @@ public static class CryptoUtilities
 		}
 		for (int i = 0, j = 0; i < 256; ++i)
 		{
-			j = (j + state[i] + key_bytes[i % key_bytes.Length]) & 0xFF;
+			j = (j + state[i] + (key_bytes.Length == 0 ? 0 : key_bytes[i % key_bytes.Length])) & 0xFF;
 			swap(state, i, j);
 		}
 		for (int n = 0, i = 0, j = 0; n < data.Length; ++n)
