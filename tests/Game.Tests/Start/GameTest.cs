@@ -44,6 +44,13 @@ namespace Game.Tests.Start
 			Loopback.set_static(typeof(Singleton<ABTestManager>), "s_instance", null);
 			Loopback.set_static(typeof(NetworkTime), "s_is_initialized", false);
 			typeof(NetworkStateManager).TypeInitializer.Invoke(null, null);
+			Loopback.set_static(typeof(NetworkStateManager), "on_date_set_event", null);
+			Loopback.set_static(typeof(NetworkTime), "on_date_query_success_event", null);
+			Loopback.set_static(typeof(NetworkTime), "on_date_query_fail_event", null);
+			foreach (string sdk_event in new[] { "Started", "VariablesChanged", "VariablesChangedAndNoDownloadsPending" })
+			{
+				Loopback.set_static(typeof(LeanplumSDK.Leanplum), sdk_event, null);
+			}
 			Loopback.set_static(typeof(Metrics), "s_advertiser_id", null);
 			Loopback.set_static(typeof(Metrics), "s_pending_events", new List<Dictionary<string, object>>());
 			PritezaSaveHelper.CurrentAppendixType = PritezaSaveHelper.SaveFileAppendixType.Primary;
