@@ -88,5 +88,16 @@ namespace Game.Tests.GameSave
 			open_save_system();
 			Assert.Equal(truncated ? 5 : 0, SaveSystem.get_int("value"));
 		}
+
+		[Fact]
+		public void a_changed_state_is_autosaved_after_a_minute_of_play()
+		{
+			open_save_system();
+			SaveSystem.set_int("value", 3);
+			EngineDriver.step_seconds(55f);
+			Assert.False(File.Exists(save_path("A")));
+			EngineDriver.step_seconds(10f);
+			Assert.True(File.Exists(save_path("A")));
+		}
 	}
 }
