@@ -53,6 +53,8 @@ namespace Game.Tests.Start
 			}
 			Loopback.set_static(typeof(Metrics), "s_advertiser_id", null);
 			Loopback.set_static(typeof(Metrics), "s_pending_events", new List<Dictionary<string, object>>());
+			Loopback.set_static(typeof(Metrics), "s_global_event_data", new Dictionary<string, string>());
+			Loopback.set_static(typeof(Metrics), "s_on_initialized", null);
 			PritezaSaveHelper.CurrentAppendixType = PritezaSaveHelper.SaveFileAppendixType.Primary;
 			PritezaSaveHelper.SaveFileCounter = 0;
 		}

@@ -38,6 +38,7 @@ namespace Game.Tests.Start
 				Thread.Sleep(20);
 			}
 			Assert.True(downloads_answer || wall.Elapsed.TotalSeconds > 0.5);
+			new GameObject("Loading").AddComponent<Loading>();
 			EngineDriver.step(60);
 			Assert.Equal(1, loads);
 			Assert.Equal(!downloads_answer, TestScene.get<bool>(loading, "s_timeout_called"));
