@@ -13,6 +13,7 @@ namespace Game.Tests.Framework
 		public void ab_service_start_reports_variables_and_events_are_kept_as_a_packet_file_on_pause()
 		{
 			EngineDriver.reset();
+			TestScene.get<List<Dictionary<string, object>>>(typeof(Metrics), "s_pending_events").Clear();
 			if (Directory.Exists(GCMetricsAdapter.SaveDirectory))
 				Directory.Delete(GCMetricsAdapter.SaveDirectory, true);
 			bool downloads_finished = false;

@@ -20,12 +20,12 @@ namespace Game.Tests.Framework
 			EngineDriver.reset();
 			TimerManager.init();
 
-			var date_timer = new TimerDate("Direct", TimeSpan.FromMilliseconds(40));
+			var date_timer = new TimerDate("Direct", TimeSpan.FromMilliseconds(500));
 			TimerManager.add_date_timer("Cooldown", DateTime.UtcNow.AddHours(1));
 			forget_loaded_timers();
 			Assert.True(TimerManager.get_time_remaining("Cooldown").TotalMinutes > 59);
 			Assert.True(TimerDate.load("Direct").TimeRemaining > TimeSpan.Zero);
-			Thread.Sleep(60);
+			Thread.Sleep(600);
 			Assert.True(TimerDate.load("Direct").TimeRemaining <= TimeSpan.Zero);
 
 			string cancelled = null;
