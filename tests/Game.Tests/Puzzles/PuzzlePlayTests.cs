@@ -1,0 +1,41 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Puzzles
+{
+	/// <summary>J11 choosing a group and J12 playing its puzzles, through the game scene as the program builds it.</summary>
+	public class PuzzlePlayTests
+	{
+		[Fact]
+		public void choosing_an_unlocked_group_opens_its_puzzle_and_a_locked_one_the_locked_popup()
+		{
+			PuzzleGroupManager manager = PuzzleScene.open(0);
+			Assert.Equal("CATA", SolutionUIManager.Instance.SolutionNoSpaces);
+			Assert.Equal(14, SolutionUIManager.Instance.UILetterButtonPool.FindAll(b => b.gameObject.activeInHierarchy).Count);
+
+			manager.puzzle_group_click_failed(2);
+			Assert.True(PuzzleScene.showing(PopupBase.PopupType.LockedGroupVideoNoTimers));
+		}
+
+		[Fact]
+		public void right_letters_solve_the_puzzle_and_wrong_ones_give_try_again()
+		{
+			PuzzleGroupManager manager = PuzzleScene.open(0);
+			int coins = PlayerResourceManager.Instance.CurrentCurrency;
+
+			PuzzleScene.tap("CATA");
+			EngineDriver.step(60);
+			Assert.True(PuzzleScene.showing(PopupBase.PopupType.Success));
+			Assert.Equal(coins + ABVariables.PUZZLE_COMPLETE_COIN_REWARD.Value, PlayerResourceManager.Instance.CurrentCurrency);
+			Assert.True(SaveSystem.get_bit_array("PG_0::puzzle_status", PuzzleGroup.NUM_PUZZLES_IN_GROUP)[SaveSystem.get_int("PG_0::current_index", -1)]);
+
+			PopupUIManager.Instance.dismiss_top_popup();
+			EngineDriver.step(10);
+			string answer = SolutionUIManager.Instance.SolutionNoSpaces;
+			Assert.Equal("CATB", answer);
+			PuzzleScene.tap("BTAC");
+			Assert.True(PuzzleScene.showing(PopupBase.PopupType.TryAgain));
+			Assert.Equal(1, manager.CurrentPuzzle.WrongGuessCount);
+		}
+	}
+}
