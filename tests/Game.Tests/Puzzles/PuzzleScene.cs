@@ -139,6 +139,25 @@ namespace Game.Tests.Puzzles
 			return PuzzleGroupManager.Instance;
 		}
 
+		/// <summary>PowerManager's power scripts as the scene sets them, each at the given coin cost; the manager is then found and set up again.</summary>
+		public static PowerManager add_powers(int cost)
+		{
+			GameObject root = GameObject.Find("PowerManager");
+			PowerBase[] powers = { TestScene.make<PowerRemoveLetter>("RemoveLetter", root), TestScene.make<PowerSolveLetter>("SolveLetter", root),
+				TestScene.make<PowerShuffle>("Shuffle", root), TestScene.make<PowerClear>("Clear", root), TestScene.make<PowerSolvePuzzle>("SolvePuzzle", root),
+				TestScene.make<PowerUnlockPlatinumPicture>("UnlockPlatinumPicture", root) };
+			foreach (PowerBase power in powers)
+				TestScene.set(power, "m_currency_cost", cost);
+			TestScene.set(root.GetComponent<PowerManager>(), "m_power_scripts", powers);
+			Game.Tests.Framework.Loopback.set_static(typeof(PowerManager), "s_instance", null);
+			return PowerManager.Instance;
+		}
+
+		public static string pool()
+		{
+			return PuzzleGroupManager.Instance.CurrentPuzzle.PuzzleJumbledSolution;
+		}
+
 		/// <summary>Taps the letter buttons that spell the word, in order.</summary>
 		public static void tap(string word)
 		{
