@@ -105,6 +105,8 @@ namespace Game.Tests.Puzzles
 				System.IO.Directory.Delete(data, true);
 			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", data);
 			Log.Clear();
+			foreach (string counter in new[] { "s_num_completed_puzzles", "s_num_completed_groups", "s_num_unlocked_groups", "s_num_completed_special_pack_groups" })
+				Game.Tests.Framework.Loopback.set_static(typeof(PuzzleGroupManager), counter, 0);
 			Application.logMessageReceived += (message, trace, type) => { if (type != LogType.Log) Log.Add(type + ": " + message + " " + trace); };
 			Game.Tests.Framework.Loopback.set_static(typeof(Loading), "LoadingSceneShown", true);
 			Program.create_launch_scene();
@@ -130,9 +132,15 @@ namespace Game.Tests.Puzzles
 		}
 
 		/// <summary>Starts the game with group 1 registered, and opens a group as its button on the main screen does.</summary>
-		public static PuzzleGroupManager open(int group)
+		public static PuzzleGroupManager open(int group, Action before_scene = null)
 		{
-			start(() => make_group_prefab("PuzzlePrefabs/Puzzles01", "CAT"));
+			start(() =>
+			{
+				make_group_prefab("PuzzlePrefabs/Puzzles01", "CAT");
+				make_group_prefab("PuzzlePrefabs/Puzzles02", "DOG");
+				if (before_scene != null)
+					before_scene();
+			});
 			GameUIManager.Instance.switch_to_core_screen(GameUIManager.PanelScreenTypes.PuzzleScreen);
 			PuzzleGroupManager.Instance.switch_to_puzzle_group(group);
 			EngineDriver.step(10);
@@ -156,6 +164,17 @@ namespace Game.Tests.Puzzles
 		public static string pool()
 		{
 			return PuzzleGroupManager.Instance.CurrentPuzzle.PuzzleJumbledSolution;
+		}
+
+		/// <summary>Solves the current puzzle with its answer and dismisses the success popup.</summary>
+		public static void solve(int puzzles = 1)
+		{
+			for (int i = 0; i < puzzles; i++)
+			{
+				tap(SolutionUIManager.Instance.SolutionNoSpaces);
+				PopupUIManager.Instance.dismiss_top_popup();
+				EngineDriver.step(5);
+			}
 		}
 
 		/// <summary>Taps the letter buttons that spell the word, in order.</summary>

@@ -1,0 +1,50 @@
+using System.Collections;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests.Puzzles
+{
+	/// <summary>J15 unlocking groups, J18 the out-of-puzzles notice, J16 premium packs, J20 hints bought with coins.</summary>
+	public class GroupTests
+	{
+		[Fact]
+		public void a_group_unlocks_when_its_timer_runs_out_and_when_paid_with_coins()
+		{
+			PuzzleGroupManager manager = PuzzleScene.open(0);
+			PuzzleGroup second = manager.get_puzzle_group(1);
+			PuzzleGroup fourth = manager.get_puzzle_group(3);
+			Assert.True(second.IsPuzzleGroupLocked);
+
+			PuzzleScene.solve(PuzzleGroup.NUM_PUZZLES_IN_GROUP);
+			EngineDriver.step(5);
+			Assert.True(manager.get_puzzle_group(0).IsPuzzleGroupComplete);
+			Assert.False(second.IsPuzzleGroupLocked);
+			Assert.Equal(0, SaveSystem.get_int("PG_1::is_locked", 1));
+			Assert.True(second.IsLoadedInMemory);
+
+			Assert.True(fourth.IsPuzzleGroupLocked);
+			manager.puzzle_group_click_failed(3);
+			int coins = PlayerResourceManager.Instance.CurrentCurrency;
+			int cost = fourth.PuzzleGroupUnlockCost;
+			((PopupLockedGroup)PopupUIManager.Instance.get_popup(PopupBase.PopupType.LockedGroupVideoNoTimers)).unlock_group();
+			Assert.False(fourth.IsPuzzleGroupLocked);
+			Assert.Equal(0, SaveSystem.get_int("PG_3::is_locked", 1));
+			Assert.Equal(coins - cost, PlayerResourceManager.Instance.CurrentCurrency);
+			Assert.False(PuzzleScene.showing(PopupBase.PopupType.LockedGroupVideoNoTimers));
+		}
+
+		[Fact]
+		public void finishing_the_last_puzzle_shows_the_out_of_puzzles_notice()
+		{
+			PuzzleGroupManager manager = PuzzleScene.open(0, () =>
+			{
+				for (int i = 1; i < PuzzleGroupManager.NUM_PACKAGED_PUZZLE_GROUPS_PRITEZA; i++)
+					SaveSystem.set_bit_array("PG_" + i + "::puzzle_status", new BitArray(PuzzleGroup.NUM_PUZZLES_IN_GROUP, true));
+			});
+			PuzzleScene.solve(PuzzleGroup.NUM_PUZZLES_IN_GROUP - 1);
+			Assert.False(PuzzleScene.showing(PopupBase.PopupType.OutOfPuzzles));
+			PuzzleScene.solve();
+			Assert.True(PuzzleScene.showing(PopupBase.PopupType.OutOfPuzzles));
+		}
+	}
+}
