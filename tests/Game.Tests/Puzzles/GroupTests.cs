@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests.Puzzles
 {
 	/// <summary>J15 unlocking groups, J18 the out-of-puzzles notice, J16 premium packs, J20 hints bought with coins.</summary>
-	public class GroupTests
+	public class GroupTests : PuzzleTest
 	{
 		[Fact]
 		public void a_group_unlocks_when_its_timer_runs_out_and_when_paid_with_coins()

@@ -4,7 +4,7 @@ using Xunit;
 namespace Game.Tests.Puzzles
 {
 	/// <summary>J11 choosing a group and J12 playing its puzzles, through the game scene as the program builds it.</summary>
-	public class PuzzlePlayTests
+	public class PuzzlePlayTests : PuzzleTest
 	{
 		[Fact]
 		public void choosing_an_unlocked_group_opens_its_puzzle_and_a_locked_one_the_locked_popup()

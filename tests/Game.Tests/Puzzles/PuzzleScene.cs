@@ -10,6 +10,9 @@ namespace Game.Tests.Puzzles
 	/// </summary>
 	static class PuzzleScene
 	{
+		static readonly string s_old_data_path = Environment.GetEnvironmentVariable("PRITEZA_DATA_PATH");
+		static readonly string s_data_path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "priteza-puzzles");
+
 		public static readonly List<string> Log = new List<string>();
 
 		public static GameObject make_group_prefab(string path, string answer_prefix)
@@ -99,11 +102,8 @@ namespace Game.Tests.Puzzles
 
 		public static void start(Action before_scene = null)
 		{
-			EngineDriver.reset();
-			string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "priteza-puzzles");
-			if (System.IO.Directory.Exists(data))
-				System.IO.Directory.Delete(data, true);
-			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", data);
+			stop();
+			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", s_data_path);
 			Log.Clear();
 			foreach (string counter in new[] { "s_num_completed_puzzles", "s_num_completed_groups", "s_num_unlocked_groups", "s_num_completed_special_pack_groups" })
 				Game.Tests.Framework.Loopback.set_static(typeof(PuzzleGroupManager), counter, 0);
@@ -166,6 +166,15 @@ namespace Game.Tests.Puzzles
 			return PuzzleGroupManager.Instance.CurrentPuzzle.PuzzleJumbledSolution;
 		}
 
+		/// <summary>Ends the scene and gives the data folder setting back.</summary>
+		public static void stop()
+		{
+			EngineDriver.reset();
+			if (System.IO.Directory.Exists(s_data_path))
+				System.IO.Directory.Delete(s_data_path, true);
+			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", s_old_data_path);
+		}
+
 		/// <summary>Solves the current puzzle with its answer and dismisses the success popup.</summary>
 		public static void solve(int puzzles = 1)
 		{
@@ -191,6 +200,14 @@ namespace Game.Tests.Puzzles
 		public static bool showing(PopupBase.PopupType type)
 		{
 			return PopupUIManager.Instance.is_popup_active(type);
+		}
+	}
+
+	public abstract class PuzzleTest : IDisposable
+	{
+		public void Dispose()
+		{
+			PuzzleScene.stop();
 		}
 	}
 }
