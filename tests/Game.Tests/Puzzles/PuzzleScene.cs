@@ -170,6 +170,7 @@ namespace Game.Tests.Puzzles
 		public static void stop()
 		{
 			EngineDriver.reset();
+			((System.Collections.IList)typeof(Metrics).GetField("s_pending_events", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
 			if (System.IO.Directory.Exists(s_data_path))
 				System.IO.Directory.Delete(s_data_path, true);
 			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", s_old_data_path);
