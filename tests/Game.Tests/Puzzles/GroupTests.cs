@@ -46,5 +46,44 @@ namespace Game.Tests.Puzzles
 			PuzzleScene.solve();
 			Assert.True(PuzzleScene.showing(PopupBase.PopupType.OutOfPuzzles));
 		}
+
+		[Fact]
+		public void a_premium_pack_bought_with_coins_is_saved_as_bought()
+		{
+			PuzzleGroupManager manager = PuzzleScene.open(0);
+			PuzzleGroup pack = manager.get_puzzle_pack_group(0);
+			Assert.False(pack.SpecialPackIsPurchased);
+			int coins = PlayerResourceManager.Instance.CurrentCurrency;
+			PopupPurchaseSpecialPuzzlePack popup = (PopupPurchaseSpecialPuzzlePack)PopupUIManager.Instance.get_popup(PopupBase.PopupType.PurchaseSpecialPuzzlePack);
+			popup.show(pack, coins, null);
+			popup.unlock_group();
+			EngineDriver.step(30);
+
+			Assert.True(pack.SpecialPackIsPurchased);
+			Assert.True(SaveSystem.get_bool("PG_0::special_is_purchased_special"));
+			Assert.Equal(coins - manager.PuzzlePackCost, PlayerResourceManager.Instance.CurrentCurrency);
+			Assert.False(PuzzleScene.showing(PopupBase.PopupType.PurchaseSpecialPuzzlePack));
+		}
+
+		[Fact]
+		public void hints_are_bought_with_coins_and_not_without_them()
+		{
+			PuzzleScene.open(0);
+			PlayerResourceManager wallet = PlayerResourceManager.Instance;
+			int coins = wallet.CurrentCurrency;
+			int hints = wallet.CurrentHints;
+			UIPurchaseHintsButton button = TestScene.make<UIPurchaseHintsButton>("BuyHints");
+			button.SendMessage("OnClick");
+			EngineDriver.step(30);
+			Assert.Equal(coins - ABVariables.get_int("HintPackages.Package1.Cost"), wallet.CurrentCurrency);
+			Assert.Equal(hints + ABVariables.get_int("HintPackages.Package1.Amount"), wallet.CurrentHints);
+			Assert.Equal(wallet.CurrentHints, SaveSystem.get_int("RM::hints_amount", -1));
+
+			wallet.spend_currency(wallet.CurrentCurrency - 1, false, true, PlayerResourceManager.CurrencySpendSource.BuyHints);
+			hints = wallet.CurrentHints;
+			button.SendMessage("OnClick");
+			Assert.Equal(1, wallet.CurrentCurrency);
+			Assert.Equal(hints, wallet.CurrentHints);
+		}
 	}
 }

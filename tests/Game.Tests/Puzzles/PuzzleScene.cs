@@ -126,6 +126,7 @@ namespace Game.Tests.Puzzles
 				TestScene.set(try_again, "m_tween_popup", try_again.gameObject.AddComponent<TweenScale>());
 				popup<PopupPlatinumComplete>(references, "m_platinum_start_and_congrats", PopupBase.PopupType.PlatinumStartOrFinish);
 				popup<PopupPlatinumSuccess>(references, "m_platinum_success", PopupBase.PopupType.PlatinumSuccess);
+				popup<PopupPurchaseSpecialPuzzlePack>(references, "m_purchase_special_puzzle_pack", PopupBase.PopupType.PurchaseSpecialPuzzlePack);
 			});
 			UnityEngine.SceneManagement.SceneManager.LoadScene("PritezaScene");
 			EngineDriver.step(10);
@@ -138,6 +139,7 @@ namespace Game.Tests.Puzzles
 			{
 				make_group_prefab("PuzzlePrefabs/Puzzles01", "CAT");
 				make_group_prefab("PuzzlePrefabs/Puzzles02", "DOG");
+				make_group_prefab("PuzzlePrefabs/Premium/Premium01", "EEL");
 				if (before_scene != null)
 					before_scene();
 			});
