@@ -88,6 +88,8 @@ namespace Game.Tests.Puzzles
 			TestScene.set(puzzle_ui, "m_texture_array", many<UITexture>(screen, "picture", Puzzle.NUM_PICTURES_PER_PUZZLE));
 			TestScene.set(puzzle_ui, "m_texture_pivots", many<UIActionButton>(screen, "pivot", Puzzle.NUM_PICTURES_PER_PUZZLE));
 			TestScene.set(puzzle_ui, "m_platinum_buy_buttons", many<UIPlatinumButton>(screen, "platinum", 3));
+			TestScene.set(puzzle_ui, "m_platinum_stars_parent", TestScene.make<Transform>("stars", screen).gameObject);
+			TestScene.set(puzzle_ui, "m_platinum_records_parent", TestScene.make<Transform>("records", screen).gameObject);
 			return screen;
 		}
 
@@ -124,7 +126,16 @@ namespace Game.Tests.Puzzles
 				popup<PopupSuccess>(references, "m_success_popup", PopupBase.PopupType.Success);
 				PopupTween try_again = popup<PopupTween>(references, "m_try_again", PopupBase.PopupType.TryAgain);
 				TestScene.set(try_again, "m_tween_popup", try_again.gameObject.AddComponent<TweenScale>());
-				popup<PopupPlatinumComplete>(references, "m_platinum_start_and_congrats", PopupBase.PopupType.PlatinumStartOrFinish);
+				PopupPlatinumComplete platinum = popup<PopupPlatinumComplete>(references, "m_platinum_start_and_congrats", PopupBase.PopupType.PlatinumStartOrFinish);
+				TestScene.set(platinum, "m_group_label", TestScene.make<UILabel>("group", platinum.gameObject));
+				TestScene.set(platinum, "m_retry_purchase_popup", TestScene.make<Transform>("retry", platinum.gameObject).gameObject);
+				foreach (string layout_field in new[] { "m_group_start_layout", "m_group_complete_layout", "m_group_retry_layout" })
+				{
+					PopupPlatinumCompleteSubLayout layout = TestScene.make<PopupPlatinumCompleteSubLayout>(layout_field, platinum.gameObject);
+					TestScene.set(layout, "m_records_parent", TestScene.make<Transform>("records", layout.gameObject).gameObject);
+					TestScene.set(layout, "m_stars_parent", TestScene.make<Transform>("stars", layout.gameObject).gameObject);
+					TestScene.set(platinum, layout_field, layout);
+				}
 				popup<PopupPlatinumSuccess>(references, "m_platinum_success", PopupBase.PopupType.PlatinumSuccess);
 				popup<PopupPurchaseSpecialPuzzlePack>(references, "m_purchase_special_puzzle_pack", PopupBase.PopupType.PurchaseSpecialPuzzlePack);
 			});
