@@ -37,5 +37,21 @@ namespace Game.Tests.Puzzles
 			Assert.True(PuzzleScene.showing(PopupBase.PopupType.TryAgain));
 			Assert.Equal(1, manager.CurrentPuzzle.WrongGuessCount);
 		}
+
+		[Fact]
+		public void progress_and_coins_survive_a_restart()
+		{
+			PuzzleScene.open(0);
+			PuzzleScene.solve();
+			string pool = PuzzleScene.pool();
+			int coins = PlayerResourceManager.Instance.CurrentCurrency;
+			EngineDriver.quit_application();
+
+			PuzzleGroupManager manager = PuzzleScene.open(0, null, true);
+			Assert.Equal(1, manager.get_puzzle_group(0).NumberOfPuzzlesCompleted);
+			Assert.Equal(coins, PlayerResourceManager.Instance.CurrentCurrency);
+			Assert.Equal("CATB", SolutionUIManager.Instance.SolutionNoSpaces);
+			Assert.Equal(pool, PuzzleScene.pool());
+		}
 	}
 }

@@ -102,9 +102,12 @@ namespace Game.Tests.Puzzles
 			return popup;
 		}
 
-		public static void start(Action before_scene = null)
+		public static void start(Action before_scene = null, bool keep_data = false)
 		{
-			stop();
+			if (keep_data)
+				EngineDriver.reset();
+			else
+				stop();
 			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", s_data_path);
 			Log.Clear();
 			foreach (string counter in new[] { "s_num_completed_puzzles", "s_num_completed_groups", "s_num_unlocked_groups", "s_num_completed_special_pack_groups" })
@@ -143,8 +146,8 @@ namespace Game.Tests.Puzzles
 			EngineDriver.step(10);
 		}
 
-		/// <summary>Starts the game with group 1 registered, and opens a group as its button on the main screen does.</summary>
-		public static PuzzleGroupManager open(int group, Action before_scene = null)
+		/// <summary>Starts the game with groups 1 and 2 and premium pack 1 registered, and opens a group as its button on the main screen does.</summary>
+		public static PuzzleGroupManager open(int group, Action before_scene = null, bool keep_data = false)
 		{
 			start(() =>
 			{
@@ -153,7 +156,7 @@ namespace Game.Tests.Puzzles
 				make_group_prefab("PuzzlePrefabs/Premium/Premium01", "EEL");
 				if (before_scene != null)
 					before_scene();
-			});
+			}, keep_data);
 			GameUIManager.Instance.switch_to_core_screen(GameUIManager.PanelScreenTypes.PuzzleScreen);
 			PuzzleGroupManager.Instance.switch_to_puzzle_group(group);
 			EngineDriver.step(10);
