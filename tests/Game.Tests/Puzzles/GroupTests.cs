@@ -48,6 +48,21 @@ namespace Game.Tests.Puzzles
 		}
 
 		[Fact]
+		public void with_every_group_and_pack_done_the_notice_shows_ten_seconds_after_the_start()
+		{
+			PuzzleScene.open(0, () =>
+			{
+				for (int i = 0; i < PuzzleGroupManager.NUM_PACKAGED_PUZZLE_GROUPS_PRITEZA; i++)
+					SaveSystem.set_bit_array("PG_" + i + "::puzzle_status", new BitArray(PuzzleGroup.NUM_PUZZLES_IN_GROUP, true));
+				for (int i = 0; i < PuzzleGroupManager.NUM_PACKAGED_PUZZLE_PACK_GROUPS_PRITEZA; i++)
+					SaveSystem.set_bit_array("PG_" + i + "::puzzle_status_special", new BitArray(PuzzleGroup.NUM_PUZZLES_IN_GROUP, true));
+			});
+			Assert.False(PuzzleScene.showing(PopupBase.PopupType.OutOfPuzzles));
+			EngineDriver.step_seconds(10f);
+			Assert.True(PuzzleScene.showing(PopupBase.PopupType.OutOfPuzzles));
+		}
+
+		[Fact]
 		public void a_premium_pack_bought_with_coins_is_saved_as_bought()
 		{
 			PuzzleGroupManager manager = PuzzleScene.open(0);
