@@ -1,5 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Game.Tests.Framework;
 using UnityEngine;
 
 namespace Game.Tests.Puzzles
@@ -11,7 +15,7 @@ namespace Game.Tests.Puzzles
 	static class PuzzleScene
 	{
 		static readonly string s_old_data_path = Environment.GetEnvironmentVariable("PRITEZA_DATA_PATH");
-		static readonly string s_data_path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "priteza-puzzles");
+		static readonly string s_data_path = Path.Combine(Path.GetTempPath(), "priteza-puzzles");
 
 		public static readonly List<string> Log = new List<string>();
 
@@ -111,9 +115,9 @@ namespace Game.Tests.Puzzles
 			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", s_data_path);
 			Log.Clear();
 			foreach (string counter in new[] { "s_num_completed_puzzles", "s_num_completed_groups", "s_num_unlocked_groups", "s_num_completed_special_pack_groups" })
-				Game.Tests.Framework.Loopback.set_static(typeof(PuzzleGroupManager), counter, 0);
+				Loopback.set_static(typeof(PuzzleGroupManager), counter, 0);
 			Application.logMessageReceived += (message, trace, type) => { if (type != LogType.Log) Log.Add(type + ": " + message + " " + trace); };
-			Game.Tests.Framework.Loopback.set_static(typeof(Loading), "LoadingSceneShown", true);
+			Loopback.set_static(typeof(Loading), "LoadingSceneShown", true);
 			Program.create_launch_scene();
 			EngineDriver.register_scene("PritezaScene", () =>
 			{
@@ -173,7 +177,7 @@ namespace Game.Tests.Puzzles
 			foreach (PowerBase power in powers)
 				TestScene.set(power, "m_currency_cost", cost);
 			TestScene.set(root.GetComponent<PowerManager>(), "m_power_scripts", powers);
-			Game.Tests.Framework.Loopback.set_static(typeof(PowerManager), "s_instance", null);
+			Loopback.set_static(typeof(PowerManager), "s_instance", null);
 			return PowerManager.Instance;
 		}
 
@@ -182,13 +186,14 @@ namespace Game.Tests.Puzzles
 			return PuzzleGroupManager.Instance.CurrentPuzzle.PuzzleJumbledSolution;
 		}
 
-		/// <summary>Ends the scene and gives the data folder setting back.</summary>
+		/// <summary>Ends the scene and gives back the data folder setting and the launch scene's once-per-session flag.</summary>
 		public static void stop()
 		{
 			EngineDriver.reset();
-			((System.Collections.IList)typeof(Metrics).GetField("s_pending_events", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
-			if (System.IO.Directory.Exists(s_data_path))
-				System.IO.Directory.Delete(s_data_path, true);
+			((IList)typeof(Metrics).GetField("s_pending_events", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+			Loopback.set_static(typeof(Loading), "LoadingSceneShown", false);
+			if (Directory.Exists(s_data_path))
+				Directory.Delete(s_data_path, true);
 			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", s_old_data_path);
 		}
 
