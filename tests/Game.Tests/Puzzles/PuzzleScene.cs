@@ -116,6 +116,10 @@ namespace Game.Tests.Puzzles
 			Log.Clear();
 			foreach (string counter in new[] { "s_num_completed_puzzles", "s_num_completed_groups", "s_num_unlocked_groups", "s_num_completed_special_pack_groups" })
 				Loopback.set_static(typeof(PuzzleGroupManager), counter, 0);
+			foreach (Type type in new[] { typeof(SolutionUIManager), typeof(PuzzleUIManager), typeof(PuzzleGroupManager), typeof(PuzzleGroup), typeof(Puzzle), typeof(PowerBase), typeof(PopupUIManager), typeof(GameUIManager) })
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+					if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+						field.SetValue(null, null);
 			Application.logMessageReceived += (message, trace, type) => { if (type != LogType.Log) Log.Add(type + ": " + message + " " + trace); };
 			Loopback.set_static(typeof(Loading), "LoadingSceneShown", true);
 			Program.create_launch_scene();
