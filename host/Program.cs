@@ -47,6 +47,7 @@ public static class Program
 		new GameObject("PowerManager").AddComponent<PowerManager>();
 		new GameObject("HUDUIManager").AddComponent<HUDUIManager>();
 		new GameObject("DownloadManager").AddComponent<DownloadManager4Pics>();
+		new GameObject("AffiliateLinkingPromo").AddComponent<AffiliateLinkingPromo>();
 		new GameObject("Plugins").AddComponent<PluginPrefabReferences>();
 		new GameObject("PuzzleMain").AddComponent<PuzzleMain>();
 	}
