@@ -128,7 +128,6 @@ namespace Game.Tests.Puzzles
 				if (before_scene != null)
 					before_scene();
 				Program.load_game_scene();
-				new GameObject("AffiliateLinkingPromo").AddComponent<AffiliateLinkingPromo>();
 				TestScene.set(GameUIManager.Instance, "m_screens_root", new GameObject("Screens"));
 				UIPrefabReferences references = GameObject.Find("GameUIManager").GetComponent<UIPrefabReferences>();
 				TestScene.set(references, "m_puzzle_screen", make_puzzle_screen());
