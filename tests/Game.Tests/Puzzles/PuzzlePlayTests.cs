@@ -39,6 +39,21 @@ namespace Game.Tests.Puzzles
 		}
 
 		[Fact]
+		public void a_placed_letter_tapped_again_goes_back_and_no_answer_is_checked_while_blanks_remain()
+		{
+			PuzzleScene.open(0);
+			PuzzleScene.tap("CAT");
+			Assert.Equal(1, SolutionUIManager.Instance.NumSolutionBlanks);
+			UILetterButton placed = SolutionUIManager.Instance.UILetterButtonPool.Find(b => b.CharacterOnButton == 'T' && b.CurrentState != UILetterButton.State.Jumbled);
+			placed.SendMessage("OnClick");
+			EngineDriver.step();
+			Assert.Equal(UILetterButton.State.Jumbled, placed.CurrentState);
+			Assert.Equal(2, SolutionUIManager.Instance.NumSolutionBlanks);
+			Assert.False(PuzzleScene.showing(PopupBase.PopupType.TryAgain));
+			Assert.Equal(0, PuzzleGroupManager.Instance.CurrentPuzzle.WrongGuessCount);
+		}
+
+		[Fact]
 		public void progress_and_coins_survive_a_restart()
 		{
 			PuzzleScene.open(0);
