@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 
 /// <summary>
-/// Writes rows of separated fields to a file; a relative file name is taken under
-/// Application.persistentDataPath. Fields holding the separator, quotes or line breaks are quoted.
+/// Writes rows of separated fields to a file under Application.persistentDataPath.
 /// </summary>
 public class CsvWriter : IDisposable
 {
@@ -14,20 +13,13 @@ public class CsvWriter : IDisposable
 
 	public CsvWriter(string file_name, string separator, bool append)
 	{
-		string path = Path.Combine(UnityEngine.Application.persistentDataPath, file_name);
-		Directory.CreateDirectory(Path.GetDirectoryName(path));
-		m_writer = new StreamWriter(path, append);
+		m_writer = new StreamWriter(Path.Combine(UnityEngine.Application.persistentDataPath, file_name), append);
 		m_separator = separator;
 	}
 
 	public void write_field(object value)
 	{
-		string field = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
-		if (field.Contains(m_separator) || field.Contains("\"") || field.Contains("\n"))
-		{
-			field = "\"" + field.Replace("\"", "\"\"") + "\"";
-		}
-		m_row.Add(field);
+		m_row.Add(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
 	}
 
 	public void create_new_row()
