@@ -1,7 +1,5 @@
 public enum LogLevel
 {
 	Error,
-	Warning,
-	Info,
 	Debug,
 }
