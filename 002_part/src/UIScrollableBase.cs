@@ -26,13 +26,9 @@ public class UIScrollableBase : MonoBehaviour
 
 	public ISortable[] Data { get; private set; }
 
-	public void setup(ScreenScrollable owner, ISortable[] data = null)
+	public void setup(ScreenScrollable owner, ISortable[] data)
 	{
 		m_owner = owner;
-		if (data != null)
-		{
-			rebuild(data);
-		}
 	}
 
 	public void refresh()
