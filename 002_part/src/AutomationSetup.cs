@@ -25,7 +25,7 @@ public class AutomationSetup : MonoBehaviour
 		for (int i = 0; i < ThemeManager.get_theme_count(); ++i)
 		{
 			Theme theme = ThemeManager.get_theme(i);
-			if (theme != null && theme.Name == item.ThemeName)
+			if (theme.Name == item.ThemeName)
 			{
 				ThemeManager.set_current_theme(theme);
 				return;
