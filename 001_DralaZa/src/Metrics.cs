@@ -18,9 +18,6 @@ public class Metrics
 
 	private static Action s_on_initialized = null;
 
-	/// <summary>
-	/// A handler added after initialize() is called at once.
-	/// </summary>
 	public static event Action OnInitializedEvent
 	{
 		add
