@@ -3,7 +3,7 @@
 /// </summary>
 public class Automation : Singleton<Automation>
 {
-	public bool IsEnabled { get; set; }
+	public bool IsEnabled { get; private set; }
 
 	public static void log(string message)
 	{
