@@ -23,8 +23,6 @@ namespace CyleBex
 			save();
 		}
 
-		public override bool IsNetworkReliant { get { return true; } }
-
 		public override TimeSpan TimeRemaining
 		{
 			get
@@ -36,8 +34,6 @@ namespace CyleBex
 				return m_target_date - NetworkTime.ProjectedDate;
 			}
 		}
-
-		public override TimeSpan OriginalDuration { get { return m_original_duration; } }
 
 		public override DateTime TargetDate { get { return m_target_date; } }
 

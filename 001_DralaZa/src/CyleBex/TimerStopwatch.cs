@@ -20,13 +20,9 @@ namespace CyleBex
 
 		public override TimeSpan TimeRemaining { get { return m_time_remaining; } }
 
-		public override TimeSpan OriginalDuration { get { return m_original_duration; } }
-
-		public override DateTime TargetDate { get { return DateTime.UtcNow.Add(m_time_remaining); } }
-
 		public void update(float delta_time)
 		{
-			if (Paused || m_time_remaining <= TimeSpan.Zero)
+			if (m_time_remaining <= TimeSpan.Zero)
 			{
 				return;
 			}
