@@ -27,7 +27,7 @@ namespace Game.Tests.Framework
 
 			using (var server = new FolderServer(folder))
 			{
-				Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", "crosspromo-cdn.example=127.0.0.1:" + server.Port);
+				Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", TestRun.HOST_MAP + ",crosspromo-cdn.example=127.0.0.1:" + server.Port);
 				Loopback.set_static(typeof(NetworkStateManager), "s_currently_connected", true);
 				ABVariables.CROSS_PROMO_CAMPAIGN_WATERFALL.debug_clear_set_value();
 				ABVariables.CROSS_PROMO_CAMPAIGN_WATERFALL.debug_set_value(new object[] { "Missing", "Other" });
@@ -44,7 +44,7 @@ namespace Game.Tests.Framework
 				CrossPromo.increase_campaign_impression_count();
 				Assert.Contains("\"total_impressions_ever\":1", File.ReadAllText(save_file));
 			}
-			Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", null);
+			Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", TestRun.HOST_MAP);
 			Loopback.set_static(typeof(NetworkStateManager), "s_currently_connected", false);
 			Directory.Delete(folder, true);
 		}

@@ -10,7 +10,7 @@ namespace Game.Tests.Framework
 		public void monitor_connects_through_the_loopback_map_and_network_date_comes_from_ntp()
 		{
 			EngineDriver.reset();
-			Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", null);
+			Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", TestRun.HOST_MAP);
 			var date = new DateTime(2030, 5, 6, 7, 8, 9, DateTimeKind.Utc);
 			using (var ntp = new NtpResponder(date))
 			{
@@ -32,7 +32,7 @@ namespace Game.Tests.Framework
 				Assert.True(Loopback.run_until(() => refused, 10f));
 				Assert.False(NetworkTime.IsLoginDateSet);
 			}
-			Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", null);
+			Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", TestRun.HOST_MAP);
 		}
 	}
 }

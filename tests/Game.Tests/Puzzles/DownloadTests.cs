@@ -32,7 +32,7 @@ namespace Game.Tests.Puzzles
 			{
 				using (var server = new FolderServer(s_folder))
 				{
-					Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", "cdn.priteza.example=127.0.0.1:" + server.Port + ",cdn-p-access.example=127.0.0.1:" + server.Port);
+					Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", TestRun.HOST_MAP + ",cdn.priteza.example=127.0.0.1:" + server.Port + ",cdn-p-access.example=127.0.0.1:" + server.Port);
 					PuzzleScene.open(0, () => PuzzleScene.make_group_prefab("bundle_Puzzles64", "FOX"));
 					test(PuzzleGroupManager.Instance);
 				}

@@ -71,7 +71,7 @@ namespace Game.Tests.Social
 			File.WriteAllBytes(Path.Combine(folder, "Version1", "Arcade", "Arcade_small.png"), new byte[] { 1, 2, 3 });
 			using (var server = new FolderServer(folder))
 			{
-				Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", "crosspromo-cdn.example=127.0.0.1:" + server.Port);
+				Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", TestRun.HOST_MAP + ",crosspromo-cdn.example=127.0.0.1:" + server.Port);
 				ABVariables.CROSS_PROMO_CAMPAIGN_WATERFALL.debug_clear_set_value();
 				ABVariables.CROSS_PROMO_CAMPAIGN_WATERFALL.debug_set_value(new object[] { "Arcade" });
 				SocialScene.load_game_scene(make_cross_promo_prefab);

@@ -20,7 +20,7 @@ namespace Game.Tests.Social
 			Metrics.Instance.MetricsLevel = MetricsLevel.NORMAL;
 			SocialScene.delete_data_path();
 			System.Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", m_old_data_path);
-			System.Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", null);
+			System.Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", TestRun.HOST_MAP);
 		}
 	}
 
