@@ -12,22 +12,9 @@ namespace LeanplumSDK
 	/// </summary>
 	public static class Leanplum
 	{
-		private static readonly List<string> s_advanced_states = new List<string>();
-
 		public static event Action<bool> Started;
 		public static event Action VariablesChanged;
 		public static event Action VariablesChangedAndNoDownloadsPending;
-
-		public static string DeviceId { get; private set; }
-		public static string UserId { get; private set; }
-		public static IDictionary<string, object> UserAttributes { get; private set; }
-		public static IList<string> AdvancedStates
-		{
-			get
-			{
-				return s_advanced_states.AsReadOnly();
-			}
-		}
 
 		public static void SetAppIdForDevelopmentMode(string app_id, string access_key)
 		{
@@ -43,17 +30,14 @@ namespace LeanplumSDK
 
 		public static void SetDeviceId(string device_id)
 		{
-			DeviceId = device_id;
 		}
 
 		public static void SetUserId(string user_id)
 		{
-			UserId = user_id;
 		}
 
 		public static void SetUserAttributes(IDictionary<string, object> attributes)
 		{
-			UserAttributes = attributes;
 		}
 
 		public static void SetNetworkTimeout(int seconds, int download_seconds)
@@ -71,12 +55,6 @@ namespace LeanplumSDK
 
 		public static void Start(string user_id, IDictionary<string, object> attributes)
 		{
-			if (user_id != null)
-			{
-				UserId = user_id;
-			}
-
-			UserAttributes = attributes;
 			GameObject responder = new GameObject("LeanplumStartResponder");
 			UnityEngine.Object.DontDestroyOnLoad(responder);
 			responder.AddComponent<StartResponder>();
@@ -84,22 +62,18 @@ namespace LeanplumSDK
 
 		public static void AdvanceTo(string state)
 		{
-			s_advanced_states.Add(state);
 		}
 
 		public static void AdvanceTo(string state, IDictionary<string, object> parameters)
 		{
-			s_advanced_states.Add(state);
 		}
 
 		public static void AdvanceTo(string state, string info)
 		{
-			s_advanced_states.Add(state);
 		}
 
 		public static void AdvanceTo(string state, string info, IDictionary<string, object> parameters)
 		{
-			s_advanced_states.Add(state);
 		}
 
 		public static void PauseState()
