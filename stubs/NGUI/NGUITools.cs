@@ -3,14 +3,8 @@ using UnityEngine;
 
 public static class NGUITools
 {
-	public static AudioClip LastPlayedClip { get; private set; }
-
-	public static float LastPlayedVolume { get; private set; }
-
 	public static AudioSource PlaySound(AudioClip clip, float volume)
 	{
-		LastPlayedClip = clip;
-		LastPlayedVolume = volume;
 		GameObject go = GameObject.Find("NGUI Sound") ?? new GameObject("NGUI Sound");
 		AudioSource source = go.GetComponent<AudioSource>() ?? go.AddComponent<AudioSource>();
 		source.PlayOneShot(clip, volume);

@@ -28,17 +28,6 @@ public abstract class UITweener : MonoBehaviour
 
 	private float m_start_time;
 
-	public float tweenFactor
-	{
-		get { return m_factor; }
-	}
-
-	public void SetOnFinished(EventDelegate.Callback del)
-	{
-		onFinished.Clear();
-		onFinished.Add(new EventDelegate(del));
-	}
-
 	public void Play(bool forward)
 	{
 		m_direction = forward ? 1f : -1f;
@@ -48,11 +37,6 @@ public abstract class UITweener : MonoBehaviour
 	public void PlayForward()
 	{
 		Play(true);
-	}
-
-	public void PlayReverse()
-	{
-		Play(false);
 	}
 
 	public void Toggle()
