@@ -150,11 +150,6 @@ namespace UnityEngine
 			get { return m_children.Count; }
 		}
 
-		public Transform GetChild(int index)
-		{
-			return m_children[index];
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return m_children.ToArray().GetEnumerator();
