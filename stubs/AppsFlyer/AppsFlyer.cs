@@ -6,7 +6,6 @@ public static class AppsFlyer
 {
 	private static readonly List<string> s_events = new List<string>();
 
-	public static string DeviceId { get; private set; }
 	public static int PlayerLevel { get; private set; }
 
 	public static IList<string> Events
@@ -19,7 +18,6 @@ public static class AppsFlyer
 
 	public static void initialize(string device_id)
 	{
-		DeviceId = device_id;
 	}
 
 	public static void track_event(string event_name)

@@ -13,8 +13,6 @@ public static class LocalNotificationService
 		public int Id { get; internal set; }
 		public string Title { get; internal set; }
 		public string Body { get; internal set; }
-		public string Ticker { get; internal set; }
-		public string Icon { get; internal set; }
 		public DateTime FireTime { get; internal set; }
 		public string CustomDataJson { get; internal set; }
 	}
@@ -45,8 +43,6 @@ public static class LocalNotificationService
 			Id = id,
 			Title = title,
 			Body = body,
-			Ticker = ticker,
-			Icon = icon,
 			FireTime = fire_time,
 			CustomDataJson = custom_data_json
 		});
