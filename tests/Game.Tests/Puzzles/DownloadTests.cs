@@ -10,7 +10,7 @@ namespace Game.Tests.Puzzles
 	public class DownloadTests : PuzzleTest
 	{
 		const string BUNDLES = "priteza/android/Unity_5_3_3/";
-		static readonly string s_folder = Path.Combine(Path.GetTempPath(), "priteza-content");
+		static readonly string s_folder = Path.Combine(Path.GetTempPath(), "priteza-content-" + Guid.NewGuid().ToString("N"));
 
 		static string manifest(int latest_group)
 		{

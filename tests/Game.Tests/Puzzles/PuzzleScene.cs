@@ -15,7 +15,7 @@ namespace Game.Tests.Puzzles
 	static class PuzzleScene
 	{
 		static readonly string s_old_data_path = Environment.GetEnvironmentVariable("PRITEZA_DATA_PATH");
-		static readonly string s_data_path = Path.Combine(Path.GetTempPath(), "priteza-puzzles");
+		static readonly string s_data_path = Path.Combine(Path.GetTempPath(), "priteza-puzzles-" + Guid.NewGuid().ToString("N"));
 
 		public static readonly List<string> Log = new List<string>();
 
