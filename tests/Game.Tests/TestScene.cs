@@ -5,18 +5,18 @@ using UnityEngine;
 namespace Game.Tests
 {
 	/// <summary>
-	/// What the scene and prefab data would set: serialized fields of a component (or static fields of a type), and objects with components.
+	/// What the scene and prefab data would set: serialized fields of a component (read also static fields of a type), and objects with components.
 	/// </summary>
 	public static class TestScene
 	{
 		public static void set(object target, string field, object value)
 		{
-			for (Type t = target as Type ?? target.GetType(); t != null; t = t.BaseType)
+			for (Type t = target.GetType(); t != null; t = t.BaseType)
 			{
 				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
 				if (f != null)
 				{
-					f.SetValue(target is Type ? null : target, value);
+					f.SetValue(target, value);
 					return;
 				}
 			}

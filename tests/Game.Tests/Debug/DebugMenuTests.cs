@@ -64,7 +64,7 @@ namespace Game.Tests.Debugging
 		[Fact]
 		public void hints_packets_back_and_escape_and_release_builds_drop_the_menu()
 		{
-			TestScene.set(typeof(Metrics), "s_advertiser_id", null);
+			Game.Tests.Framework.Loopback.set_static(typeof(Metrics), "s_advertiser_id", null);
 			DebugMenu menu = launch(true);
 			pick("COINS !--");
 			pick("HINTS !--");

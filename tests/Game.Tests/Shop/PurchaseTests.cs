@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Game.Tests.Framework;
 using UnityEngine;
 using Xunit;
 
@@ -131,11 +132,11 @@ namespace Game.Tests.Shop
 
 			button.SendMessage("OnClick");
 			IAPManager.Instance.initialize();
-			ShopScene.set_static(typeof(NetworkStateManager), "s_currently_connected", false);
+			Loopback.set_static(typeof(NetworkStateManager), "s_currently_connected", false);
 			button.SendMessage("OnClick");
 			Assert.Empty(asked);
 
-			ShopScene.set_static(typeof(NetworkStateManager), "s_currently_connected", true);
+			Loopback.set_static(typeof(NetworkStateManager), "s_currently_connected", true);
 			button.SendMessage("OnClick");
 			Assert.Equal(new[] { "ad_disabler" }, asked);
 		}

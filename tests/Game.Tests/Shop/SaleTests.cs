@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Game.Tests.Framework;
 using UnityEngine;
 using Xunit;
 
@@ -11,9 +12,9 @@ namespace Game.Tests.Shop
 		/// <summary>The network date as an NTP answer would confirm it.</summary>
 		static void network_date(DateTime date)
 		{
-			ShopScene.set_static(typeof(NetworkTime), "LastConfirmedDate", date);
-			ShopScene.set_static(typeof(NetworkTime), "TimeOfLastConfirmedDate", Time.time);
-			ShopScene.set_static(typeof(NetworkTime), "IsLoginDateSet", true);
+			Loopback.set_static(typeof(NetworkTime), "LastConfirmedDate", date);
+			Loopback.set_static(typeof(NetworkTime), "TimeOfLastConfirmedDate", Time.time);
+			Loopback.set_static(typeof(NetworkTime), "IsLoginDateSet", true);
 		}
 
 		[Fact]
@@ -40,7 +41,7 @@ namespace Game.Tests.Shop
 			finally
 			{
 				ShopScene.ab(ABVariables.COIN_SALE_END_DATE, old);
-				ShopScene.set_static(typeof(NetworkTime), "IsLoginDateSet", false);
+				Loopback.set_static(typeof(NetworkTime), "IsLoginDateSet", false);
 			}
 		}
 
@@ -58,11 +59,11 @@ namespace Game.Tests.Shop
 			finally
 			{
 				ShopScene.ab(ABVariables.COIN_SALE_END_DATE, old);
-				ShopScene.set_static(typeof(NetworkTime), "IsLoginDateSet", false);
+				Loopback.set_static(typeof(NetworkTime), "IsLoginDateSet", false);
 			}
 
 			ShopScene.start(data_path);
-			ShopScene.set_static(typeof(NetworkStateManager), "s_currently_connected", false);
+			Loopback.set_static(typeof(NetworkStateManager), "s_currently_connected", false);
 			ShopScene.popup<PopupCoinSale>("m_coin_sale_popup", PopupBase.PopupType.CoinSale);
 			SalesManager.Instance.setup();
 			Assert.True(SalesManager.Instance.is_sale_active(SalesManager.SaleType.CoinSale));
@@ -90,7 +91,7 @@ namespace Game.Tests.Shop
 			finally
 			{
 				ShopScene.ab(ABVariables.TAPJOY_SALE_END_DATE, old);
-				ShopScene.set_static(typeof(NetworkTime), "IsLoginDateSet", false);
+				Loopback.set_static(typeof(NetworkTime), "IsLoginDateSet", false);
 			}
 
 			Assert.Equal(new[] { "show_incentivized:FreeCoinsSale" }, AdSystem.Requests.Skip(seen));

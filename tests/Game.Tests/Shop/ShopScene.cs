@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using Game.Tests.Framework;
 using UnityEngine;
 
 namespace Game.Tests.Shop
@@ -14,7 +15,7 @@ namespace Game.Tests.Shop
 		{
 			EngineDriver.reset();
 			ShopScene.detach_dead_listeners();
-			ShopScene.set_static(typeof(NetworkStateManager), "s_currently_connected", false);
+			Loopback.set_static(typeof(NetworkStateManager), "s_currently_connected", false);
 			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", m_old_data_path);
 			foreach (string folder in ShopScene.Folders)
 				if (Directory.Exists(folder))
@@ -32,7 +33,7 @@ namespace Game.Tests.Shop
 		public static string start(string data_path = null, Action saved = null)
 		{
 			data_path = fresh_process(data_path);
-			set_static(typeof(NetworkStateManager), "s_currently_connected", true);
+			Loopback.set_static(typeof(NetworkStateManager), "s_currently_connected", true);
 			new GameObject("SaveSystem").AddComponent<SaveSystem>();
 			if (saved != null)
 				saved();
@@ -53,9 +54,9 @@ namespace Game.Tests.Shop
 				Folders.Add(data_path = Path.Combine(Path.GetTempPath(), "shop_tests_" + Guid.NewGuid().ToString("N")));
 			Environment.SetEnvironmentVariable("PRITEZA_DATA_PATH", data_path);
 			ABVariables.initialize();
-			set_static(typeof(TutorialManager), "s_tutorial_tips_completion_status", null);
+			Loopback.set_static(typeof(TutorialManager), "s_tutorial_tips_completion_status", null);
 			foreach (Type entitlement in new[] { typeof(IAPOfferRemoveAds), typeof(IAPOfferRemoveWait), typeof(IAPOfferNewBuyer) })
-				set_static(entitlement, "s_has_purchased", false);
+				Loopback.set_static(entitlement, "s_has_purchased", false);
 			return data_path;
 		}
 
@@ -132,16 +133,6 @@ namespace Game.Tests.Shop
 						}
 						field.SetValue(null, list);
 					}
-		}
-
-		public static void set_static(Type type, string name, object value)
-		{
-			const BindingFlags flags = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
-			FieldInfo field = type.GetField(name, flags);
-			if (field != null)
-				field.SetValue(null, value);
-			else
-				type.GetProperty(name, flags).SetValue(null, value);
 		}
 	}
 }

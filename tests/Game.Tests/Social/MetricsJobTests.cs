@@ -38,7 +38,7 @@ namespace Game.Tests.Social
 			PuzzleGroup group = SocialScene.add_current_group("Group 5", "Artist", "NEW SONG");
 			SocialScene.set_ab(ABVariables.METRICS_LEVEL, (int)MetricsLevel.AMPLITUDE);
 			Metrics.Instance.MetricsLevel = ABVariables.MetricsLevel;
-			TestScene.set(typeof(Metrics), "s_advertiser_id", null);
+			Game.Tests.Framework.Loopback.set_static(typeof(Metrics), "s_advertiser_id", null);
 			pending().Clear();
 
 			complete_puzzle(group, 2);

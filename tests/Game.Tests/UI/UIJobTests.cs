@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -154,12 +153,7 @@ namespace Game.Tests.UI
 		[Fact]
 		public void J31_a_contextual_hint_is_shown_once_and_its_reward_granted()
 		{
-			var shown = new BitArray((int)PopupHint.HintType.SIZE);
-			shown[(int)PopupHint.HintType.UsePower] = true;
-			SaveSystem.set_bit_array("HintManager::m_hint_popup_shown_status", shown);
-			PlayerResourceManager.Instance.spend_currency(450, false, true, PlayerResourceManager.CurrencySpendSource.Theme);
-			hint_prefab();
-			HintManager hints = HintManager.Instance;
+			HintManager hints = visit_shop_hint_next();
 			puzzles_loaded(4);
 
 			hints.update_manager();

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -235,12 +234,7 @@ namespace Game.Tests.UI
 		[Fact]
 		public void a_hint_waits_for_enough_puzzles_pays_only_for_the_shop_and_its_shown_status_is_saved()
 		{
-			var shown = new BitArray((int)PopupHint.HintType.SIZE);
-			shown[(int)PopupHint.HintType.UsePower] = true;
-			SaveSystem.set_bit_array("HintManager::m_hint_popup_shown_status", shown);
-			PlayerResourceManager.Instance.spend_currency(450, false, true, PlayerResourceManager.CurrencySpendSource.Theme);
-			hint_prefab();
-			HintManager manager = HintManager.Instance;
+			HintManager manager = visit_shop_hint_next();
 			puzzles_loaded(3);
 			manager.update_manager();
 			Assert.False(manager.is_hint_showing());

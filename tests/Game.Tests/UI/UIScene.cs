@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -123,6 +124,19 @@ namespace Game.Tests.UI
 					"m_object_to_attach_to_when_showing", p);
 			}
 			add<HintManager>(p, "m_popup_hints", hints);
+		}
+
+		/// <summary>
+		/// The hint manager with the use-power hint already shown and 50 coins left, so the visit-shop hint comes next.
+		/// </summary>
+		protected static HintManager visit_shop_hint_next()
+		{
+			var shown = new BitArray((int)PopupHint.HintType.SIZE);
+			shown[(int)PopupHint.HintType.UsePower] = true;
+			SaveSystem.set_bit_array("HintManager::m_hint_popup_shown_status", shown);
+			PlayerResourceManager.Instance.spend_currency(450, false, true, PlayerResourceManager.CurrencySpendSource.Theme);
+			hint_prefab();
+			return HintManager.Instance;
 		}
 
 		protected static void puzzles_loaded(int count)
