@@ -4,7 +4,8 @@ namespace CyleBex
 {
 	/// <summary>
 	/// A date timer on the confirmed network date (NetworkTime.ProjectedDate), so changing the device
-	/// clock does not move it. Until the network date is known it does not run out.
+	/// clock does not move it. Until the network date is known it does not run out; its whole duration
+	/// counts from the moment that date is known.
 	/// </summary>
 	public class TimerNetwork : Timer
 	{
@@ -19,7 +20,7 @@ namespace CyleBex
 		public TimerNetwork(string timer_id, TimeSpan duration) : this(timer_id)
 		{
 			m_original_duration = duration;
-			m_target_date = NetworkTime.ProjectedDate.Add(duration);
+			reset_target_date();
 			save();
 		}
 
@@ -30,6 +31,11 @@ namespace CyleBex
 				if (!NetworkTime.IsLoginDateSet)
 				{
 					return m_original_duration;
+				}
+				if (m_target_date == default(DateTime))
+				{
+					reset_target_date();
+					save();
 				}
 				return m_target_date - NetworkTime.ProjectedDate;
 			}
@@ -42,7 +48,7 @@ namespace CyleBex
 			var loaded_timer = new TimerNetwork(timer_id);
 			loaded_timer.m_original_duration = TimeSaver.load_time_span(loaded_timer.build_save_key() + ":" + TIMER_ORIGINAL_DURATION_KEY, TimeSpan.Zero);
 			loaded_timer.m_target_date = TimeSaver.load_date(loaded_timer.build_save_key() + ":" + TIMER_NETWORK_TARGET_DATE_KEY, default(DateTime));
-			if (loaded_timer.m_original_duration == TimeSpan.Zero || loaded_timer.m_target_date == default(DateTime))
+			if (loaded_timer.m_original_duration == TimeSpan.Zero || !TimeSaver.has_data(loaded_timer.build_save_key() + ":" + TIMER_NETWORK_TARGET_DATE_KEY))
 			{
 				return null;
 			}
@@ -51,12 +57,18 @@ namespace CyleBex
 
 		public override void reset()
 		{
-			m_target_date = NetworkTime.ProjectedDate.Add(m_original_duration);
+			reset_target_date();
 			save();
 			if (on_timer_reset_event != null)
 			{
 				on_timer_reset_event(TimerID);
 			}
+		}
+
+		// The target stays unset (default) until the network date is known.
+		private void reset_target_date()
+		{
+			m_target_date = NetworkTime.IsLoginDateSet ? NetworkTime.ProjectedDate.Add(m_original_duration) : default(DateTime);
 		}
 
 		public override void save()

@@ -49,7 +49,7 @@ namespace Game.Tests.Framework
 		}
 
 		[Fact]
-		public void unknown_timer_has_no_time_left_and_a_network_timer_waits_for_the_network_date()
+		public void unknown_timer_has_no_time_left_and_a_network_timer_counts_its_whole_duration_from_the_network_date()
 		{
 			EngineDriver.reset();
 			Assert.Equal(TimeSpan.Zero, TimerManager.get_time_remaining("Never added"));
@@ -57,7 +57,16 @@ namespace Game.Tests.Framework
 			TimerManager.add_network_timer("Regen", TimeSpan.FromMinutes(5));
 			Assert.Equal(TimeSpan.FromMinutes(5), TimerManager.get_time_remaining("Regen"));
 			Assert.True(TimeSaver.has_data("TimerManager::Timer_Regen:NetworkTargetDate"));
+
+			Loopback.set_static(typeof(NetworkTime), "LastConfirmedDate", new DateTime(2030, 1, 1));
+			Loopback.set_static(typeof(NetworkTime), "TimeOfLastConfirmedDate", Time.time);
+			Loopback.set_static(typeof(NetworkTime), "IsLoginDateSet", true);
+			Assert.Equal(TimeSpan.FromMinutes(5), TimerManager.get_time_remaining("Regen"));
+			EngineDriver.step_seconds(60.5f);
+			forget_loaded_timers();
+			Assert.Equal(TimeSpan.FromMinutes(4), TimerManager.get_time_remaining("Regen"));
 			TimerManager.clear_timer("Regen");
+			Loopback.set_static(typeof(NetworkTime), "IsLoginDateSet", false);
 		}
 	}
 }
