@@ -50,8 +50,9 @@ public class MemoryDataSource<T> : ISaveDataSource<T>, ISaveDataSourceSynchronou
 	/// <inheritdoc/>
 	public virtual IEnumerator request_data(SaveDataSourceParams<T> source_params)
 	{
-		// Finishes in the same frame without waiting.
-		source_params.Data = m_memory_target;
+		// Finishes in the same frame without waiting. A copy is handed out, because unformatting
+		// decrypts the bytes in place.
+		source_params.Data = (byte[])m_memory_target.Clone();
 		
 		yield break;
 	}
@@ -59,7 +60,7 @@ public class MemoryDataSource<T> : ISaveDataSource<T>, ISaveDataSourceSynchronou
 	/// <inheritdoc/>
 	public virtual void request_data_blocking(out byte[] data, ref ISaveDataFormatter<T> formatter)
 	{
-		// The same array is returned on each call, not a copy.
-		data = m_memory_target;
+		// A copy is returned on each call, so the stored bytes stay as saved.
+		data = (byte[])m_memory_target.Clone();
 	}
 }

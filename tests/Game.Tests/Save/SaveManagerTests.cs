@@ -69,7 +69,10 @@ namespace Game.Tests.Save
 			Assert.False(File.Exists(path));
 
 			SaveManager.save_blocking(make_file(), formatter, new MemoryDataTarget(memory));
-			assert_values(SaveManager.load_blocking(new MemoryDataSource<DefaultSaveFile>(memory), formatter));
+			var source = new MemoryDataSource<DefaultSaveFile>(memory);
+			assert_values(SaveManager.load_blocking(source, formatter));
+			assert_values(finish(SaveManager.load(source, formatter)));
+			assert_values(SaveManager.load_blocking(source, formatter));
 			SaveManager.delete_blocking(new MemoryDataTarget(memory));
 			Assert.Empty(memory.Bytes);
 
