@@ -26,7 +26,7 @@ public class IAPManager : MonoBehaviourSingleton<IAPManager>
 		new string[] { "StarterPackA", "starterpack_a", "$1.99", "NewBuyer=", "UnlockAllGroups=" },
 		new string[] { "StarterPackB", "starterpack_b", "$2.99", "NewBuyer=", "UnlockAllGroups=" },
 		new string[] { "StarterPackC", "starterpack_c", "$3.99", "NewBuyer=", "UnlockAllGroups=" },
-		new string[] { "Unlock All Setlists", "unlock_all_setlists", "$4.99", "Setlists=" },
+		new string[] { "UnlockAllSetlists", "unlock_all_setlists", "$4.99", "Setlists=" },
 		new string[] { "Infinite Coins", "infinite_coins", "$19.99", "InfiniteCoins=" },
 		new string[] { "Unlock All Themes", "unlock_all_themes", "$2.99", "Themes=" },
 		new string[] { "Buy Theme 0 b", "theme_0", "$0.99", "Theme=0" },

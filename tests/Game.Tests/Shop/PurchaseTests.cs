@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Game.Tests.Framework;
 using UnityEngine;
 using Xunit;
@@ -14,6 +15,20 @@ namespace Game.Tests.Shop
 			TestScene.set(ux, "m_shop_buttons", new[] { button });
 			ux.init(offer);
 			return button;
+		}
+
+		[Fact]
+		public void the_shop_hides_the_setlists_offer_alone()
+		{
+			ShopScene.start();
+			IAPManager.Instance.initialize();
+			IAPOffer[] offers = IAPManager.Instance.ToArray();
+			PurchaseUX ux = TestScene.make<PurchaseUX>("PurchaseUX");
+			UIShopButton[] buttons = System.Array.ConvertAll(offers, offer => TestScene.make<UIShopButton>("ShopButton", ux.gameObject));
+			TestScene.set(ux, "m_shop_buttons", buttons);
+			ux.init(offers);
+
+			Assert.Equal(new[] { "unlock_all_setlists" }, buttons.Where(button => !button.gameObject.activeSelf).Select(button => button.Offer.OfferID));
 		}
 
 		[Fact]
