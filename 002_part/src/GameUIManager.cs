@@ -54,8 +54,6 @@ public class GameUIManager : MonoBehaviour
 	[SerializeField]
 	private float m_platinum_retry_time;
 	[SerializeField]
-	private PopupTheme m_theme_popup;
-	[SerializeField]
 	private ThemeScreen m_theme_screen;
 	
 	public float PlatinumRetryTime
@@ -575,9 +573,13 @@ public class GameUIManager : MonoBehaviour
 		
 	public void show_theme_message(string message, Theme theme, bool goto_theme_shop)
 	{
-		if (m_theme_popup != null)
+		if (PopupUIManager.Instance != null)
 		{
-			m_theme_popup.show(message, theme, goto_theme_shop);
+			var theme_popup = PopupUIManager.Instance.get_popup(PopupBase.PopupType.ThemeMessage) as PopupTheme;
+			if (theme_popup != null)
+			{
+				theme_popup.show(message, theme, goto_theme_shop);
+			}
 		}
 	}
 
@@ -613,12 +615,18 @@ public class GameUIManager : MonoBehaviour
 	{
 		intialize_shop_screen();
 		
-		// Any page other than these two only spawns the shop. The screen is then neither shown nor
-		// switched.
+		// The theme page initialises the theme screen once and shows it refreshed; any other page
+		// than these three only spawns the shop, which is then neither shown nor switched.
 		if(page == ShopScreen.ShopPage.IAPShopScreen)
 			m_shop_screen.show_coins_display();
 		else if(page == ShopScreen.ShopPage.SpecialsShopScreen)
 			m_shop_screen.show_specials_display();
+		else if(page == ShopScreen.ShopPage.ThemeShopScreen && m_theme_screen != null)
+		{
+			m_theme_screen.init();
+			NGUITools.SetActive(m_theme_screen.gameObject, true);
+			m_theme_screen.refresh();
+		}
 	}
 
 	public void open_settings()

@@ -231,6 +231,9 @@ public class PopupUIManager : MonoBehaviour
 				case PopupBase.PopupType.CoinRewardMessage:
 					popup = UnityHelper.instantiate_singleton<PopupCoinReward>(UIPrefabReferences.CoinRewardPopup, string.Empty);
 					break;
+				case PopupBase.PopupType.ThemeMessage:
+					popup = UnityHelper.instantiate_singleton<PopupTheme>(UIPrefabReferences.ThemeMessage, string.Empty);
+					break;
 			}
 			
 			if(popup != null)

@@ -131,6 +131,10 @@ public class UIPrefabReferences : MonoBehaviour
     [SerializeField]
     private GameObject m_coin_reward_popup;
 
+    //Theme Message Popup
+    [SerializeField]
+    private GameObject m_theme_message;
+
     private static UIPrefabReferences s_instance = null;
     private void Awake()
     {
@@ -315,5 +319,10 @@ public class UIPrefabReferences : MonoBehaviour
     public static GameObject CoinRewardPopup
     {
         get { return Instance.m_coin_reward_popup; }
+    }
+
+    public static GameObject ThemeMessage
+    {
+        get { return Instance.m_theme_message; }
     }
 }

@@ -56,7 +56,7 @@ namespace Game.Tests.UI
 		}
 
 		[Fact]
-		public void J28_a_theme_bought_with_coins_is_selected_and_saved_and_one_the_wallet_cannot_pay_stays_locked()
+		public void J28_the_theme_shop_opens_and_a_theme_bought_with_coins_is_selected_and_saved_and_one_the_wallet_cannot_pay_stays_locked()
 		{
 			int coins = PlayerResourceManager.Instance.CurrentCurrency;
 			List<Theme> list = themes(("Classic", 0, 0), ("Night", coins, 0), ("Gold", coins + 1, 0));
@@ -71,12 +71,14 @@ namespace Game.Tests.UI
 				child(b, "Label").AddComponent<UILabel>();
 				buttons[i] = b.AddComponent<UIThemeButton>();
 			}
-			ThemeScreen screen = screen_go.AddComponent<ThemeScreen>();
+			screen_go.SetActive(false);
+			TestScene.set(m_game_ui, "m_theme_screen", screen_go.AddComponent<ThemeScreen>());
+			add<ShopScreen>(prefab("m_shop_screen"), "m_purchase_ux", TestScene.make<PurchaseUX>("PurchaseUX"));
+			IAPManager.Instance.initialize();
 			PopupTheme popup = theme_popup();
-			TestScene.set(m_game_ui, "m_theme_screen", screen);
 			EngineDriver.step();
-			screen.init();
-			screen.refresh();
+			m_game_ui.open_shop(ShopScreen.ShopPage.ThemeShopScreen);
+			Assert.True(screen_go.activeSelf);
 			Assert.Equal("Night", buttons[1].LabelText);
 
 			buttons[1].SendMessage("OnClick");

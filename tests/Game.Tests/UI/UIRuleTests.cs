@@ -164,6 +164,21 @@ namespace Game.Tests.UI
 		}
 
 		[Fact]
+		public void the_theme_popup_is_on_the_popup_stack_so_back_closes_it_first()
+		{
+			main_screen();
+			add<ExitScreen>(prefab("m_exit_screen"));
+			List<Theme> list = themes(("A", 0, 0), ("B", 300, 2));
+			PopupTheme popup = theme_popup();
+			m_game_ui.show_theme_message(PopupTheme.THEME_LOCKED, list[1], false);
+			Assert.True(PopupUIManager.Instance.is_any_active());
+
+			m_game_ui.hardware_button_pressed();
+			Assert.False(popup.gameObject.activeSelf);
+			Assert.False(m_game_ui.is_a_sub_screen_showing());
+		}
+
+		[Fact]
 		public void the_current_theme_is_restored_after_a_restart_and_buying_all_themes_owns_each()
 		{
 			themes(("A", 0, 0), ("B", 300, 0), ("C", 600, 0));

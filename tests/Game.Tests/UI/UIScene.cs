@@ -158,17 +158,15 @@ namespace Game.Tests.UI
 			return list;
 		}
 
-		/// <summary>The theme popup the scene gives GameUIManager.</summary>
-		protected PopupTheme theme_popup()
+		/// <summary>The theme popup prefab, and the popup PopupUIManager makes of it.</summary>
+		protected static PopupTheme theme_popup()
 		{
-			GameObject go = new GameObject("PopupTheme");
-			go.SetActive(false);
-			PopupTheme popup = add<PopupTheme>(go, "m_confirm_button", child(go, "Confirm"), "m_coins_button", child(go, "Coins"),
+			GameObject go = prefab("m_theme_message");
+			add<PopupTheme>(go, "m_popup_type", PopupBase.PopupType.ThemeMessage, "m_confirm_button", child(go, "Confirm"), "m_coins_button", child(go, "Coins"),
 				"m_locked_button", child(go, "Locked"), "m_shop_button", child(go, "Shop"), "m_buy_all_themes_button", child(go, "All"),
 				"m_title_label", child(go, "Title").AddComponent<UILabel>(), "m_message_label", child(go, "Message").AddComponent<UILabel>(),
 				"m_screen_shot", child(go, "Shot").AddComponent<UITexture>());
-			TestScene.set(m_game_ui, "m_theme_popup", popup);
-			return popup;
+			return (PopupTheme)PopupUIManager.Instance.get_popup(PopupBase.PopupType.ThemeMessage);
 		}
 
 		protected static void raise(Type type, string static_event, params object[] args)
