@@ -21,7 +21,6 @@ namespace Game.Tests.Shop
 		public void the_shop_hides_the_setlists_offer_alone()
 		{
 			ShopScene.start();
-			IAPManager.Instance.initialize();
 			IAPOffer[] offers = IAPManager.Instance.ToArray();
 			PurchaseUX ux = TestScene.make<PurchaseUX>("PurchaseUX");
 			UIShopButton[] buttons = System.Array.ConvertAll(offers, offer => TestScene.make<UIShopButton>("ShopButton", ux.gameObject));

@@ -74,7 +74,6 @@ namespace Game.Tests.UI
 			screen_go.SetActive(false);
 			TestScene.set(m_game_ui, "m_theme_screen", screen_go.AddComponent<ThemeScreen>());
 			add<ShopScreen>(prefab("m_shop_screen"), "m_purchase_ux", TestScene.make<PurchaseUX>("PurchaseUX"));
-			IAPManager.Instance.initialize();
 			PopupTheme popup = theme_popup();
 			EngineDriver.step();
 			m_game_ui.open_shop(ShopScreen.ShopPage.ThemeShopScreen);
