@@ -23,6 +23,18 @@ namespace Game.Tests.Shop
 			EngineDriver.step();
 		}
 
+		/// <summary>Starts the game over what saved writes, then the ads, a finished group and an idle spell; returns what the ad system was asked.</summary>
+		static List<string> ads_asked_through_a_group_and_an_idle_spell(Action saved)
+		{
+			ShopScene.start(saved: saved);
+			int seen = AdSystem.Requests.Count;
+			start_ads();
+			group_completed_and_popup_dismissed();
+			EngineDriver.FrameSeconds = 1f;
+			EngineDriver.step(ABVariables.IDLE_INTERSTITIAL_TIME.Value + 2);
+			return AdSystem.Requests.Skip(seen).ToList();
+		}
+
 		static void group_completed_and_popup_dismissed()
 		{
 			var raise = (Action)typeof(PuzzleGroupManager).GetField("s_puzzle_group_completed_and_popup_dismissed_event", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
@@ -32,14 +44,7 @@ namespace Game.Tests.Shop
 		[Fact]
 		public void interstitials_are_asked_for_at_the_named_placements_until_ad_removal_is_bought()
 		{
-			ShopScene.start(saved: returning_player_past_the_install_delay);
-			int seen = AdSystem.Requests.Count;
-			start_ads();
-			group_completed_and_popup_dismissed();
-			EngineDriver.FrameSeconds = 1f;
-			EngineDriver.step(ABVariables.IDLE_INTERSTITIAL_TIME.Value + 2);
-
-			List<string> asked = AdSystem.Requests.Skip(seen).ToList();
+			List<string> asked = ads_asked_through_a_group_and_an_idle_spell(returning_player_past_the_install_delay);
 			Assert.Contains("request_profile:Priteza.GooglePlay", asked);
 			Assert.Contains("enable_banner:default", asked);
 			Assert.Contains("cache_interstitial:" + ABVariables.GAME_LAUNCH_PLACEMENT, asked);
@@ -56,7 +61,7 @@ namespace Game.Tests.Shop
 			{
 				BillingStore.test_set_paid("ad_disabler", false);
 			}
-			seen = AdSystem.Requests.Count;
+			int seen = AdSystem.Requests.Count;
 			group_completed_and_popup_dismissed();
 			Assert.Equal(new[] { "hide_banner", "disable_banner" }, AdSystem.Requests.Skip(seen - 2));
 		}
@@ -110,18 +115,11 @@ namespace Game.Tests.Shop
 		[Fact]
 		public void a_saved_ad_removal_keeps_banners_and_regular_interstitials_off_at_the_next_start()
 		{
-			ShopScene.start(saved: () =>
+			List<string> asked = ads_asked_through_a_group_and_an_idle_spell(() =>
 			{
 				returning_player_past_the_install_delay();
 				SaveSystem.set_bool(IAPOfferRemoveAds.AD_DISABLER_PURCHASED, true);
 			});
-			int seen = AdSystem.Requests.Count;
-			start_ads();
-			group_completed_and_popup_dismissed();
-			EngineDriver.FrameSeconds = 1f;
-			EngineDriver.step(ABVariables.IDLE_INTERSTITIAL_TIME.Value + 2);
-
-			List<string> asked = AdSystem.Requests.Skip(seen).ToList();
 			Assert.DoesNotContain(asked, r => r.Contains("banner") && !r.StartsWith("hide") || r.StartsWith("show_interstitial"));
 			Assert.Contains("cache_interstitial:" + AdSystem4Pics.MORE_GAMES_SETTINGS, asked);
 		}
