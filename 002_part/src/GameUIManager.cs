@@ -606,6 +606,9 @@ public class GameUIManager : MonoBehaviour
 		if (m_shop_screen == null)
 		{
 			m_shop_screen = UnityHelper.instantiate_singleton<ShopScreen>(UIPrefabReferences.ShopScreen, string.Empty, 5);
+			// The theme page goes in ahead of the shop, so back closes it first.
+			if (m_theme_screen != null)
+				register_display_object(m_theme_screen.gameObject, PanelScreenTypes.ThemeSubScreen, false);
 			register_display_object(m_shop_screen.gameObject, PanelScreenTypes.ShopSubScreen, false);
 			m_shop_screen.init();
 		}

@@ -56,7 +56,7 @@ namespace Game.Tests.UI
 		}
 
 		[Fact]
-		public void J28_the_theme_shop_opens_and_a_theme_bought_with_coins_is_selected_and_saved_and_one_the_wallet_cannot_pay_stays_locked()
+		public void J28_the_theme_shop_opens_and_a_theme_bought_with_coins_is_selected_and_saved_and_one_the_wallet_cannot_pay_stays_locked_and_back_closes_it()
 		{
 			int coins = PlayerResourceManager.Instance.CurrentCurrency;
 			List<Theme> list = themes(("Classic", 0, 0), ("Night", coins, 0), ("Gold", coins + 1, 0));
@@ -98,6 +98,12 @@ namespace Game.Tests.UI
 			Assert.True(TestScene.get<GameObject>(popup, "m_coins_button").activeSelf);
 			Assert.False(list[2].is_purchased());
 			Assert.Same(list[1], ThemeManager.get_current_theme());
+
+			// Back closes the popup, then the theme screen, before any exit screen.
+			m_game_ui.hardware_button_pressed();
+			m_game_ui.hardware_button_pressed();
+			Assert.False(screen_go.activeSelf);
+			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(ExitScreen)));
 		}
 
 		[Fact]
