@@ -150,17 +150,17 @@ public static class CrossPromo
 		did_install_last_cross_promo();
 		read_waterfall_file_from_disk();
 		
-		// Offline at setup, the session listeners are not registered, and only the AB check is
-		// started later when the connection comes back.
+		SessionManager.OnApplicationPauseEvent += on_application_pause_listener;
+		SessionManager.OnApplicationQuitEvent += on_application_quit_listener;
+		SessionManager.OnApplicationResumeEvent += on_application_resume_listener;
+
+		// Offline at setup, the AB check is started later when the connection comes back.
 		if (false == NetworkStateManager.isConnected)
 		{
 			NetworkStateManager.OnConnectedEvent += online_connection_status_listener;
 			return;
 		}
 
-		SessionManager.OnApplicationPauseEvent += on_application_pause_listener;
-		SessionManager.OnApplicationQuitEvent += on_application_quit_listener;
-		SessionManager.OnApplicationResumeEvent += on_application_resume_listener;
 		CoroutineManager.Instance.start_coroutine(s_coroutine_object, "check_ab_variable_status", check_ab_variable_status_coroutine());
 		
 	}
@@ -229,8 +229,8 @@ public static class CrossPromo
 				Metrics.track_event(new MetricEventData("CrossPromoInstall", "Ads", "CrossPromo", new Dictionary<string, string> { {CAMPAIGN_KEY, campaign_name} }));
 			}
 		}
-		// The key deleted here is the saved package name, not DOWNLOAD_SAVE_KEY.
-		PlayerPrefs.DeleteKey(app_token);
+		// The download marker is deleted so the check runs once per store click.
+		PlayerPrefs.DeleteKey(DOWNLOAD_SAVE_KEY);
 		PlayerPrefs.Save();
 		
 		return app_is_installed;
