@@ -302,7 +302,7 @@ public class FpsTracker : MonoBehaviourSingleton<FpsTracker>
 	void write_final_row()
 	{
 		// Also keeps m_csv_writer from being used when no sample created it.
-		if (m_session_num_fps_samples <= 0)
+		if (m_session_num_fps_samples <= 0 || m_csv_writer == null)
 		{
 			return;
 		}
