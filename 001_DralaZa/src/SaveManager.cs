@@ -90,6 +90,10 @@ public static class SaveManager
 	private static MonoBehaviour s_coroutine_object;
 	private static string s_encryption_key = "YOUR_SAVE_ENCRYPTION_KEY";
 
+	private class CoroutineHost : MonoBehaviour
+	{
+	}
+
 	/// <summary>
 	/// Whether or not the save thread is executing jobs
 	/// </summary>
@@ -144,7 +148,7 @@ public static class SaveManager
 			if (s_coroutine_object == null)
 			{
 				var gameObject = new GameObject(COROUTINE_OBJECT_NAME);
-				s_coroutine_object = gameObject.AddComponent<MonoBehaviour>();
+				s_coroutine_object = gameObject.AddComponent<CoroutineHost>();
 				UnityEngine.Object.DontDestroyOnLoad(gameObject);
 			}
 			return s_coroutine_object;
