@@ -936,7 +936,7 @@ public class DefaultSaveFormatterBinary : ISaveDataFormatter<DefaultSaveFile>
 			Buffer.BlockCopy(raw_save_data, save_data_byte_index, backup_key_buffer, 0, key_length);
 			save_data_byte_index += key_length;
 
-			dictionary_keys.Add(System.Text.Encoding.ASCII.GetString(backup_key_buffer));
+			dictionary_keys.Add(System.Text.Encoding.UTF8.GetString(backup_key_buffer));
 		}
 
 		for (int valueIndex = 0; valueIndex < length_of_dictionary; ++valueIndex)
@@ -978,7 +978,7 @@ public class DefaultSaveFormatterBinary : ISaveDataFormatter<DefaultSaveFile>
 			Buffer.BlockCopy(raw_save_data, save_data_byte_index, backup_value_buffer, 0, value_length);
 			save_data_byte_index += value_length;
 
-			string decoded_value = System.Text.Encoding.ASCII.GetString(backup_value_buffer);
+			string decoded_value = System.Text.Encoding.UTF8.GetString(backup_value_buffer);
 			backup_dictionary_values.Add(decoded_value);
 		}
 		#endregion
@@ -997,7 +997,7 @@ public class DefaultSaveFormatterBinary : ISaveDataFormatter<DefaultSaveFile>
 			Buffer.BlockCopy(raw_save_data, save_data_byte_index, backup_key_buffer, 0, key_length);
 			save_data_byte_index += key_length;
 
-			dictionary_keys.Add(System.Text.Encoding.ASCII.GetString(backup_key_buffer));
+			dictionary_keys.Add(System.Text.Encoding.UTF8.GetString(backup_key_buffer));
 		}
 		#endregion
 
@@ -1038,7 +1038,7 @@ public class DefaultSaveFormatterBinary : ISaveDataFormatter<DefaultSaveFile>
 		{
 			values.Add(pair.Value.DecodedValue);
 			keys.Add(pair.Key);
-			number_of_bytes_for_keys += pair.Key.Length;
+			number_of_bytes_for_keys += System.Text.Encoding.UTF8.GetByteCount(pair.Key);
 		}
 
 		int sizeofwrote = T_size;
@@ -1062,11 +1062,11 @@ public class DefaultSaveFormatterBinary : ISaveDataFormatter<DefaultSaveFile>
 		// Copy keys of dictionary
 		for (int key_iterator = 0; key_iterator < length_of_dictionary; ++key_iterator)
 		{
-			int key_length = keys[key_iterator].Length;
+			int key_length = System.Text.Encoding.UTF8.GetByteCount(keys[key_iterator]);
 			byte[] transient_key_buffer = BitConverter.GetBytes(key_length);
 			Buffer.BlockCopy(transient_key_buffer, 0, dictionary_data, value_buffer_offset, 4);
 			value_buffer_offset += 4;
-			byte[] transient_key_data = System.Text.Encoding.ASCII.GetBytes(keys[key_iterator]);
+			byte[] transient_key_data = System.Text.Encoding.UTF8.GetBytes(keys[key_iterator]);
 			Buffer.BlockCopy(transient_key_data, 0, dictionary_data, value_buffer_offset, key_length);
 			value_buffer_offset += transient_key_data.Length;
 		}
@@ -1094,8 +1094,8 @@ public class DefaultSaveFormatterBinary : ISaveDataFormatter<DefaultSaveFile>
 		{
 			keys.Add(pair.Key);
 			values.Add(pair.Value);
-			number_of_bytes_for_keys += (UInt32) pair.Key.Length;
-			number_of_bytes_for_values += (UInt32) pair.Value.Length;
+			number_of_bytes_for_keys += (UInt32) System.Text.Encoding.UTF8.GetByteCount(pair.Key);
+			number_of_bytes_for_values += (UInt32) System.Text.Encoding.UTF8.GetByteCount(pair.Value);
 		}
 
 		dictionary_data = new byte[4 + number_of_bytes_for_keys + number_of_bytes_for_values];
@@ -1108,12 +1108,12 @@ public class DefaultSaveFormatterBinary : ISaveDataFormatter<DefaultSaveFile>
 		// Copy string values of dictionary
 		for (int value_iterator = 0; value_iterator < values.Count; ++value_iterator)
 		{
-			UInt32 value_as_bytes_length = (UInt32) values[value_iterator].Length;
+			UInt32 value_as_bytes_length = (UInt32) System.Text.Encoding.UTF8.GetByteCount(values[value_iterator]);
 			byte[] value_as_bytes_length_buffer = BitConverter.GetBytes(value_as_bytes_length);
 			Buffer.BlockCopy(value_as_bytes_length_buffer, 0, dictionary_data, save_data_write_index, 4);
 			save_data_write_index += 4;
 
-			byte[] encoded_value = System.Text.Encoding.ASCII.GetBytes(values[value_iterator]);
+			byte[] encoded_value = System.Text.Encoding.UTF8.GetBytes(values[value_iterator]);
 			Buffer.BlockCopy(encoded_value, 0, dictionary_data, save_data_write_index, (int) value_as_bytes_length);
 			save_data_write_index += encoded_value.Length;
 		}
@@ -1121,11 +1121,11 @@ public class DefaultSaveFormatterBinary : ISaveDataFormatter<DefaultSaveFile>
 		// Copy keys of dictionary
 		for (int key_iterator = 0; key_iterator < length_of_dictionary; ++key_iterator)
 		{
-			int key_length = keys[key_iterator].Length;
+			int key_length = System.Text.Encoding.UTF8.GetByteCount(keys[key_iterator]);
 			byte[] transient_key_buffer = BitConverter.GetBytes(key_length);
 			Buffer.BlockCopy(transient_key_buffer, 0, dictionary_data, save_data_write_index, 4);
 			save_data_write_index += 4;
-			byte[] transient_key_data = System.Text.Encoding.ASCII.GetBytes(keys[key_iterator]);
+			byte[] transient_key_data = System.Text.Encoding.UTF8.GetBytes(keys[key_iterator]);
 			Buffer.BlockCopy(transient_key_data, 0, dictionary_data, save_data_write_index, key_length);
 			save_data_write_index += transient_key_data.Length;
 		}

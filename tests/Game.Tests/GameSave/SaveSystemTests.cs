@@ -24,6 +24,8 @@ namespace Game.Tests.GameSave
 			SaveSystem.set_bool("bool", true);
 			SaveSystem.set_float("float", 1.5f);
 			SaveSystem.set_string("string", "Ada");
+			SaveSystem.set_string("héros", "Zoë");
+			SaveSystem.set_int("pièces", 7);
 			SaveSystem.set_date("date", date);
 			SaveSystem.set_bit_array("bits", new BitArray(new[] { true, false, true }));
 			SaveSystem.set_int("gone", 1);
@@ -37,6 +39,8 @@ namespace Game.Tests.GameSave
 			Assert.True(SaveSystem.get_bool("bool"));
 			Assert.Equal(1.5f, SaveSystem.get_float("float", 0f));
 			Assert.Equal("Ada", SaveSystem.get_string("string"));
+			Assert.Equal("Zoë", SaveSystem.get_string("héros"));
+			Assert.Equal(7, SaveSystem.get_int("pièces"));
 			Assert.Equal(date, SaveSystem.get_date("date"));
 			Assert.Equal(DateTimeKind.Utc, SaveSystem.get_date("date").Kind);
 			Assert.Equal(new BitArray(new[] { true, false, true }), SaveSystem.get_bit_array("bits", 0));
