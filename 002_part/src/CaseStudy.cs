@@ -190,8 +190,11 @@ public class CaseStudy : MonoBehaviour
 		else if (are_case_study_conditions_met())
 		{
 			generate_new_profile_case();
-            UnityHelper.debug_output_function_info_only_debug(gameObject.name + ": Generated Case > " + m_my_case.m_parameter_name);
-            return true;
+            if (m_my_case != null)
+            {
+                UnityHelper.debug_output_function_info_only_debug(gameObject.name + ": Generated Case > " + m_my_case.m_parameter_name);
+                return true;
+            }
 		}
 		
 		return false;
