@@ -42,6 +42,10 @@ public class DisplayTimer : MonoBehaviour {
         SalesManager.on_sale_change_event += this.on_sale_change_listener;
     }
 
+    void OnDestroy() {
+        SalesManager.on_sale_change_event -= this.on_sale_change_listener;
+    }
+
 
     private void fetch_seconds() {
         m_seconds = MonoBehaviourSingleton<SalesManager>.Instance.get_sale_display_time(this.m_what_to_time);
@@ -80,7 +84,7 @@ public class DisplayTimer : MonoBehaviour {
         this.fetch_seconds();
 
         // Starts the countdown only if time remains and no countdown is already running.
-        if (m_seconds != 0f && !m_coroutine_started) {
+        if (null != m_timer_display && m_seconds != 0f && !m_coroutine_started) {
             m_coroutine_started = true;
             CoroutineManager.Instance.start_coroutine(this, COROUTINE_LABEL, this.timer_coroutine());
         }
