@@ -19,6 +19,12 @@ public class PageSelectionArrowButton : MonoBehaviour
         UnityHelper.set_active_and_tag(gameObject, false, "Untagged", "Keep Off");
     }
 
+    public void OnDestroy()
+    {
+        PuzzleGroupUIParent.ui_initialize_finished_event -= ui_initialize_finished_listener;
+        UISnapDragPanel.s_drag_panel_ui_page_changed -= page_changed_listener;
+    }
+
     // Event methods.
 
     public void page_changed_listener(bool first_page_hit, bool prev_page_hit)
@@ -30,6 +36,7 @@ public class PageSelectionArrowButton : MonoBehaviour
     {
         UnityHelper.set_active_and_tag(gameObject, !m_is_prev_button, "Untagged", "Keep Off");
 
+        UISnapDragPanel.s_drag_panel_ui_page_changed -= page_changed_listener;
         UISnapDragPanel.s_drag_panel_ui_page_changed += page_changed_listener;
     }
 }
