@@ -123,10 +123,13 @@ public class PopupDownloadGroup : PopupBase
 			// leave the pop-up open.
 			if(m_puzzle_group.PuzzleGroupIdentifier >= 0)
 			{
+				// Subscribed once while any request is in flight and removed when the last requested
+				// group finishes.
+				if(m_groups_requested.Count == 0)
+				{
+					PuzzleGroup.s_finished_loading_asset_bundle_event += download_attempt_finished_listener;
+				}
 				m_groups_requested.Add(m_puzzle_group);
-				// Subscribed per request and removed on the first finish event, whichever group it
-				// belongs to.
-				PuzzleGroup.s_finished_loading_asset_bundle_event += download_attempt_finished_listener;
 				var signed_url_request_started = DownloadManager4Pics.Instance.generate_key_for_signed_url_request(m_puzzle_group.PuzzleGroupIdentifier + 1, m_puzzle_group.IsSpecialPack);
 				if(signed_url_request_started == false)
 				{
@@ -148,8 +151,14 @@ public class PopupDownloadGroup : PopupBase
 
 	private void download_attempt_finished_listener(PuzzleGroup puzzle_group, bool did_load_succeed)
 	{
-		PuzzleGroup.s_finished_loading_asset_bundle_event -= download_attempt_finished_listener;
-		m_groups_requested.Remove(puzzle_group);
+		if(!m_groups_requested.Remove(puzzle_group))
+		{
+			return;
+		}
+		if(m_groups_requested.Count == 0)
+		{
+			PuzzleGroup.s_finished_loading_asset_bundle_event -= download_attempt_finished_listener;
+		}
 		
 		if(did_load_succeed)
 		{
