@@ -232,7 +232,8 @@ public class PopupLockedGroup : PopupBase
 
         // Runs every frame, so the cap countdown and the reset of the window stay current while
         // the popup is open.
-        update_video_unlock_limit();
+        if (ABVariables.VIDEO_ADS_ENABLED.Value)
+            update_video_unlock_limit();
     }
 
     /// <summary>
