@@ -113,8 +113,10 @@ public class PopupPlatinumCompleteSubLayout : MonoBehaviour {
 				m_timer_button.SetActive(true);
 			}
 
-			// Handlers are added with += on static events and never removed in this class, so each
-			// init call adds another subscription.
+			// Handlers are removed before being added on static events, so repeated init calls keep
+			// a single subscription; OnDestroy removes them.
+			PuzzleGroup.s_update_retry_timer -= update_timer_text;
+			PuzzleGroup.s_retry_timer_finish -= puzzle_retry_timer_finish;
 			PuzzleGroup.s_update_retry_timer += update_timer_text;
 			PuzzleGroup.s_retry_timer_finish += puzzle_retry_timer_finish;
 
@@ -194,6 +196,8 @@ public class PopupPlatinumCompleteSubLayout : MonoBehaviour {
 				// button is hidden.
 				if(puzzle_group.RetryTimerActive)
 				{
+					PuzzleGroup.s_update_retry_timer -= update_timer_text;
+					PuzzleGroup.s_retry_timer_finish -= puzzle_retry_timer_finish;
 					PuzzleGroup.s_update_retry_timer += update_timer_text;
 					PuzzleGroup.s_retry_timer_finish += puzzle_retry_timer_finish;
 
@@ -242,5 +246,10 @@ public class PopupPlatinumCompleteSubLayout : MonoBehaviour {
 	/// </summary>
 	public PopupPlatinumComplete.RecordDescription[] get_record_array() {
 		return ABVariables.ALTERNATE_MAP_SCREEN.Value && !ABVariables.VERTICAL_MAIN_MENU_ENABLED.Value ? m_platinum_stars : m_platinum_records;
+	}
+
+	private void OnDestroy() {
+		PuzzleGroup.s_update_retry_timer -= update_timer_text;
+		PuzzleGroup.s_retry_timer_finish -= puzzle_retry_timer_finish;
 	}
 }
