@@ -57,11 +57,11 @@ public class PopupUIManager : MonoBehaviour
 	/// <returns></returns>
 	public bool is_popup_active(PopupBase.PopupType popup_type)
 	{
-		// Only the first popup of the given type is checked; m_popups holds at most one per type
-		// because get_popup reuses an existing instance.
+		// Only the first live popup of the given type is checked; m_popups holds at most one live
+		// popup per type because get_popup reuses an existing instance.
 		for(int i = 0; i < m_popups.Count; i++)
 		{
-			if(m_popups[i].popup_type == popup_type)
+			if(m_popups[i] != null && m_popups[i].popup_type == popup_type)
 			{
 				return m_popups[i].gameObject.activeInHierarchy;
 			}
@@ -78,7 +78,7 @@ public class PopupUIManager : MonoBehaviour
 	{
 		foreach(var popup in m_popups)
 		{
-			if(popup.gameObject.activeInHierarchy)
+			if(popup != null && popup.gameObject.activeInHierarchy)
 			{
 				return true;
 			}
