@@ -185,8 +185,8 @@ public class PowerManager : MonoBehaviour {
 			}
 
 			for (int i = 0; i < m_power_scripts.Length; i++) {
-				// Unlike init, this loop does not skip null entries.
-				if (m_power_scripts[i].UsingFreePowers) {
+				// Like init, this loop skips null entries.
+				if (m_power_scripts[i] && m_power_scripts[i].UsingFreePowers) {
 					return true;
 				}
 			}
@@ -196,7 +196,9 @@ public class PowerManager : MonoBehaviour {
 
 	public void load_instance_data() {
 		for (int i = 0; i < m_power_scripts.Length; i++) {
-			m_power_scripts[i].load_instance_data();
+			if (m_power_scripts[i]) {
+				m_power_scripts[i].load_instance_data();
+			}
 		}
 	}
 }

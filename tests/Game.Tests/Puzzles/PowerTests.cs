@@ -58,5 +58,21 @@ namespace Game.Tests.Puzzles
 			Assert.False(powers.use_power(type));
 			Assert.Equal(before, PuzzleScene.pool());
 		}
+
+		[Fact]
+		public void a_halved_cost_holds_for_the_next_power_used_alone()
+		{
+			PuzzleScene.open(0);
+			PowerManager powers = PuzzleScene.add_powers(40);
+			foreach (PowerBase.PowerType type in new[] { PowerBase.PowerType.ClearLetterBank, PowerBase.PowerType.SolveLetter })
+			{
+				powers.set_next_power_use_cost_in_half();
+				Assert.Equal(20, powers.get_power(PowerBase.PowerType.ShuffleLetters).currency_cost);
+				if (type == PowerBase.PowerType.ClearLetterBank)
+					PuzzleScene.tap("CA");
+				Assert.True(powers.use_power(type));
+				Assert.Equal(40, powers.get_power(PowerBase.PowerType.ShuffleLetters).currency_cost);
+			}
+		}
 	}
 }
