@@ -485,6 +485,10 @@ public class Puzzle : MonoBehaviour
 		var letter_sockets = SolutionUIManager.Instance.UILetterSocketPool;
 		
 		// Determine which letters have been solved, but not permanently solved.
+		if (s_correct_but_not_perm_solved_letter_indices.Length < m_original_solution_no_spaces.Length)
+		{
+			s_correct_but_not_perm_solved_letter_indices.Length = m_original_solution_no_spaces.Length;
+		}
 		s_correct_but_not_perm_solved_letter_indices.SetAll(false);
 		s_buttons_with_correct_but_not_perm_solved_letters.Clear();
 		for (int i=0; i < m_original_solution_no_spaces.Length && i < letter_sockets.Count; ++i)
