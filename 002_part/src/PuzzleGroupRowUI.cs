@@ -55,10 +55,13 @@ public class PuzzleGroupRowUI : MonoBehaviour
         }
 
         // Register listeners so we know when to show completion banner.
+        PuzzleGroup.s_puzzle_group_unlocked -= puzzle_group_unlocked_listener;
         PuzzleGroup.s_puzzle_group_unlocked += puzzle_group_unlocked_listener;
-        // These are static events added on every init call, so re-running init for a reordered
-        // page adds the same handlers again; OnDestroy removes one copy each.
+        // These are static events; each handler is removed before it is added, so re-running init
+        // for a reordered page keeps one copy, which OnDestroy removes.
+        PuzzleGroupManager.s_puzzle_group_completed_event -= puzzle_group_completed_listener;
         PuzzleGroupManager.s_puzzle_group_completed_event += puzzle_group_completed_listener;
+        PuzzleGroup.s_puzzle_group_timer_started -= puzzle_group_timer_started_listener;
         PuzzleGroup.s_puzzle_group_timer_started += puzzle_group_timer_started_listener;
     }
 
@@ -142,16 +145,16 @@ public class PuzzleGroupRowUI : MonoBehaviour
             platinum_button.set_show_completed_platinum_banner();
         }
 
-        // Both visibility states are captured first so buttons that were hidden are turned back
-        // off after the switch.
+        // Both visibility states are captured first so a slot whose buttons were all hidden is
+        // turned back off after the switch.
         bool gold_state = gold_button.gameObject.activeInHierarchy;
         bool platinum_state = platinum_button.gameObject.activeInHierarchy;
 
         UnityHelper.set_active_and_tag(gold_button.gameObject, platinum_records == 0);
         UnityHelper.set_active_and_tag(platinum_button.gameObject, platinum_records != 0);
 
-        if(!gold_state) { NGUITools.SetActive(gold_button.gameObject, gold_state); }
-        if(!platinum_state) { NGUITools.SetActive(platinum_button.gameObject, platinum_state); }
+        if(!gold_state && !platinum_state) { NGUITools.SetActive(gold_button.gameObject, false); }
+        if(!gold_state && !platinum_state) { NGUITools.SetActive(platinum_button.gameObject, false); }
     }
 
     public virtual void set_show_completed_banners()

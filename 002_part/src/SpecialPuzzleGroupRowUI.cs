@@ -39,10 +39,13 @@ public class SpecialPuzzleGroupRowUI : PuzzleGroupRowUI
             m_unlock_particle_effect.Clear();
         }
 
-        // Subscribed on every init call, so calling init twice on one row adds duplicate
-        // listeners.
+        // Each handler is removed before it is added, so calling init twice on one row keeps one
+        // copy.
+        PuzzleGroup.s_puzzle_group_unlocked -= puzzle_group_unlocked_listener;
         PuzzleGroup.s_puzzle_group_unlocked += puzzle_group_unlocked_listener;
+        PuzzleGroupManager.s_puzzle_group_completed_event -= puzzle_group_completed_listener;
         PuzzleGroupManager.s_puzzle_group_completed_event += puzzle_group_completed_listener;
+        PuzzleGroup.s_puzzle_group_timer_started -= puzzle_group_timer_started_listener;
         PuzzleGroup.s_puzzle_group_timer_started += puzzle_group_timer_started_listener;
     }
 
