@@ -57,9 +57,9 @@ public class PuzzleGroupUIParent : MonoBehaviour
         // Register Events
         PuzzleGroupManager.s_puzzle_completed_event += new Action<PuzzleGroup, int>(puzzle_completed_or_updated_listener);
         
-        // These lambdas are never removed, so they keep running after this object is destroyed.
-        PuzzleGroup.s_puzzle_group_platinum_records_reset += (puzzle_group) => puzzle_completed_or_updated_listener(puzzle_group);
-        PuzzleGroup.s_puzzle_group_progress_reset += (puzzle_group) => puzzle_completed_or_updated_listener(puzzle_group);
+        // These handlers are removed in OnDestroy.
+        PuzzleGroup.s_puzzle_group_platinum_records_reset += puzzle_group_reset_listener;
+        PuzzleGroup.s_puzzle_group_progress_reset += puzzle_group_reset_listener;
 
         PuzzleGroupManager.s_puzzle_group_completed_and_popup_dismissed_event += puzzle_group_completed_and_popup_dismissed_listener;
 
@@ -145,6 +145,19 @@ public class PuzzleGroupUIParent : MonoBehaviour
                 puzzle_page.PuzzleGroupRows[j].init(this.m_main_screen_reference.puzzle_group_button_clicked, (puzzle_page.PageNumber * PUZZLE_GROUPS_PER_PAGE) + j * PUZZLE_GROUPS_PER_ROW);
             }
         }
+    }
+
+    private void puzzle_group_reset_listener(PuzzleGroup puzzle_group)
+    {
+        puzzle_completed_or_updated_listener(puzzle_group);
+    }
+
+    private void OnDestroy()
+    {
+        PuzzleGroupManager.s_puzzle_completed_event -= new Action<PuzzleGroup, int>(puzzle_completed_or_updated_listener);
+        PuzzleGroup.s_puzzle_group_platinum_records_reset -= puzzle_group_reset_listener;
+        PuzzleGroup.s_puzzle_group_progress_reset -= puzzle_group_reset_listener;
+        PuzzleGroupManager.s_puzzle_group_completed_and_popup_dismissed_event -= puzzle_group_completed_and_popup_dismissed_listener;
     }
 
     private void puzzle_completed_or_updated_listener(PuzzleGroup puzzle_group, int wrong_guess_count = 0)

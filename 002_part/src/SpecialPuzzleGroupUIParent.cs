@@ -51,8 +51,8 @@ public class SpecialPuzzleGroupUIParent : PuzzleGroupUIParent
 
         //setup events
         PuzzleGroupManager.s_puzzle_completed_event += special_puzzle_completed_or_updated_listener;
-        PuzzleGroup.s_puzzle_group_platinum_records_reset += group => special_puzzle_completed_or_updated_listener(group);
-        PuzzleGroup.s_puzzle_group_progress_reset += group => special_puzzle_completed_or_updated_listener(group);
+        PuzzleGroup.s_puzzle_group_platinum_records_reset += special_puzzle_group_reset_listener;
+        PuzzleGroup.s_puzzle_group_progress_reset += special_puzzle_group_reset_listener;
         PuzzleGroupManager.s_puzzle_group_completed_and_popup_dismissed_event += special_puzzle_group_completed_and_popup_dismissed_listener;
 
         for (int i = 0; i < m_special_pages.Length && i < m_special_ui_snap_drag_panel.NumTotalPages; ++i)
@@ -104,6 +104,21 @@ public class SpecialPuzzleGroupUIParent : PuzzleGroupUIParent
                 m_special_pages[i].PuzzleGroupRows[j].init(m_main_screen_reference.puzzle_group_button_clicked, (i * 9) + (j * 3));
             }
         }
+    }
+
+    private void special_puzzle_group_reset_listener(PuzzleGroup puzzle_group)
+    {
+        special_puzzle_completed_or_updated_listener(puzzle_group);
+    }
+
+    private void OnDestroy()
+    {
+        DownloadManager4Pics.s_new_puzzle_groups_available_from_server_event -= new_groups_need_to_be_added;
+        IAPOfferUnlockPremiumSetlists.s_purchase_completed_event -= refresh_ui;
+        PuzzleGroupManager.s_puzzle_completed_event -= special_puzzle_completed_or_updated_listener;
+        PuzzleGroup.s_puzzle_group_platinum_records_reset -= special_puzzle_group_reset_listener;
+        PuzzleGroup.s_puzzle_group_progress_reset -= special_puzzle_group_reset_listener;
+        PuzzleGroupManager.s_puzzle_group_completed_and_popup_dismissed_event -= special_puzzle_group_completed_and_popup_dismissed_listener;
     }
 
     private void special_puzzle_completed_or_updated_listener(PuzzleGroup puzzle_group, int wrong_guess_count = 0)
