@@ -178,6 +178,15 @@ public class PuzzleUIManager : MonoBehaviour
 		s_instance = this;
 	}
 
+	private void OnDestroy()
+	{
+		SolutionUIManager.s_current_solution_changed_event -= update_button_availability;
+		PuzzleGroupManager.s_puzzle_group_loaded_event -= set_platinum_best_time;
+		InternalCrossPromoPopUp.on_cross_promotion_popup_completion -= on_cross_promotion_completed;
+		CrossPromo.on_cross_promo_is_available -= on_cross_promo_button_state_change;
+		Puzzle.s_platinum_puzzle_image_revealed -= platinum_puzzle_revealed_listener;
+	}
+
 	/// <summary>
 	/// Called when the scene loads. Setup the listeners and store off the depth.
 	/// </summary>
