@@ -131,7 +131,7 @@ public class SocialNetworkingManager : MonoBehaviour
             m_twitter_logging_in = true;
             GCTwitter.login();
         }
-        else
+        else if (take_screenshot || m_active_puzzle != null)
         {
             twitter_login_successful(take_screenshot);
         }
@@ -394,6 +394,11 @@ public class SocialNetworkingManager : MonoBehaviour
         }
         else
         {
+            if (m_active_puzzle == null)
+            {
+                return;
+            }
+
             message = FACEBOOK_PLATINUM_NAME;
 
             string stars_or_records = ABVariables.ALTERNATE_MAP_SCREEN.Value
