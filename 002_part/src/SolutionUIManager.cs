@@ -618,6 +618,7 @@ public class SolutionUIManager : MonoBehaviour
 
 	private void create_solution_area(string orig_solution)
 	{
+		m_error_creating_solution_area_type = CreateDisplayErrorTypes.None;
 		List<string> lines = break_into_lines_for_display(orig_solution);
 		if (lines == null)
 		{
