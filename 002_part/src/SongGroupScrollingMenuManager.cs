@@ -167,7 +167,7 @@ public class SongGroupScrollingMenuManager : ScreenScrollable
     protected virtual void OnEnable()
     {
         // Fail fast for the init-hasn't-been-called frame...
-        if(m_scrollable_base.Data == null)
+        if(m_main_screen_reference == null)
         {
             return;
         }
