@@ -82,7 +82,7 @@ public class SoundManager : MonoBehaviour
 	{
 		// Suppression is checked when the sound plays, so a delayed sound is dropped if
 		// suppression is on when its delay ends.
-		if (m_sound_array.Length == 0 || !MathHelper.within((int)play_event, 0, (int)SoundItem.SoundEnum.SOUNDS_SIZE) || SuppressSounds)
+		if (m_sound_array == null || m_sound_array.Length == 0 || !MathHelper.within((int)play_event, 0, (int)SoundItem.SoundEnum.SOUNDS_SIZE) || SuppressSounds)
 		{
 			return;
 		}
