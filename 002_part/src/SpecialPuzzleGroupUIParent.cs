@@ -128,6 +128,10 @@ public class SpecialPuzzleGroupUIParent : PuzzleGroupUIParent
             // Bounded by NumTotalPages because pages past it were never created and would be null.
             for (int i = 0; i < m_special_pages.Length && i < m_special_ui_snap_drag_panel.NumTotalPages; ++i)
             {
+                if (m_special_pages[i] == null)
+                {
+                    continue;
+                }
                 for (int j = 0; j < m_special_pages[i].PuzzleGroupRows.Length; ++j)
                 {
                     //find which ui puzzle group matches the puzzle group and update its progress
