@@ -21,9 +21,8 @@ public class ThemeWidget : MonoBehaviour {
 	private string game_object_path = string.Empty;
 
 	public void apply_theme(int index, bool broadcast_change) {
-		// Indices outside the stored colour list are ignored, so the padding loop below never adds
-		// entries.
-		if (!UnityHelper.ValidIndex<Color>(m_theme_colors, index)) {
+		// Negative indices are ignored; indices beyond the stored colour list are padded below.
+		if (index < 0) {
 			return;
 		}
 
