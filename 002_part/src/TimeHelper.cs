@@ -37,7 +37,7 @@ public class TimeHelper
 	public static int get_time_difference_in_seconds(TimeStruct binary_time)
 	{
 		// Rejoins the two 32-bit halves of a ToBinary value.
-		long binary_combined = (((long)binary_time.top_half) << 32) + binary_time.bottom_half;
+		long binary_combined = (((long)binary_time.top_half) << 32) + (uint)binary_time.bottom_half;
 
 		DateTime old = DateTime.FromBinary(binary_combined);
 		DateTime new_str = System.DateTime.Now;
@@ -49,8 +49,8 @@ public class TimeHelper
 
 	public static int get_time_difference_in_seconds(TimeStruct binary_time, TimeStruct now_time) {
 
-		long binary_combined = (((long)binary_time.top_half) << 32) + binary_time.bottom_half;
-		long binary_combined_now = (((long)now_time.top_half) << 32) + now_time.bottom_half;
+		long binary_combined = (((long)binary_time.top_half) << 32) + (uint)binary_time.bottom_half;
+		long binary_combined_now = (((long)now_time.top_half) << 32) + (uint)now_time.bottom_half;
 
 		DateTime old = System.DateTime.FromBinary(binary_combined);
 		DateTime newdt = System.DateTime.FromBinary(binary_combined_now);
@@ -77,7 +77,7 @@ public class TimeHelper
 
 	public static DateTime get_date_time_from_time_struct(TimeStruct time)
 	{
-		long binary_combined = (((long)time.top_half) << 32) + time.bottom_half;
+		long binary_combined = (((long)time.top_half) << 32) + (uint)time.bottom_half;
 			
 		DateTime new_time = DateTime.FromBinary(binary_combined);
 
