@@ -198,8 +198,9 @@ public class TutorialManager : MonoBehaviour
 							tip_set.m_tutorial_collider.SetActive(true);
 						}
 						tip_set.m_tutorial_tips[m_current_tutorial_tip].show();
-						// The handler is added again each time a tip is shown; a tip shown more
-						// than once fires it once per subscription.
+						// The handler is removed before being added, so a tip shown more than
+						// once still fires it only once per dismissal.
+						tip_set.m_tutorial_tips[m_current_tutorial_tip].m_popup_dismiss_event -= tutorial_pop_up_dismissed;
 						tip_set.m_tutorial_tips[m_current_tutorial_tip].m_popup_dismiss_event += tutorial_pop_up_dismissed;
 					}
 					else
