@@ -20,6 +20,11 @@ public class UICrossPromoIcon : MonoBehaviour
         CrossPromo.increase_campaign_impression_count(1);
     }
 
+    private void OnDestroy()
+    {
+        CrossPromo.on_cross_promo_is_available -= on_change_promotion;
+    }
+
     private void on_change_promotion(bool is_successful)
     {
         if (!is_successful)
