@@ -66,6 +66,7 @@ public class UILetterButton : UIButtonBase
    
    private State              m_state;
    private State              m_previous_state;
+   private bool               m_is_flashing = false;
 
    //Static members
    private static readonly Plane s_plane                        = new Plane() { 
@@ -116,11 +117,17 @@ public class UILetterButton : UIButtonBase
    public void set_state(State state)
    {
       // Stop incorrect display if we're changing the state
-      m_previous_state = m_state;
-      if(m_previous_state == State.Incorrect)
+      if(m_state != State.Incorrect)
+         m_previous_state = m_state;
+      else
       {
          StopCoroutine("incorrect_answer_flashing_display");
          play_solution_letter_incorrect_fx(false); 
+         if(m_is_flashing)
+         {
+            m_is_flashing = false;
+            SolutionUIManager.s_num_letters_flashing--;
+         }
       }
       
       m_state                    = state;
@@ -371,9 +378,8 @@ public class UILetterButton : UIButtonBase
    
    protected override void OnDragStart()
    {
-      // The scale is multiplied here and only restored on release, to m_original_scale. A second
+      // The scale is multiplied in on_press and only restored on release, to m_original_scale. A second
       // drag start before release would compound the multiplier.
-      m_cached_transform.localScale *= m_dragging_letter_scale_multiplier;
       on_press(true);
    }
    
@@ -401,6 +407,7 @@ public class UILetterButton : UIButtonBase
             
             if(is_pressed)
             {
+               m_cached_transform.localScale *= m_dragging_letter_scale_multiplier;
                m_last_hit_position = UICamera.lastHit.point;
             }
             else
@@ -595,6 +602,7 @@ public class UILetterButton : UIButtonBase
       // Shared counter of tiles that are flashing. It is incremented and decremented around the
       // loop.
       SolutionUIManager.s_num_letters_flashing++;
+      m_is_flashing = true;
       
       Color color = Color.red;
       float amount_alpha_to_modify_per_frame = 0.25f;
@@ -619,8 +627,9 @@ public class UILetterButton : UIButtonBase
       }
       
       //Go back to the previous state the button had
-      set_state(m_previous_state);
+      m_is_flashing = false;
       SolutionUIManager.s_num_letters_flashing--;
+      set_state(m_previous_state);
    }   
    
    // Modifier to the bounding box of our colider
