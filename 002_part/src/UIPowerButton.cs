@@ -29,8 +29,8 @@ public class UIPowerButton : UIButtonBase
       if(m_power_type == PowerBase.PowerType.None)
          return;
 
-      // When the hint cannot be bought, this opens the shop or a tutorial tip, but it does not
-      // return. The rest of the method still runs.
+      // When the hint cannot be bought, this opens the shop or a tutorial tip and
+      // returns. The rest of the method does not run.
       if (ABVariables.NEW_HINT_FLOW_ENABLED.Value)
       {
          if (!PowerManager.Instance.can_purchase_power(power_type))
@@ -39,6 +39,7 @@ public class UIPowerButton : UIButtonBase
             {
                GameUIManager.Instance.open_shop(ShopScreen.ShopPage.SpecialsShopScreen);
             }
+            return;
          }
       }
 
