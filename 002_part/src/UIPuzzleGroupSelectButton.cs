@@ -110,6 +110,12 @@ public class UIPuzzleGroupSelectButton : UIActionButtonWithInt
 		}
 	}
 	
+	void OnDestroy()
+	{
+		PuzzleGroup.s_started_loading_asset_bundle_event -= puzzle_group_download_started_listener;
+		PuzzleGroup.s_finished_loading_asset_bundle_event -= puzzle_group_download_finished_listener;
+	}
+	
 	/// <summary>
 	/// Binds the button to a group index and rebuilds every banner; it may be called again to reuse
 	/// the button for another group.
@@ -133,6 +139,7 @@ public class UIPuzzleGroupSelectButton : UIActionButtonWithInt
 		
 		// Only groups outside the game package can be downloaded, so only they need the
 		// download-start listener.
+		PuzzleGroup.s_started_loading_asset_bundle_event -= puzzle_group_download_started_listener;
 		if(!PuzzleGroup.IsIncludedInGamePackage)
 		{
 			PuzzleGroup.s_started_loading_asset_bundle_event += puzzle_group_download_started_listener;
@@ -198,7 +205,7 @@ public class UIPuzzleGroupSelectButton : UIActionButtonWithInt
 	{
 		// Reuses the completed ribbon; with any platinum record it stays shown whatever the plain
 		// completion state.
-		UnityHelper.set_active_and_tag(m_completed_ribbon, PuzzleGroup.CurrentPlatinumRecords > 0, "Untagged", "Keep Off");
+		UnityHelper.set_active_and_tag(m_completed_ribbon, PuzzleGroup.CurrentPlatinumRecords > 0 || ((PuzzleGroupManager.PuzzleGroupsUntilPlatinum > 0) && PuzzleGroup.IsPuzzleGroupComplete), "Untagged", "Keep Off");
 		
 		if(m_platinum_ribbon_label != null && PuzzleGroup.CurrentPlatinumRecords > 0)
 		{

@@ -37,6 +37,7 @@ public class UISpecialPuzzleGroupSelectButton : UIPuzzleGroupSelectButton
 			
 			set_show_download_information_banner(true);
 			
+			PuzzleGroup.s_started_loading_asset_bundle_event -= puzzle_group_download_started_listener;
 			if(!PuzzleGroup.IsIncludedInGamePackage)
 			{
 				PuzzleGroup.s_started_loading_asset_bundle_event += puzzle_group_download_started_listener;
