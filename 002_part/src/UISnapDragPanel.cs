@@ -260,7 +260,20 @@ public class UISnapDragPanel : MonoBehaviour
 		SpringPanel.Begin( m_draggable_panel.gameObject, m_first_page_local_position + Vector3.left * (m_page_offset * m_page), 13.0f, refresh );
 
 		int next_page = 2 * m_page - former_page;
-		if( MathHelper.within( next_page, 0, m_total_pages ) && !m_pages_currently_loaded.Contains( next_page ) )
+		if( Mathf.Abs( m_page - former_page ) > 1 )
+		{
+			int loaded_count = m_pages_currently_loaded.Count;
+			int first = Mathf.Max( 0, Mathf.Min( m_page - 1, m_total_pages - loaded_count ) );
+			List<int> unneeded = m_pages_currently_loaded.FindAll( loaded => loaded < first || loaded >= first + loaded_count );
+			for( int p = first, j = 0 ; p < first + loaded_count && j < unneeded.Count ; p++ )
+			{
+				if( !m_pages_currently_loaded.Contains( p ) )
+				{
+					update_pages_loaded( unneeded[j++], p );
+				}
+			}
+		}
+		else if( MathHelper.within( next_page, 0, m_total_pages ) && !m_pages_currently_loaded.Contains( next_page ) )
 		{
 			int previous_page = 2 * former_page - m_page;					
 			update_pages_loaded( previous_page,	next_page );
