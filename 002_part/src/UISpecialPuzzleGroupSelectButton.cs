@@ -172,7 +172,10 @@ public class UISpecialPuzzleGroupSelectButton : UIPuzzleGroupSelectButton
 	IEnumerator refresh_ui_on_enable()
 	{
 		yield return new WaitForEndOfFrame();
-		refresh_ui();
+		if(PuzzleGroup != null)
+		{
+			refresh_ui();
+		}
 	}
 	#endregion
 }
