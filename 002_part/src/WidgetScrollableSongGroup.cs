@@ -220,11 +220,12 @@ public class WidgetScrollableSongGroup : WidgetScrollable
 		UnityHelper.set_active_and_tag(m_download_banner, false);
 
 		PuzzleGroup puzzle_group = m_data.PuzzleGroup;
+		PuzzleGroup.s_finished_loading_asset_bundle_event -= puzzle_group_download_finished_listener;
 
 		if (!puzzle_group.IsAvailableWithoutDownload && !puzzle_group.IsCachedOnDiskOrMemory)
 		{
-			// This adds the listener again on every refresh while the group is undownloaded; it is
-			// removed only when this group finishes loading successfully.
+			// This keeps a single listener subscribed while the group is undownloaded; it is
+			// removed when this group finishes loading successfully, on refresh, or on destroy.
 			PuzzleGroup.s_finished_loading_asset_bundle_event += puzzle_group_download_finished_listener;
 			UnityHelper.set_active_and_tag(m_platinum_record_sprite.gameObject, false);
 			UnityHelper.set_active_and_tag(m_platinum_record_darkened_sprite.gameObject, false);
@@ -290,6 +291,11 @@ public class WidgetScrollableSongGroup : WidgetScrollable
 
 		// update the progress text.
 		m_progress_puzzle_number.text = puzzle_group.NumberOfPuzzlesCompleted.ToString() + " / " + puzzle_group.TotalNumberOfPuzzles;
+	}
+
+	private void OnDestroy()
+	{
+		PuzzleGroup.s_finished_loading_asset_bundle_event -= puzzle_group_download_finished_listener;
 	}
 
 	private void puzzle_group_download_finished_listener(PuzzleGroup puzzle_group, bool did_load_successfully)
