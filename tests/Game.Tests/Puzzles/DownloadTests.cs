@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests.Puzzles
 {
-	/// <summary>J17: the manifest from the content host on loopback adds groups; a group's bundle is downloaded and its puzzles created.</summary>
+	/// <summary>The manifest from the content host on loopback adds groups; a group's bundle is downloaded and its puzzles created.</summary>
 	public class DownloadTests : PuzzleTest
 	{
 		const string BUNDLES = "priteza/android/Unity_5_3_3/";

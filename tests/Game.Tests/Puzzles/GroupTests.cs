@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests.Puzzles
 {
-	/// <summary>J15 unlocking groups, J18 the out-of-puzzles notice, J16 premium packs, J20 hints bought with coins.</summary>
+	/// <summary>Unlocking groups, the out-of-puzzles notice, premium packs, hints bought with coins.</summary>
 	public class GroupTests : PuzzleTest
 	{
 		[Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests.Puzzles
 {
-	/// <summary>J14: a timed replay of a completed group earns records and a best time, saved.</summary>
+	/// <summary>A timed replay of a completed group earns records and a best time, saved.</summary>
 	public class PlatinumTests : PuzzleTest
 	{
 		/// <summary>Group 1 saved as completed, its platinum run started from the start popup.</summary>

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.Puzzles
 {
-	/// <summary>J13: each power changes the letters as it says, spends a free use or coins, and is refused when unaffordable.</summary>
+	/// <summary>Each power changes the letters as it says, spends a free use or coins, and is refused when unaffordable.</summary>
 	public class PowerTests : PuzzleTest
 	{
 		static bool changed_as_said(PowerBase.PowerType type, string before)

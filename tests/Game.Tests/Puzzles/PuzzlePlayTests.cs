@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests.Puzzles
 {
-	/// <summary>J11 choosing a group and J12 playing its puzzles, through the game scene as the program builds it.</summary>
+	/// <summary>Choosing a group and playing its puzzles, through the game scene as the program builds it.</summary>
 	public class PuzzlePlayTests : PuzzleTest
 	{
 		[Fact]

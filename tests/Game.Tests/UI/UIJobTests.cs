@@ -25,7 +25,7 @@ namespace Game.Tests.UI
 		}
 
 		[Fact]
-		public void J10_back_closes_the_top_popup_then_the_sub_screen_then_opens_the_exit_screen_whose_confirm_quits()
+		public void back_closes_the_top_popup_then_the_sub_screen_then_opens_the_exit_screen_whose_confirm_quits()
 		{
 			MainScreen main = main_screen();
 			settings_prefab();
@@ -56,7 +56,7 @@ namespace Game.Tests.UI
 		}
 
 		[Fact]
-		public void J28_the_theme_shop_opens_and_a_theme_bought_with_coins_is_selected_and_saved_and_one_the_wallet_cannot_pay_stays_locked_and_back_closes_it()
+		public void the_theme_shop_opens_and_a_theme_bought_with_coins_is_selected_and_saved_and_one_the_wallet_cannot_pay_stays_locked_and_back_closes_it()
 		{
 			int coins = PlayerResourceManager.Instance.CurrentCurrency;
 			List<Theme> list = themes(("Classic", 0, 0), ("Night", coins, 0), ("Gold", coins + 1, 0));
@@ -107,7 +107,7 @@ namespace Game.Tests.UI
 		}
 
 		[Fact]
-		public void J29_each_setting_toggled_is_saved_and_read_back()
+		public void each_setting_toggled_is_saved_and_read_back()
 		{
 			main_screen();
 			settings_prefab();
@@ -135,7 +135,7 @@ namespace Game.Tests.UI
 		}
 
 		[Fact]
-		public void J30_a_tip_set_plays_in_order_and_its_completion_is_saved()
+		public void a_tip_set_plays_in_order_and_its_completion_is_saved()
 		{
 			tutorial_prefab((TutorialManager.TutorialTipCategories.ClearPuzzle, 2, false));
 			Assert.True(PopupUIManager.Instance.show_tutorial_popup(TutorialManager.TutorialTipCategories.ClearPuzzle));
@@ -158,7 +158,7 @@ namespace Game.Tests.UI
 		}
 
 		[Fact]
-		public void J31_a_contextual_hint_is_shown_once_and_its_reward_granted()
+		public void a_contextual_hint_is_shown_once_and_its_reward_granted()
 		{
 			HintManager hints = visit_shop_hint_next();
 			puzzles_loaded(4);
@@ -183,7 +183,7 @@ namespace Game.Tests.UI
 		}
 
 		[Fact]
-		public void J34_a_sound_id_plays_its_clip_through_the_audio_source()
+		public void a_sound_id_plays_its_clip_through_the_audio_source()
 		{
 			GameObject sounds = new GameObject("SoundManager");
 			var click = new AudioClip();
@@ -197,7 +197,7 @@ namespace Game.Tests.UI
 		}
 
 		[Fact]
-		public void J19_the_HUD_shows_the_wallets_counts()
+		public void the_HUD_shows_the_wallets_counts()
 		{
 			UILabel coins = new GameObject("Coins").AddComponent<UILabel>();
 			UILabel hints = new GameObject("Hints").AddComponent<UILabel>();
