@@ -386,14 +386,14 @@ public class ABTestManager : Singleton<ABTestManager>
 	private static object get_property_value(object ab_variable_obj, string field_name, string property_name)
 	{
 		const BindingFlags search_flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-		var name_property_info = ab_variable_obj.GetType().GetProperty(property_name, search_flags);
-		if (name_property_info == null)
+		var property_info = ab_variable_obj.GetType().GetProperty(property_name, search_flags);
+		if (property_info == null)
 		{
 			return null;
 		}
 
 		object property_value = null;
-		MethodInfo getter_method_info = name_property_info.GetGetMethod(true);
+		MethodInfo getter_method_info = property_info.GetGetMethod(true);
 		if (getter_method_info != null)
 		{
 			property_value = getter_method_info.Invoke(ab_variable_obj, null);

@@ -215,11 +215,11 @@ public static class CrossPromo
 		bool app_is_installed = false;
 		// Set only in redirect_to_target_url after a store click for a campaign whose package is
 		// not alwaysshow.
-		string app_token = PlayerPrefs.GetString(DOWNLOAD_SAVE_KEY, null);
-		if(string.IsNullOrEmpty(app_token))
+		string package_name = PlayerPrefs.GetString(DOWNLOAD_SAVE_KEY, null);
+		if(string.IsNullOrEmpty(package_name))
 			return false;
 		
-		app_is_installed = MarketUtilities.is_application_installed(app_token);
+		app_is_installed = MarketUtilities.is_application_installed(package_name);
 		
 		if (app_is_installed)
 		{
@@ -491,11 +491,11 @@ public static class CrossPromo
 		// The flag is cleared before the walk so listeners never see a half-loaded campaign as
 		// ready.
 		CrossPromo.IsCrossPromotionReady = false;
-		for (int each_array_value = 0; each_array_value < ABVariables.CROSS_PROMO_CAMPAIGN_WATERFALL.Value.Length; each_array_value++)
+		for (int waterfall_index = 0; waterfall_index < ABVariables.CROSS_PROMO_CAMPAIGN_WATERFALL.Value.Length; waterfall_index++)
 		{
 			// CampaignName and the campaign URL are reassigned for every entry, so on any continue
 			// they hold the last tried campaign until the next one overwrites them.
-			CampaignName = ABVariables.CROSS_PROMO_CAMPAIGN_WATERFALL.Value[each_array_value];
+			CampaignName = ABVariables.CROSS_PROMO_CAMPAIGN_WATERFALL.Value[waterfall_index];
 			
 			if (string.IsNullOrEmpty(CampaignName))
 			{
@@ -1210,12 +1210,12 @@ public static class CrossPromo
 		}
 		
 		// which campaigns are in the currently possible crosspromo sets are kept
-		for (int each_active_campaign = 0; 
-			 each_active_campaign < ABVariables.CROSS_PROMO_CAMPAIGN_WATERFALL.Value.Length;
-			 each_active_campaign++)
+		for (int waterfall_index = 0; 
+			 waterfall_index < ABVariables.CROSS_PROMO_CAMPAIGN_WATERFALL.Value.Length;
+			 waterfall_index++)
 		{
 
-			string active_campaign_name = ABVariables.CROSS_PROMO_CAMPAIGN_WATERFALL.Value[each_active_campaign];
+			string active_campaign_name = ABVariables.CROSS_PROMO_CAMPAIGN_WATERFALL.Value[waterfall_index];
 			
 			if (string.IsNullOrEmpty(active_campaign_name))
 			{
@@ -1346,13 +1346,13 @@ public static class CrossPromo
 		
 		Dictionary<string, object> writeout_output_dictionary = new Dictionary<string, object>();
 		writeout_output_dictionary[TOP_LEVEL_JSON_NODE_NAME] = existing_complete_file_dictionary;
-		string file_factory = writeout_output_dictionary.to_json();
+		string file_contents = writeout_output_dictionary.to_json();
 	
 		try
 		{
 			if(false == Directory.Exists(CrossPromoJsonSavePath))
 				Directory.CreateDirectory(CrossPromoJsonSavePath);
-			File.WriteAllText(CrossPromoJsonSaveFile, file_factory);
+			File.WriteAllText(CrossPromoJsonSaveFile, file_contents);
 		}
 		catch(Exception )
 		{

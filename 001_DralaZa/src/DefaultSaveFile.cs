@@ -398,15 +398,15 @@ public class DefaultSaveFile : ISaveFile
 			return default_date;
 		}
 
-		long ticks=0;
-		if(!long.TryParse(str_value,out ticks))
+		long date_binary=0;
+		if(!long.TryParse(str_value,out date_binary))
 			{
 				return default_date;
 			}
 
 		try
 		{
-			return DateTime.FromBinary(ticks);
+			return DateTime.FromBinary(date_binary);
 		}
 		catch(Exception)
 		{
@@ -1041,9 +1041,7 @@ public class DefaultSaveFormatterBinary : ISaveDataFormatter<DefaultSaveFile>
 			number_of_bytes_for_keys += System.Text.Encoding.UTF8.GetByteCount(pair.Key);
 		}
 
-		int sizeofwrote = T_size;
-
-		dictionary_data = new byte[4 + (length_of_dictionary * sizeofwrote) + number_of_bytes_for_keys];
+		dictionary_data = new byte[4 + (length_of_dictionary * T_size) + number_of_bytes_for_keys];
 
 		// Copy length of dictionary
 		byte[] transient_length_of_dictionary_buffer = BitConverter.GetBytes(length_of_dictionary);
@@ -1055,8 +1053,8 @@ public class DefaultSaveFormatterBinary : ISaveDataFormatter<DefaultSaveFile>
 		{
 			// Create a 1 element array containing the element we want to copy
 			T[] transient_array_containing_value_to_copy = new T[] { values[(int) value_iterator] };
-			Buffer.BlockCopy(transient_array_containing_value_to_copy, 0, dictionary_data, value_buffer_offset, sizeofwrote);
-			value_buffer_offset += sizeofwrote;
+			Buffer.BlockCopy(transient_array_containing_value_to_copy, 0, dictionary_data, value_buffer_offset, T_size);
+			value_buffer_offset += T_size;
 		}
 
 		// Copy keys of dictionary

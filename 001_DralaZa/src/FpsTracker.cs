@@ -103,7 +103,7 @@ public class FpsTracker : MonoBehaviourSingleton<FpsTracker>
 	private int m_fps_accumulator = 0;	// Amount to add each frame
 	private int m_num_fps_updates = 0;
 
-	private float m_sample_rate_accumulator = 0.0f;
+	private float m_sample_time_accumulator = 0.0f;
 
 	private int m_min_fps = int.MaxValue;
 	private int m_max_fps = int.MinValue;
@@ -155,7 +155,7 @@ public class FpsTracker : MonoBehaviourSingleton<FpsTracker>
 		m_time_remaining -= delta_time;
 		m_time_accumulator += delta_time;
 
-		m_sample_rate_accumulator += delta_time;
+		m_sample_time_accumulator += delta_time;
 
 		m_frames++;
 
@@ -188,9 +188,9 @@ public class FpsTracker : MonoBehaviourSingleton<FpsTracker>
 			m_frames = 0;
 
 			// Check for sampling
-			if (m_sample_rate_accumulator >= FPSSampleInterval)
+			if (m_sample_time_accumulator >= FPSSampleInterval)
 			{
-				m_sample_rate_accumulator = 0.0f;
+				m_sample_time_accumulator = 0.0f;
 
 				if (on_fps_sample_event != null)
 				{

@@ -51,17 +51,17 @@ public class NetworkTime : MonoBehaviour
 		UnityEventManager.Instance.on_unity_update_event += on_unity_update_listener;
 
 		// set the default date in case we run offline before receiving the network date
-		long default_date = default(DateTime).ToBinary();
+		long date_binary = default(DateTime).ToBinary();
 		// Stored as DateTime.ToBinary text. An unparseable or invalid value falls back to
 		// default(DateTime).
-		string last_date_str = PlayerPrefs.GetString(LAST_NETWORK_CONNECT_DATE_KEY, default_date.ToString());
+		string last_date_str = PlayerPrefs.GetString(LAST_NETWORK_CONNECT_DATE_KEY, date_binary.ToString());
 		DateTime last_confirmed_date = default(DateTime);
 
-		if (long.TryParse(last_date_str, out default_date))
+		if (long.TryParse(last_date_str, out date_binary))
 		{
 			try
 			{
-				last_confirmed_date = DateTime.FromBinary(default_date);
+				last_confirmed_date = DateTime.FromBinary(date_binary);
 			}
 			catch (Exception) {}
 		}

@@ -72,9 +72,9 @@ public sealed class SaveSystemHeader
 
 		byte[] read_magic_string_bytes = new byte[magic_string_bytes.Length];
 		// Read until we have read all bytes
-		int bytes_read = magic_string_bytes.Length;
-		do { bytes_read -= stream.Read(read_magic_string_bytes, magic_string_bytes.Length - bytes_read, bytes_read); }
-		while (bytes_read > 0);
+		int bytes_to_read = magic_string_bytes.Length;
+		do { bytes_to_read -= stream.Read(read_magic_string_bytes, magic_string_bytes.Length - bytes_to_read, bytes_to_read); }
+		while (bytes_to_read > 0);
 
 		if (!read_magic_string_bytes.SequenceEqual(magic_string_bytes))
 		{
@@ -83,9 +83,9 @@ public sealed class SaveSystemHeader
 		}
 
 		byte[] version_bytes = new byte[sizeof(int)];
-		bytes_read = version_bytes.Length;
-		do { bytes_read -= stream.Read(version_bytes, version_bytes.Length - bytes_read, bytes_read); }
-		while (bytes_read > 0);
+		bytes_to_read = version_bytes.Length;
+		do { bytes_to_read -= stream.Read(version_bytes, version_bytes.Length - bytes_to_read, bytes_to_read); }
+		while (bytes_to_read > 0);
 		int read_version = BitConverter.ToInt32(version_bytes, 0);
 
 		// Seek to the end of the header in preparation for loading the rest of the data

@@ -20,12 +20,12 @@ namespace DralaZa
 		public static void read_stream_portion(Stream stream, out byte[] data, int offset, int data_size)
 		{
 			// Lengths over int.MaxValue are cut short by the int cast.
-			int stream_length = (int)(stream.Length - stream.Position);
+			int bytes_left = (int)(stream.Length - stream.Position);
 			// offset is skipped from the current position before reading. For example, with 100
 			// bytes left, offset 10 and size 90 fits, but size 91 throws.
-			if (stream_length < (data_size + offset))
+			if (bytes_left < (data_size + offset))
 			{
-				throw new ArgumentException(string.Format("Stream had {0} bytes left but tried to read {1} bytes with offset {2}", stream_length, data_size, offset));
+				throw new ArgumentException(string.Format("Stream had {0} bytes left but tried to read {1} bytes with offset {2}", bytes_left, data_size, offset));
 			}
 			
 			stream.Seek(offset, SeekOrigin.Current);
@@ -115,31 +115,31 @@ namespace DralaZa
 			}
 			
 			string temp_file_name = Path.GetFileNameWithoutExtension(path);
-			string temp_file_dir = (save_dir == null) ? string.Empty : save_dir;
+			string temp_file_path = (save_dir == null) ? string.Empty : save_dir;
 			
 			if (Path.HasExtension(path))
 			{
 				string file_extension = Path.GetExtension(path);
 				// For example, "save.dat" gets the temporary file "save_CT_TEMP_WRITE.dat" in the
 				// same folder.
-				temp_file_dir = Path.Combine(temp_file_dir, temp_file_name + "_CT_TEMP_WRITE" + file_extension);
+				temp_file_path = Path.Combine(temp_file_path, temp_file_name + SaveManager.TEMP_FILE_SUFFIX + file_extension);
 			}
 			else
 			{
-				temp_file_dir = Path.Combine(temp_file_dir, temp_file_name + "_CT_TEMP_WRITE");
+				temp_file_path = Path.Combine(temp_file_path, temp_file_name + SaveManager.TEMP_FILE_SUFFIX);
 			}
 			
 			// A leftover temporary file from an earlier run is removed first.
-			if (File.Exists(temp_file_dir))
+			if (File.Exists(temp_file_path))
 			{
-				File.Delete(temp_file_dir);
+				File.Delete(temp_file_path);
 			}
 			
 			if (write_to_temp_file)
 			{
 				try
 				{
-					using (var stream = new FileStream(temp_file_dir, FileMode.Create, FileAccess.Write))
+					using (var stream = new FileStream(temp_file_path, FileMode.Create, FileAccess.Write))
 					{
 						byte[] bytes = SaveSystemHeader.SaveHeaderBytes;
 						
@@ -156,15 +156,15 @@ namespace DralaZa
 						File.Delete(path);
 					}
 					
-					File.Move(temp_file_dir, path);
+					File.Move(temp_file_path, path);
 				}
 				finally
 				{
 					// If writing or moving fails, the partial temporary file is removed and the
 					// error still propagates.
-					if (File.Exists(temp_file_dir))
+					if (File.Exists(temp_file_path))
 					{
-						File.Delete(temp_file_dir);
+						File.Delete(temp_file_path);
 					}
 				}
 			}
