@@ -76,7 +76,7 @@ public class ABVariableFileOverrides : Singleton<ABVariableFileOverrides>
 
 			if (!string.IsNullOrEmpty(file_contents))
 			{
-				var output_variants = (Hashtable)file_contents.hash_table_from_json();
+				var output_variants = file_contents.hash_table_from_json();
 
 				if (output_variants != null)
 				{

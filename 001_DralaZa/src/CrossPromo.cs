@@ -555,8 +555,7 @@ public static class CrossPromo
 				continue;
 			}
 	
-			bool result = parse_campaign_info_json(json_file_to_check);
-			if(!result)
+			if(!parse_campaign_info_json(json_file_to_check))
 			{
 				continue;
 			}

@@ -40,7 +40,7 @@ public class DefaultSaveFormatterJSON : ISaveDataFormatter<DefaultSaveFile>
 		{
 			// Stores the decoded number, not the obscured wrapper, so the JSON holds plain values.
 			// A duplicate key makes Hashtable.Add throw.
-			int_hashtable.Add(kvp.Key, (int)kvp.Value.DecodedValue);
+			int_hashtable.Add(kvp.Key, kvp.Value.DecodedValue);
 		}
 		
 		hashtable.Add("int", int_hashtable);
@@ -48,7 +48,7 @@ public class DefaultSaveFormatterJSON : ISaveDataFormatter<DefaultSaveFile>
 		Hashtable float_hashtable = new Hashtable();
 		foreach(var kvp in data.AllFloats)
 		{
-			float_hashtable.Add(kvp.Key, (float)kvp.Value.DecodedValue);
+			float_hashtable.Add(kvp.Key, kvp.Value.DecodedValue);
 		}
 		
 		hashtable.Add("float", float_hashtable);
@@ -96,8 +96,6 @@ public class DefaultSaveFormatterJSON : ISaveDataFormatter<DefaultSaveFile>
 		var all_floats = float_hash.Cast<DictionaryEntry>().ToDictionary(kvp => kvp.Key.ToString(), kvp => new DralaZa.SaveManagerEncodedFloat(System.Convert.ToSingle(kvp.Value)));
 		var all_strings = string_hash.Cast<DictionaryEntry>().ToDictionary(kvp => kvp.Key.ToString(), kvp => kvp.Value.ToString());
 		
-		DefaultSaveFile file_data = new DefaultSaveFile(all_ints, all_floats, all_strings);
-		
-		return file_data;
+		return new DefaultSaveFile(all_ints, all_floats, all_strings);
 	}
 }

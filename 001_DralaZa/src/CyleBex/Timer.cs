@@ -84,8 +84,7 @@ namespace CyleBex
 		{
 			get
 			{
-				System.DateTime date = System.DateTime.UtcNow;
-				return date;
+				return System.DateTime.UtcNow;
 			}
 		}
 

@@ -57,7 +57,7 @@ namespace DralaZa
 		protected void encode(uint new_val)
 		{
 			// Next(1, 32) returns a value from 1 to 31; the upper bound is never returned.
-			m_rotate = (int)s_rand.Next (1, 32);
+			m_rotate = s_rand.Next (1, 32);
 			
 			// Rotates right by m_rotate, then inverts. For example, with a rotation of 4,
 			// 0x00000012 becomes 0x20000001 and then 0xDFFFFFFE.

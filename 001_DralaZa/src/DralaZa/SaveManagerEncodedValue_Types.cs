@@ -30,9 +30,7 @@ namespace DralaZa
 			{
 				// Every read re-encodes the value through decode, so reading writes to the object
 				// too.
-				int return_val = (int)decode();
-				
-				return return_val;
+				return (int)decode();
 			}
 		
 			set
@@ -82,9 +80,7 @@ namespace DralaZa
 				// The float bits are kept as a uint and reinterpreted in the same byte order they
 				// were read in, so the value is exact, including NaN and -0.
 				byte[] bytes = BitConverter.GetBytes(decode());
-				float return_val = BitConverter.ToSingle(bytes, 0);
-				
-				return return_val;
+				return BitConverter.ToSingle(bytes, 0);
 			}
 		
 			set
