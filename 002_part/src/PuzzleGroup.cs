@@ -132,10 +132,10 @@ public class PuzzleGroup : MonoBehaviour
 		}
 		try
 		{
-			string text = SaveStateExporter.get_save_file_directory() + "/" + m_special_group_name.ToLowerInvariant().Replace(" ", "_") + ".png";
+			string cached_texture_path = SaveStateExporter.get_save_file_directory() + "/" + m_special_group_name.ToLowerInvariant().Replace(" ", "_") + ".png";
 			// A cached PNG younger than two days means no download; any file-system error falls
 			// through to downloading.
-			if (File.Exists(text) && (DateTime.Now - File.GetLastWriteTime(text)).TotalDays < 2.0)
+			if (File.Exists(cached_texture_path) && (DateTime.Now - File.GetLastWriteTime(cached_texture_path)).TotalDays < 2.0)
 			{
 				return;
 			}
@@ -223,16 +223,16 @@ public class PuzzleGroup : MonoBehaviour
 
 	private void load_group()
 	{
-		string text = ((!m_is_special_pack) ? PuzzleGroupManager.PuzzlePrefabsFolder : PuzzleGroupManager.SpecialPuzzlePackPrefabsFolder) + "/";
-		text = ((!m_is_special_pack) ? (text + "Puzzles" + GroupName) : (text + "Premium" + GroupName));
-		UnityEngine.Object @object = Resources.Load(text);
-		if (@object != null)
+		string prefab_path = ((!m_is_special_pack) ? PuzzleGroupManager.PuzzlePrefabsFolder : PuzzleGroupManager.SpecialPuzzlePackPrefabsFolder) + "/";
+		prefab_path = ((!m_is_special_pack) ? (prefab_path + "Puzzles" + GroupName) : (prefab_path + "Premium" + GroupName));
+		UnityEngine.Object prefab = Resources.Load(prefab_path);
+		if (prefab != null)
 		{
-			m_puzzle_group_instantiated_prefab = UnityEngine.Object.Instantiate(@object) as GameObject;
+			m_puzzle_group_instantiated_prefab = UnityEngine.Object.Instantiate(prefab) as GameObject;
 		}
 		else
 		{
-			Debug.LogError("Failed to load " + text + "!", this);
+			Debug.LogError("Failed to load " + prefab_path + "!", this);
 		}
 		initialize_puzzles_in_group();
 	}
@@ -321,35 +321,35 @@ public class PuzzleGroup : MonoBehaviour
 		// the order is not persisted and changes on every load.
 		if (IsPlatinumMode)
 		{
-			int num = m_puzzles.Length;
+			int remaining = m_puzzles.Length;
 			System.Random random = new System.Random();
-			while (num > 1)
+			while (remaining > 1)
 			{
-				int num2 = random.Next(num--);
-				Puzzle puzzle = m_puzzles[num];
-				m_puzzles[num] = m_puzzles[num2];
-				m_puzzles[num2] = puzzle;
+				int swap_index = random.Next(remaining--);
+				Puzzle puzzle = m_puzzles[remaining];
+				m_puzzles[remaining] = m_puzzles[swap_index];
+				m_puzzles[swap_index] = puzzle;
 			}
 			return;
 		}
 		// Puzzles sort by object name first so an A/B index array maps to a stable base order.
 		Array.Sort(m_puzzles, (Puzzle x, Puzzle y) => x.name.CompareTo(y.name));
 		string key = "GroupPuzzleOrder." + (IsSpecialPack ? "Setlist" : "Group") + PuzzleGroupIdentifier;
-		int[] array = ABVariables.get_int_array(key);
+		int[] puzzle_order = ABVariables.get_int_array(key);
 		// An empty array means no A/B order applies; an invalid one leaves the name order in
 		// place.
-		if (array.Length != 0)
+		if (puzzle_order.Length != 0)
 		{
-			if (!is_variable_order_valid(array))
+			if (!is_variable_order_valid(puzzle_order))
 			{
 				return;
 			}
-			Puzzle[] array2 = new Puzzle[m_puzzles.Length];
-			for (int j = 0; j < array2.Length; j++)
+			Puzzle[] ordered_puzzles = new Puzzle[m_puzzles.Length];
+			for (int j = 0; j < ordered_puzzles.Length; j++)
 			{
-				array2[j] = m_puzzles[array[j]];
+				ordered_puzzles[j] = m_puzzles[puzzle_order[j]];
 			}
-			m_puzzles = array2;
+			m_puzzles = ordered_puzzles;
 		}
 	}
 
@@ -367,8 +367,7 @@ public class PuzzleGroup : MonoBehaviour
 		{
 			return false;
 		}
-		int[] array = variable_puzzle_order;
-		foreach (int value in array)
+		foreach (int value in variable_puzzle_order)
 		{
 			if (!MathHelper.within(value, 0, variable_puzzle_order.Length))
 			{
@@ -781,8 +780,7 @@ public class PuzzleGroup : MonoBehaviour
 	{
 		get
 		{
-			string str = "http://images.example/";
-			return str + PLATINUM_RECORDS_TO_STRING_MAPPING[CurrentPlatinumRecords] + ".png";
+			return "http://images.example/" + PLATINUM_RECORDS_TO_STRING_MAPPING[CurrentPlatinumRecords] + ".png";
 		}
 	}
 
@@ -831,12 +829,12 @@ public class PuzzleGroup : MonoBehaviour
 			// Replay starts at a random puzzle; with the shuffle, the start position varies as
 			// well as the order.
 			m_current_puzzle_index = UnityEngine.Random.Range(0, TotalNumberOfPuzzles);
-			string text = ((!m_is_special_pack) ? string.Empty : "_special");
+			string save_key_suffix = ((!m_is_special_pack) ? string.Empty : "_special");
 			// Saved at once so a restart mid-replay resumes replay mode.
-			SaveSystem.set_bool("PG_" + m_puzzle_group_identifier + "::platinum_mode" + text, IsPlatinumMode);
-			SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::platinum_records" + text, CurrentPlatinumRecords);
-			SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::previous_platinum_records" + text, PreviousPlatinumRecords);
-			SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::current_index" + text, m_current_puzzle_index);
+			SaveSystem.set_bool("PG_" + m_puzzle_group_identifier + "::platinum_mode" + save_key_suffix, IsPlatinumMode);
+			SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::platinum_records" + save_key_suffix, CurrentPlatinumRecords);
+			SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::previous_platinum_records" + save_key_suffix, PreviousPlatinumRecords);
+			SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::current_index" + save_key_suffix, m_current_puzzle_index);
 			GameUIManager.Instance.switch_to_core_screen(GameUIManager.PanelScreenTypes.PuzzleScreen, true);
 			load_puzzle_group();
 			if (PuzzleGroup.s_puzzle_group_made_platinum != null)
@@ -850,13 +848,13 @@ public class PuzzleGroup : MonoBehaviour
 	{
 		if (IsPlatinumMode)
 		{
-			string text = ((!m_is_special_pack) ? string.Empty : "_special");
+			string save_key_suffix = ((!m_is_special_pack) ? string.Empty : "_special");
 			// Abandoning a replay marks every puzzle solved again and restores the stored
 			// pre-replay records.
 			m_puzzles_status.SetAll(true);
-			CurrentPlatinumRecords = SaveSystem.get_int("PG_" + m_puzzle_group_identifier + "::previous_platinum_records" + text, 0);
+			CurrentPlatinumRecords = SaveSystem.get_int("PG_" + m_puzzle_group_identifier + "::previous_platinum_records" + save_key_suffix, 0);
 			m_completed_puzzles = TotalNumberOfPuzzles;
-			SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::platinum_records" + text, CurrentPlatinumRecords);
+			SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::platinum_records" + save_key_suffix, CurrentPlatinumRecords);
 			if (PuzzleGroup.s_puzzle_group_platinum_records_reset != null)
 			{
 				PuzzleGroup.s_puzzle_group_platinum_records_reset(this);
@@ -884,16 +882,16 @@ public class PuzzleGroup : MonoBehaviour
 			}
 			m_debug_platinum_count = -1;
 		}
-		int num = 1;
+		int records = 1;
 		for (int i = 0; i < PLATINUM_TIME_RANGES.Length; i++)
 		{
 			if (m_platinum_group_timer < (float)PLATINUM_TIME_RANGES[i])
 			{
-				num++;
+				records++;
 			}
 		}
 		// Records never drop below what the group held before the replay started.
-		CurrentPlatinumRecords = Mathf.Max(num, PreviousPlatinumRecords);
+		CurrentPlatinumRecords = Mathf.Max(records, PreviousPlatinumRecords);
 		// A best time of 0 means no replay finished yet, so the first result is taken as-is
 		// instead of Min keeping 0.
 		if (m_best_platinum_group_timer > 0f)
@@ -904,9 +902,9 @@ public class PuzzleGroup : MonoBehaviour
 		{
 			m_best_platinum_group_timer = m_platinum_group_timer;
 		}
-		string text = ((!m_is_special_pack) ? string.Empty : "_special");
-		SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::platinum_records" + text, CurrentPlatinumRecords);
-		SaveSystem.set_float("PG_" + m_puzzle_group_identifier + "::best_time" + text, m_best_platinum_group_timer);
+		string save_key_suffix = ((!m_is_special_pack) ? string.Empty : "_special");
+		SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::platinum_records" + save_key_suffix, CurrentPlatinumRecords);
+		SaveSystem.set_float("PG_" + m_puzzle_group_identifier + "::best_time" + save_key_suffix, m_best_platinum_group_timer);
 	}
 
 	public void set_puzzle_group_locked_state(bool is_locked, PuzzleGroup.GroupUnlockMethod unlock_method, int coins_spent = 0, bool load_immediate = true)
@@ -928,12 +926,12 @@ public class PuzzleGroup : MonoBehaviour
 			{
 				set_special_puzzle_pack_is_purchased(true, GroupUnlockMethod.RemoveTimersIAP);
 			}
-			string text = ((!m_is_special_pack) ? string.Empty : "_special");
-			SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::is_locked" + text, 0);
-			SaveSystem.set_bool("PG_" + m_puzzle_group_identifier + "::is_unlockable" + text, m_puzzle_unlockable);
+			string save_key_suffix = ((!m_is_special_pack) ? string.Empty : "_special");
+			SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::is_locked" + save_key_suffix, 0);
+			SaveSystem.set_bool("PG_" + m_puzzle_group_identifier + "::is_unlockable" + save_key_suffix, m_puzzle_unlockable);
 			// Clears the saved timer so a reload does not restart the countdown.
-			TimeUtility.delete_date_with_key("PG_" + m_puzzle_group_identifier + "::time_to_unlock" + text);
-			SaveSystem.delete_key("PG_" + m_puzzle_group_identifier + "::total_unlock_time" + text);
+			TimeUtility.delete_date_with_key("PG_" + m_puzzle_group_identifier + "::time_to_unlock" + save_key_suffix);
+			SaveSystem.delete_key("PG_" + m_puzzle_group_identifier + "::total_unlock_time" + save_key_suffix);
 			m_time_to_unlock = DateTime.MaxValue;
 			m_total_minutes_to_unlock = 0f;
 			if (load_immediate)
@@ -983,12 +981,12 @@ public class PuzzleGroup : MonoBehaviour
 			// groups are already near the list end.
 			if (PuzzleGroupManager.PuzzleGroupsUnlocked + 1 < PuzzleGroupManager.Instance.m_vertical_list_of_groups.Count && PuzzleGroupManager.Instance.m_vertical_list_of_groups[i] == puzzle_group)
 			{
-				int num = i + 1;
-				if (num >= PuzzleGroupManager.Instance.m_vertical_list_of_groups.Count)
+				int next_index = i + 1;
+				if (next_index >= PuzzleGroupManager.Instance.m_vertical_list_of_groups.Count)
 				{
 					break;
 				}
-				PuzzleGroupManager.Instance.m_vertical_list_of_groups[num].start_time_to_unlock_timer();
+				PuzzleGroupManager.Instance.m_vertical_list_of_groups[next_index].start_time_to_unlock_timer();
 				break;
 			}
 		}
@@ -1060,11 +1058,11 @@ public class PuzzleGroup : MonoBehaviour
 			// twice.
 			PuzzleGroup.s_puzzle_group_unlocked += puzzle_group_unlocked;
 		}
-		string text = ((!m_is_special_pack) ? string.Empty : "_special");
-		TimeUtility.save_date_with_key("PG_" + m_puzzle_group_identifier + "::time_to_unlock" + text, m_time_to_unlock);
-		SaveSystem.set_float("PG_" + m_puzzle_group_identifier + "::total_unlock_time" + text, m_total_minutes_to_unlock);
-		SaveSystem.set_bool("PG_" + m_puzzle_group_identifier + "::is_unlockable" + text, m_puzzle_unlockable);
-		SaveSystem.set_bool("PG_" + m_puzzle_group_identifier + "::timer_disabled" + text, m_timer_disabled);
+		string save_key_suffix = ((!m_is_special_pack) ? string.Empty : "_special");
+		TimeUtility.save_date_with_key("PG_" + m_puzzle_group_identifier + "::time_to_unlock" + save_key_suffix, m_time_to_unlock);
+		SaveSystem.set_float("PG_" + m_puzzle_group_identifier + "::total_unlock_time" + save_key_suffix, m_total_minutes_to_unlock);
+		SaveSystem.set_bool("PG_" + m_puzzle_group_identifier + "::is_unlockable" + save_key_suffix, m_puzzle_unlockable);
+		SaveSystem.set_bool("PG_" + m_puzzle_group_identifier + "::timer_disabled" + save_key_suffix, m_timer_disabled);
 		if (PuzzleGroup.s_puzzle_group_timer_started != null)
 		{
 			PuzzleGroup.s_puzzle_group_timer_started(this);
@@ -1090,7 +1088,7 @@ public class PuzzleGroup : MonoBehaviour
 		}
 	}
 
-	private void on_application_resume_listener(bool obj = true)
+	private void on_application_resume_listener(bool new_session = true)
 	{
 		if (try_start_file_download())
 		{
@@ -1119,7 +1117,7 @@ public class PuzzleGroup : MonoBehaviour
 		}
 	}
 
-	private void application_resume_check_timer(bool obj)
+	private void application_resume_check_timer(bool new_session)
 	{
 		// Stopped first because the app may have slept past the deadline; it is unlocked right
 		// away or the wait restarts.
@@ -1234,16 +1232,16 @@ public class PuzzleGroup : MonoBehaviour
 
 	public void save_instance_data()
 	{
-		string text = ((!m_is_special_pack) ? string.Empty : "_special");
+		string save_key_suffix = ((!m_is_special_pack) ? string.Empty : "_special");
 		// A negative identifier means init has not run, so nothing is saved or loaded under a
 		// bogus key.
 		if (m_puzzle_group_identifier >= 0)
 		{
-			SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::platinum_records" + text, CurrentPlatinumRecords);
-			SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::current_index" + text, m_current_puzzle_index);
-			SaveSystem.set_bit_array("PG_" + m_puzzle_group_identifier + "::puzzle_status" + text, m_puzzles_status);
-			TimeUtility.save_date_with_key("PG_" + m_puzzle_group_identifier + "::retry_time" + text, m_retry_delay_timer);
-			SaveSystem.set_bool("PG_" + m_puzzle_group_identifier + "::special_is_purchased" + text, m_special_pack_is_purchased);
+			SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::platinum_records" + save_key_suffix, CurrentPlatinumRecords);
+			SaveSystem.set_int("PG_" + m_puzzle_group_identifier + "::current_index" + save_key_suffix, m_current_puzzle_index);
+			SaveSystem.set_bit_array("PG_" + m_puzzle_group_identifier + "::puzzle_status" + save_key_suffix, m_puzzles_status);
+			TimeUtility.save_date_with_key("PG_" + m_puzzle_group_identifier + "::retry_time" + save_key_suffix, m_retry_delay_timer);
+			SaveSystem.set_bool("PG_" + m_puzzle_group_identifier + "::special_is_purchased" + save_key_suffix, m_special_pack_is_purchased);
 			// Only the current unsolved puzzle saves its own state.
 			if (m_puzzles != null && UnityHelper.ValidIndex(m_puzzles, m_current_puzzle_index) && !m_puzzles_status[m_current_puzzle_index])
 			{
@@ -1254,24 +1252,24 @@ public class PuzzleGroup : MonoBehaviour
 
 	public void load_instance_data()
 	{
-		string text = ((!m_is_special_pack) ? string.Empty : "_special");
+		string save_key_suffix = ((!m_is_special_pack) ? string.Empty : "_special");
 		if (m_puzzle_group_identifier >= 0)
 		{
-			IsPlatinumMode = SaveSystem.get_bool("PG_" + m_puzzle_group_identifier + "::platinum_mode" + text);
-			CurrentPlatinumRecords = SaveSystem.get_int("PG_" + m_puzzle_group_identifier + "::platinum_records" + text);
+			IsPlatinumMode = SaveSystem.get_bool("PG_" + m_puzzle_group_identifier + "::platinum_mode" + save_key_suffix);
+			CurrentPlatinumRecords = SaveSystem.get_int("PG_" + m_puzzle_group_identifier + "::platinum_records" + save_key_suffix);
 			// The old index is the default for a missing key.
-			m_current_puzzle_index = SaveSystem.get_int("PG_" + m_puzzle_group_identifier + "::current_index" + text, m_current_puzzle_index);
-			m_best_platinum_group_timer = SaveSystem.get_float("PG_" + m_puzzle_group_identifier + "::best_time" + text, m_best_platinum_group_timer);
-			m_retry_delay_timer = TimeUtility.get_date_from_key("PG_" + m_puzzle_group_identifier + "::retry_time" + text, DateTime.MinValue);
-			m_special_pack_is_purchased = SaveSystem.get_bool("PG_" + m_puzzle_group_identifier + "::special_is_purchased" + text);
+			m_current_puzzle_index = SaveSystem.get_int("PG_" + m_puzzle_group_identifier + "::current_index" + save_key_suffix, m_current_puzzle_index);
+			m_best_platinum_group_timer = SaveSystem.get_float("PG_" + m_puzzle_group_identifier + "::best_time" + save_key_suffix, m_best_platinum_group_timer);
+			m_retry_delay_timer = TimeUtility.get_date_from_key("PG_" + m_puzzle_group_identifier + "::retry_time" + save_key_suffix, DateTime.MinValue);
+			m_special_pack_is_purchased = SaveSystem.get_bool("PG_" + m_puzzle_group_identifier + "::special_is_purchased" + save_key_suffix);
 			if (!DoesGroupUnlockAutomatically)
 			{
 				// A missing key defaults to locked for groups that do not unlock automatically.
-				m_is_locked = SaveSystem.get_int("PG_" + m_puzzle_group_identifier + "::is_locked" + text, 1) == 1;
-				m_puzzle_unlockable = SaveSystem.get_bool("PG_" + m_puzzle_group_identifier + "::is_unlockable" + text);
-				m_timer_disabled = SaveSystem.get_bool("PG_" + m_puzzle_group_identifier + "::timer_disabled" + text);
+				m_is_locked = SaveSystem.get_int("PG_" + m_puzzle_group_identifier + "::is_locked" + save_key_suffix, 1) == 1;
+				m_puzzle_unlockable = SaveSystem.get_bool("PG_" + m_puzzle_group_identifier + "::is_unlockable" + save_key_suffix);
+				m_timer_disabled = SaveSystem.get_bool("PG_" + m_puzzle_group_identifier + "::timer_disabled" + save_key_suffix);
 			}
-			m_puzzles_status = SaveSystem.get_bit_array("PG_" + m_puzzle_group_identifier + "::puzzle_status" + text, 16);
+			m_puzzles_status = SaveSystem.get_bit_array("PG_" + m_puzzle_group_identifier + "::puzzle_status" + save_key_suffix, 16);
 			// The stored bit array is resized to 16, padded with false or truncated.
 			if (m_puzzles_status.Length != 16)
 			{
@@ -1293,8 +1291,8 @@ public class PuzzleGroup : MonoBehaviour
 			}
 			else if (!DoesGroupUnlockAutomatically)
 			{
-				m_time_to_unlock = TimeUtility.get_date_from_key("PG_" + m_puzzle_group_identifier + "::time_to_unlock" + text, DateTime.MaxValue);
-				m_total_minutes_to_unlock = SaveSystem.get_float("PG_" + m_puzzle_group_identifier + "::total_unlock_time" + text, m_total_minutes_to_unlock);
+				m_time_to_unlock = TimeUtility.get_date_from_key("PG_" + m_puzzle_group_identifier + "::time_to_unlock" + save_key_suffix, DateTime.MaxValue);
+				m_total_minutes_to_unlock = SaveSystem.get_float("PG_" + m_puzzle_group_identifier + "::total_unlock_time" + save_key_suffix, m_total_minutes_to_unlock);
 				if (m_time_to_unlock != DateTime.MaxValue)
 				{
 					// A deadline that passed while the app was closed unlocks at once.
@@ -1340,18 +1338,18 @@ public class PuzzleGroup : MonoBehaviour
 				// days old or can't be checked.
 				if (m_local_texture_path.Length > 0)
 				{
-					byte[] array = UnityHelper.load_file(m_local_texture_path);
-					if (array != null)
+					byte[] png_bytes = UnityHelper.load_file(m_local_texture_path);
+					if (png_bytes != null)
 					{
 						m_premium_group_select_button_texture = new Texture2D(PuzzleGroupManager.Instance.DefaultPremiumTexture.width, PuzzleGroupManager.Instance.DefaultPremiumTexture.height);
-						m_premium_group_select_button_texture.LoadImage(array);
+						m_premium_group_select_button_texture.LoadImage(png_bytes);
 					}
 					else
 					{
 						try
 						{
-							string text2 = SaveStateExporter.get_save_file_directory() + "/" + m_special_group_name.ToLowerInvariant().Replace(" ", "_") + ".png";
-							if ((DateTime.Now - File.GetLastWriteTime(text2)).TotalDays < 2.0)
+							string cached_texture_path = SaveStateExporter.get_save_file_directory() + "/" + m_special_group_name.ToLowerInvariant().Replace(" ", "_") + ".png";
+							if ((DateTime.Now - File.GetLastWriteTime(cached_texture_path)).TotalDays < 2.0)
 							{
 								SessionManager.OnApplicationResumeEvent += retry_texture_download;
 							}
