@@ -617,7 +617,7 @@ public class DebugMenu : MonoBehaviour
 				// Each pass uses the power once and stops as soon as use_power reports failure, so
 				// the count is only an upper bound on uses. The cost is zeroed again before every
 				// pass because use_power may alter currency_cost.
-				for(int i = 0; i < 14; ++i) // 14 is max used letters
+				for(int i = 0; i < PuzzleGroupManager.MAX_LETTERS_ALLOWED_IN_POOL; ++i)
 				{
 					power.currency_cost = 0;
 

@@ -123,7 +123,7 @@ public class DisplayTimer : MonoBehaviour {
     public static string build_timer(TimeSpan span) {
         if (span.TotalHours > 1.0) {
             // Days fold into hours, e.g. 1 day 2 h 3 m 4 s shows "26:03:04".
-            return string.Format("{0:D1}:{1:D2}:{2:D2}", span.Days*24 + span.Hours, span.Minutes, span.Seconds);
+            return string.Format("{0:D1}:{1:D2}:{2:D2}", span.Days*TimeHelper.HOURS_IN_A_DAY + span.Hours, span.Minutes, span.Seconds);
         }
 
         // either do it by seconds or go lower

@@ -67,7 +67,7 @@ public class ExitScreen : MonoBehaviour
 	#region Button Logic
 	void show_more_games_interstitial()
 	{
-		AdSystem4Pics.show_more_games_interstitial("MoreGamesExitScreen");
+		AdSystem4Pics.show_more_games_interstitial(AdSystem4Pics.MORE_GAMES_EXIT);
 	}
 	
 	void quit()

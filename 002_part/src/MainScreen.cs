@@ -436,7 +436,7 @@ public class MainScreen : MonoBehaviour {
 	}
 
 	private void open_playhaven() {
-		AdSystem4Pics.show_more_games_interstitial("MoreGamesMainHUD");
+		AdSystem4Pics.show_more_games_interstitial(AdSystem4Pics.MORE_GAMES_MAIN);
 	}
 
 	private void on_free_coins_button_click() {

@@ -13,7 +13,7 @@ public class NotificationUtility {
         }
         if (ideal_fire_time.Hour > maximum_fire_time.Hour) {
             // Example: 23:30 with minimum hour 9 adds 10 hours, giving 09:30 next day.
-            return ideal_fire_time.AddHours((double)(24 - ideal_fire_time.Hour + minimum_fire_time.Hour));
+            return ideal_fire_time.AddHours((double)(TimeHelper.HOURS_IN_A_DAY - ideal_fire_time.Hour + minimum_fire_time.Hour));
         }
         return ideal_fire_time;
     }

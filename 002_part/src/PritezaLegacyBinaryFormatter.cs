@@ -19,13 +19,13 @@ public sealed class PritezaLegacyBinaryFormatter : ISaveDataFormatter<DefaultSav
 		//[byte][byte][byte][byte][byte][byte][byte][byte]
 		//[byte][byte][byte][byte][byte][byte][byte][byte]
 		var header = new UInt32[4];
-		Buffer.BlockCopy(raw_bytes, 1, header, 0, 16);
+		Buffer.BlockCopy(raw_bytes, 1, header, 0, PritezaSaveHelper.FILE_HEADER_SIZE);
 		var use_encryption = Convert.ToBoolean(header[(int)PritezaSaveHelper.FileHeaderIndices.FileEncryptionIndex]);
 
 		//read the data chunk
 		//[data chunk data]
-		var raw_data_chunk = new byte[raw_bytes.Length - 17];
-		Buffer.BlockCopy(raw_bytes, 17, raw_data_chunk, 0, raw_data_chunk.Length);
+		var raw_data_chunk = new byte[raw_bytes.Length - PritezaSaveHelper.FILE_HEADER_PLUS_VERSION_SIZE];
+		Buffer.BlockCopy(raw_bytes, PritezaSaveHelper.FILE_HEADER_PLUS_VERSION_SIZE, raw_data_chunk, 0, raw_data_chunk.Length);
 
 		//decrypt the data chunk
 		if (use_encryption && !CryptoUtilities.gc_rc4_byte_decrypt(raw_data_chunk, String.Empty))

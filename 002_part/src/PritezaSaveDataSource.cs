@@ -97,12 +97,12 @@ public sealed class PritezaSaveDataSource : ISaveDataSourceSynchronous<DefaultSa
 		try
 		{
 			SaveSystemHeader header_out = null;
-			SaveFileOperations.read_file_portion_with_header(path, out data_out, out header_out, 0, 17);
+			SaveFileOperations.read_file_portion_with_header(path, out data_out, out header_out, 0, PritezaSaveHelper.FILE_HEADER_PLUS_VERSION_SIZE);
 		}
 		catch (HeaderFormatException)
 		{
 			is_legacy_file = true;
-			SaveFileOperations.read_raw_file_portion(path, out data_out, 0, 17);
+			SaveFileOperations.read_raw_file_portion(path, out data_out, 0, PritezaSaveHelper.FILE_HEADER_PLUS_VERSION_SIZE);
 		}
 
 		//parse header data from bytes
@@ -112,7 +112,7 @@ public sealed class PritezaSaveDataSource : ISaveDataSourceSynchronous<DefaultSa
 		//[byte][byte][byte][byte][byte][byte][byte][byte]
 		//[byte][byte][byte][byte][byte][byte][byte][byte]
 		var header = new UInt32[4];
-		Buffer.BlockCopy(data_out, 1, header, 0, 16);
+		Buffer.BlockCopy(data_out, 1, header, 0, PritezaSaveHelper.FILE_HEADER_SIZE);
 		var save_counter = header[(int)PritezaSaveHelper.FileHeaderIndices.FileCounterIndex];
 
 		//assemble output data

@@ -55,7 +55,7 @@ public class Puzzle : MonoBehaviour
 	/// Shared scratch buffers; every method that uses them clears them first, so they hold nothing
 	/// between calls.
 	/// </summary>
-	static		StringBuilder						s_solution_letters_sb				= new StringBuilder(14);
+	static		StringBuilder						s_solution_letters_sb				= new StringBuilder(PuzzleGroupManager.MAX_LETTERS_ALLOWED_IN_POOL);
 	static		StringBuilder						s_added_letters_sb					= new StringBuilder(13);
 	private static readonly HashSet<char> SPECIAL_CHARS_TO_PROVIDE = new HashSet<char>
 	{
@@ -85,8 +85,8 @@ public class Puzzle : MonoBehaviour
 	/// <summary>
 	/// Sized for the 14-letter pool limit; solution indices past 14 would grow or overflow these.
 	/// </summary>
-	static		BitArray							s_correct_but_not_perm_solved_letter_indices	= new BitArray(14);
-	static		List<UILetterButton>				s_buttons_with_correct_but_not_perm_solved_letters	= new List<UILetterButton>(14);
+	static		BitArray							s_correct_but_not_perm_solved_letter_indices	= new BitArray(PuzzleGroupManager.MAX_LETTERS_ALLOWED_IN_POOL);
+	static		List<UILetterButton>				s_buttons_with_correct_but_not_perm_solved_letters	= new List<UILetterButton>(PuzzleGroupManager.MAX_LETTERS_ALLOWED_IN_POOL);
 	#endregion
 	
 	private string	m_save_key_prefix = null;
@@ -172,10 +172,10 @@ public class Puzzle : MonoBehaviour
 		string[] words = m_puzzle_data.solution.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 		for (int i=0; i < words.Length; ++i)
 		{
-			if (words[i].Length > 10)
+			if (words[i].Length > PuzzleGroupManager.MAX_LENGTH_OF_WORD)
 			{
 				Debug.LogError("Puzzle (" + m_puzzle_data.solution + ") has a word (" + words[i]+ ") larger than "
-					+ 10, this.gameObject);
+					+ PuzzleGroupManager.MAX_LENGTH_OF_WORD, this.gameObject);
 			}
 		}
 		
@@ -183,8 +183,8 @@ public class Puzzle : MonoBehaviour
 		// give 11 and 11, forcing three lines.
 		for (int i=1; i < words.Length - 1; ++i)
 		{
-			if (words[i-1].Length + words[i].Length + 1 > 10
-				&& words[i].Length + words[i+1].Length + 1 > 10)
+			if (words[i-1].Length + words[i].Length + 1 > PuzzleGroupManager.MAX_LENGTH_OF_LINE
+				&& words[i].Length + words[i+1].Length + 1 > PuzzleGroupManager.MAX_LENGTH_OF_LINE)
 			{
 				Debug.LogError("Puzzle (" + m_puzzle_data.solution + ") will be put on three lines. " + 
 					words[i-1] + "+" + words[i] + "+' '=" + (words[i-1].Length + words[i].Length + 1) + ". " +
@@ -194,10 +194,10 @@ public class Puzzle : MonoBehaviour
 
 		// Special characters are shown fixed and never enter the pool, so only the remaining
 		// characters count toward the limit of 14.
-		if (m_original_solution_no_spaces.Length - m_indices_of_special_chars.Count > 14)
+		if (m_original_solution_no_spaces.Length - m_indices_of_special_chars.Count > PuzzleGroupManager.MAX_LETTERS_ALLOWED_IN_POOL)
 		{
-			int num_over_max = m_original_solution_no_spaces.Length - m_indices_of_special_chars.Count - 14;
-			Debug.LogError("Puzzle (" + m_puzzle_data.solution + ") has " + num_over_max + " char(s) over max of " + 14);
+			int num_over_max = m_original_solution_no_spaces.Length - m_indices_of_special_chars.Count - PuzzleGroupManager.MAX_LETTERS_ALLOWED_IN_POOL;
+			Debug.LogError("Puzzle (" + m_puzzle_data.solution + ") has " + num_over_max + " char(s) over max of " + PuzzleGroupManager.MAX_LETTERS_ALLOWED_IN_POOL);
 		}
 		
 		// Characters not accepted by us.
@@ -245,7 +245,7 @@ public class Puzzle : MonoBehaviour
 		// comparing the pool with the answer.
 		if (string.IsNullOrEmpty(m_jumbled_solution))
 		{
-			create_jumbled_letter_pool(14);
+			create_jumbled_letter_pool(PuzzleGroupManager.MAX_LETTERS_ALLOWED_IN_POOL);
 		}
 		else if (m_added_letters == null)
 		{	

@@ -258,7 +258,7 @@ public class PuzzleGroup : MonoBehaviour
 				Debug.LogError("failed to load Group" + GroupName + " after waiting to load!", this);
 				// Retries the signed URL request at most three times per group instance; the
 				// counter is never reset here.
-				if (m_retry_download_count++ < 3)
+				if (m_retry_download_count++ < MAX_DOWNLOAD_RETRIES)
 				{
 					DownloadManager4Pics.Instance.generate_key_for_signed_url_request(m_puzzle_group_identifier + 1, IsSpecialPack);
 				}
@@ -277,9 +277,9 @@ public class PuzzleGroup : MonoBehaviour
 				// next load re-reads and re-sorts them.
 				m_puzzles = m_puzzle_group_instantiated_prefab.GetComponentsInChildren<Puzzle>();
 				// With a wrong count, init and the finished-initialising event are both skipped.
-				if (m_puzzles.Length != 16)
+				if (m_puzzles.Length != NUM_PUZZLES_IN_GROUP)
 				{
-					Debug.LogError("number of puzzles in m_puzzles[] != " + 16 + "!", this);
+					Debug.LogError("number of puzzles in m_puzzles[] != " + NUM_PUZZLES_IN_GROUP + "!", this);
 					return;
 				}
 				sort_puzzles();
@@ -359,7 +359,7 @@ public class PuzzleGroup : MonoBehaviour
 	/// </summary>
 	private bool is_variable_order_valid(int[] variable_puzzle_order)
 	{
-		if (variable_puzzle_order.Length != 16)
+		if (variable_puzzle_order.Length != NUM_PUZZLES_IN_GROUP)
 		{
 			return false;
 		}
@@ -552,7 +552,7 @@ public class PuzzleGroup : MonoBehaviour
 	{
 		get
 		{
-			return 16;
+			return NUM_PUZZLES_IN_GROUP;
 		}
 	}
 
@@ -576,7 +576,7 @@ public class PuzzleGroup : MonoBehaviour
 	{
 		get
 		{
-			return m_completed_puzzles >= 16;
+			return m_completed_puzzles >= NUM_PUZZLES_IN_GROUP;
 		}
 	}
 
@@ -686,7 +686,7 @@ public class PuzzleGroup : MonoBehaviour
 	{
 		get
 		{
-			return m_total_minutes_to_unlock * 60f;
+			return m_total_minutes_to_unlock * TimeHelper.SECONDS_IN_A_MINUTE;
 		}
 	}
 
@@ -868,7 +868,7 @@ public class PuzzleGroup : MonoBehaviour
 		// override is consumed once.
 		if (Debug.isDebugBuild && m_debug_platinum_count > 0)
 		{
-			if (m_debug_platinum_count == 3)
+			if (m_debug_platinum_count == MAX_PLATINUM_RECORDS_PER_GROUP)
 			{
 				m_best_platinum_group_timer = (m_platinum_group_timer = 1f);
 			}
@@ -1002,8 +1002,8 @@ public class PuzzleGroup : MonoBehaviour
 				// Base 60 minutes plus 60 per group completed beyond the first: with 4 groups
 				// completed this gives 60 + 60*3 = 240 minutes, then clamped to 60..720 (12
 				// hours).
-				m_total_minutes_to_unlock = 60f + 60f * (float)(PuzzleGroupManager.PuzzleGroupsCompleted - 1);
-				m_total_minutes_to_unlock = Mathf.Clamp(m_total_minutes_to_unlock, 60f, s_max_hours_for_group_unlock_timer * 60f);
+				m_total_minutes_to_unlock = BASE_MINUTES_FOR_GROUP_UNLOCK + ADDITIONAL_MINUTES_FOR_GROUPS_COMPLETED * (float)(PuzzleGroupManager.PuzzleGroupsCompleted - 1);
+				m_total_minutes_to_unlock = Mathf.Clamp(m_total_minutes_to_unlock, BASE_MINUTES_FOR_GROUP_UNLOCK, s_max_hours_for_group_unlock_timer * TimeHelper.MINUTES_IN_AN_HOUR);
 				if (PuzzleGroupManager.Instance != null)
 				{
 					PuzzleGroup latestUnlockingPuzzleGroup = PuzzleGroupManager.Instance.LatestUnlockingPuzzleGroup;
@@ -1013,7 +1013,7 @@ public class PuzzleGroup : MonoBehaviour
 					// 600 minutes here.
 					if ((bool)latestUnlockingPuzzleGroup && latestUnlockingPuzzleGroup.TimeLeftToUnlock.TotalMinutes > (double)(latestUnlockingPuzzleGroup.TotalTimeToUnlockMinutes * 0.5f))
 					{
-						m_total_minutes_to_unlock = Mathf.Max(Mathf.Min(latestUnlockingPuzzleGroup.TotalTimeToUnlockMinutes, s_max_hours_for_group_unlock_timer * 60f) * 2f, m_total_minutes_to_unlock);
+						m_total_minutes_to_unlock = Mathf.Max(Mathf.Min(latestUnlockingPuzzleGroup.TotalTimeToUnlockMinutes, s_max_hours_for_group_unlock_timer * TimeHelper.MINUTES_IN_AN_HOUR) * UNLOCK_TIME_ADJUSTMENT, m_total_minutes_to_unlock);
 					}
 				}
 				m_time_to_unlock = DateTime.Now.AddMinutes(m_total_minutes_to_unlock);
@@ -1198,7 +1198,7 @@ public class PuzzleGroup : MonoBehaviour
 
 	public void debug_set_platinum_records(int count)
 	{
-		if (Debug.isDebugBuild && IsPlatinumMode && count > 0 && count <= 3)
+		if (Debug.isDebugBuild && IsPlatinumMode && count > 0 && count <= MAX_PLATINUM_RECORDS_PER_GROUP)
 		{
 			m_debug_platinum_count = count;
 		}
@@ -1269,11 +1269,11 @@ public class PuzzleGroup : MonoBehaviour
 				m_puzzle_unlockable = SaveSystem.get_bool("PG_" + m_puzzle_group_identifier + "::is_unlockable" + save_key_suffix);
 				m_timer_disabled = SaveSystem.get_bool("PG_" + m_puzzle_group_identifier + "::timer_disabled" + save_key_suffix);
 			}
-			m_puzzles_status = SaveSystem.get_bit_array("PG_" + m_puzzle_group_identifier + "::puzzle_status" + save_key_suffix, 16);
+			m_puzzles_status = SaveSystem.get_bit_array("PG_" + m_puzzle_group_identifier + "::puzzle_status" + save_key_suffix, NUM_PUZZLES_IN_GROUP);
 			// The stored bit array is resized to 16, padded with false or truncated.
-			if (m_puzzles_status.Length != 16)
+			if (m_puzzles_status.Length != NUM_PUZZLES_IN_GROUP)
 			{
-				m_puzzles_status.Length = 16;
+				m_puzzles_status.Length = NUM_PUZZLES_IN_GROUP;
 			}
 			for (int i = 0; i < m_puzzles_status.Length; i++)
 			{

@@ -24,7 +24,7 @@ public class PuzzleGroupUIParent : MonoBehaviour
     /// Always three pages, reused by the snap panel, which reorders them rather than making new
     /// ones.
     /// </summary>
-    protected UIPuzzlePage[] m_pages = new UIPuzzlePage[3];
+    protected UIPuzzlePage[] m_pages = new UIPuzzlePage[NUMBER_OF_PAGES];
     protected MainScreen m_main_screen_reference;
     protected bool m_finished_creating_pages = false;
     protected bool m_init_finished = false;

@@ -26,10 +26,10 @@ public class PuzzleUIManager : MonoBehaviour
 	[SerializeField] private GameObject m_display_root;
 	
 	/// <summary>Array of puzzle textures</summary>
-	[SerializeField] private UITexture[] m_texture_array = new UITexture[4];
+	[SerializeField] private UITexture[] m_texture_array = new UITexture[Puzzle.NUM_PICTURES_PER_PUZZLE];
 
 	/// <summary>Array of game object pivots, which are the buttons that the user will interact with</summary>
-	[SerializeField] private UIActionButton[] m_texture_pivots = new UIActionButton[4];
+	[SerializeField] private UIActionButton[] m_texture_pivots = new UIActionButton[Puzzle.NUM_PICTURES_PER_PUZZLE];
 	
 	/// <summary>The texture scale when the texture is "popped open"</summary>
 	[SerializeField] private Vector3 m_large_texture_scale = new Vector3(2.1f, 2.1f, 1.0f);

@@ -105,9 +105,9 @@ public class SolutionUIManager : MonoBehaviour
 	/// <summary>
 	/// init fills each pool with 14 instances, which caps solutions at 14 letters.
 	/// </summary>
-	private List<UILetterButton> m_letter_button_pool = new List<UILetterButton>(14);
+	private List<UILetterButton> m_letter_button_pool = new List<UILetterButton>(PuzzleGroupManager.MAX_LETTERS_ALLOWED_IN_POOL);
 
-	private List<UILetterSocket> m_letter_socket_pool = new List<UILetterSocket>(14);
+	private List<UILetterSocket> m_letter_socket_pool = new List<UILetterSocket>(PuzzleGroupManager.MAX_LETTERS_ALLOWED_IN_POOL);
 
 	private float m_puzzle_ui_y_offset_for_center_buttons = 41.25f;
 
@@ -123,7 +123,7 @@ public class SolutionUIManager : MonoBehaviour
 
 	private string m_solution_attempt = string.Empty;
 
-	private StringBuilder m_solution_attempt_sb = new StringBuilder(14);
+	private StringBuilder m_solution_attempt_sb = new StringBuilder(PuzzleGroupManager.MAX_LETTERS_ALLOWED_IN_POOL);
 
 	private CreateDisplayErrorTypes m_error_creating_solution_area_type;
 
@@ -131,7 +131,7 @@ public class SolutionUIManager : MonoBehaviour
 	/// Three special buttons are made up front. create_additional_special_letter_buttons_if_needed
 	/// adds more when a puzzle needs them.
 	/// </summary>
-	private List<UILetterButton> m_special_letter_button_pool = new List<UILetterButton>(3);
+	private List<UILetterButton> m_special_letter_button_pool = new List<UILetterButton>(NUM_SPARE_BUTTONS_FOR_SPECIAL_CHARS);
 
 	private int m_num_frames_waited_for_anchor_initialization;
 
@@ -249,12 +249,12 @@ public class SolutionUIManager : MonoBehaviour
 		ensure_anchors_are_initialized(anchors);
 		if (!m_are_button_pools_created)
 		{
-			for (int j = 0; j < 14; j++)
+			for (int j = 0; j < PuzzleGroupManager.MAX_LETTERS_ALLOWED_IN_POOL; j++)
 			{
 				create_and_add_to_pool(m_letter_button_prefab, m_letter_button_pool);
 				create_and_add_to_pool(m_letter_socket_prefab, m_letter_socket_pool);
 			}
-			for (int k = 0; k < 3; k++)
+			for (int k = 0; k < NUM_SPARE_BUTTONS_FOR_SPECIAL_CHARS; k++)
 			{
 				create_and_add_to_pool(m_letter_button_prefab, m_special_letter_button_pool);
 			}
@@ -373,7 +373,7 @@ public class SolutionUIManager : MonoBehaviour
 	/// </summary>
 	private IEnumerator wait_a_few_frames_for_proper_anchor_values()
 	{
-		while (m_num_frames_waited_for_anchor_initialization++ < 3)
+		while (m_num_frames_waited_for_anchor_initialization++ < NUM_FRAMES_TO_WAIT_FOR_ANCHOR_INITIALIZATION)
 		{
 			yield return new WaitForEndOfFrame();
 		}
@@ -438,7 +438,7 @@ public class SolutionUIManager : MonoBehaviour
 		{
 			// The pools hold 14 sockets, so a longer solution gets an empty layout instead of
 			// sockets.
-			if (m_solution_no_spaces.Length <= 14)
+			if (m_solution_no_spaces.Length <= PuzzleGroupManager.MAX_LETTERS_ALLOWED_IN_POOL)
 			{
 				create_solution_area(orig_solution);
 			}
@@ -939,10 +939,10 @@ public class SolutionUIManager : MonoBehaviour
 	private void letter_button_clicked_event(UILetterButton letter_button)
 	{
 		int socket_index = find_index_of_letter_socket_that_button_is_on(letter_button);
-		if (socket_index == -1)
+		if (socket_index == LETTER_BUTTON_NOT_IN_SOCKET)
 		{
 			int empty_index = find_first_empty_spot_in_solution_area();
-			if (empty_index != -1)
+			if (empty_index != NO_EMPTY_SPOT_IN_SOLUTION_AREA)
 			{
 				UILetterSocket socket = m_letter_socket_pool[empty_index];
 				set_button_into_socket_and_fire_event(letter_button, socket, UILetterButton.State.Solution, true);
@@ -1218,7 +1218,7 @@ public class SolutionUIManager : MonoBehaviour
 				return i;
 			}
 		}
-		return -1;
+		return NO_EMPTY_SPOT_IN_SOLUTION_AREA;
 	}
 
 	private int find_index_of_letter_socket_that_button_is_on(UILetterButton letter_button)
@@ -1230,13 +1230,13 @@ public class SolutionUIManager : MonoBehaviour
 				return i;
 			}
 		}
-		return -1;
+		return LETTER_BUTTON_NOT_IN_SOCKET;
 	}
 
 	private UILetterSocket find_socket_that_button_is_on(UILetterButton letter_button)
 	{
 		int index = find_index_of_letter_socket_that_button_is_on(letter_button);
-		if (index != -1)
+		if (index != LETTER_BUTTON_NOT_IN_SOCKET)
 		{
 			return m_letter_socket_pool[index];
 		}

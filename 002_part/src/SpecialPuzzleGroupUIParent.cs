@@ -21,7 +21,7 @@ public class SpecialPuzzleGroupUIParent : PuzzleGroupUIParent
         m_special_ui_snap_drag_panel = this.gameObject.GetComponent<UISnapDragPanel>();
 
         //update the number of total pages
-        m_special_ui_snap_drag_panel.NumTotalPages = Mathf.CeilToInt((float)PuzzleGroupManager.Instance.SpecialPuzzleGroupsTotal / 9);
+        m_special_ui_snap_drag_panel.NumTotalPages = Mathf.CeilToInt((float)PuzzleGroupManager.Instance.SpecialPuzzleGroupsTotal / PUZZLE_GROUPS_PER_PAGE);
 
         // Recomputes the page count and builds missing pages when new groups arrive from the
         // server.
@@ -101,7 +101,7 @@ public class SpecialPuzzleGroupUIParent : PuzzleGroupUIParent
             for (int j = 0; j < m_special_pages[i].PuzzleGroupRows.Length; ++j)
             {
                 // Three rows of three per page, e.g. page 1 row 2 starts at group 9 + 6 = 15.
-                m_special_pages[i].PuzzleGroupRows[j].init(m_main_screen_reference.puzzle_group_button_clicked, (i * 9) + (j * 3));
+                m_special_pages[i].PuzzleGroupRows[j].init(m_main_screen_reference.puzzle_group_button_clicked, (i * PUZZLE_GROUPS_PER_PAGE) + (j * PUZZLE_GROUPS_PER_ROW));
             }
         }
     }
@@ -187,7 +187,7 @@ public class SpecialPuzzleGroupUIParent : PuzzleGroupUIParent
     protected void new_groups_need_to_be_added()
     {
         //update the number of total pages
-        m_special_ui_snap_drag_panel.NumTotalPages = Mathf.CeilToInt((float)PuzzleGroupManager.Instance.SpecialPuzzleGroupsTotal / 9);
+        m_special_ui_snap_drag_panel.NumTotalPages = Mathf.CeilToInt((float)PuzzleGroupManager.Instance.SpecialPuzzleGroupsTotal / PUZZLE_GROUPS_PER_PAGE);
 
         if (gameObject.activeInHierarchy)
         {

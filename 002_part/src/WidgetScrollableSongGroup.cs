@@ -274,8 +274,8 @@ public class WidgetScrollableSongGroup : WidgetScrollable
 		UnityHelper.set_active_and_tag(m_record_fill_sprite.gameObject, puzzle_group.CurrentPlatinumRecords == 0);
 		// Worked example: with 2 platinum records the darkened record shows, and at 3 or more the
 		// full record replaces it.
-		UnityHelper.set_active_and_tag(m_platinum_record_darkened_sprite.gameObject, is_showing_platinums && puzzle_group.CurrentPlatinumRecords > 0 && puzzle_group.CurrentPlatinumRecords < 3);
-		UnityHelper.set_active_and_tag(m_platinum_record_sprite.gameObject, is_showing_platinums && puzzle_group.CurrentPlatinumRecords >= 3);
+		UnityHelper.set_active_and_tag(m_platinum_record_darkened_sprite.gameObject, is_showing_platinums && puzzle_group.CurrentPlatinumRecords > 0 && puzzle_group.CurrentPlatinumRecords < PuzzleGroup.MAX_PLATINUM_RECORDS_PER_GROUP);
+		UnityHelper.set_active_and_tag(m_platinum_record_sprite.gameObject, is_showing_platinums && puzzle_group.CurrentPlatinumRecords >= PuzzleGroup.MAX_PLATINUM_RECORDS_PER_GROUP);
 
 		// Counter i lights once there are more than i records, so 2 records light counters 0 and
 		// 1. The darkened counters below cover the rest, so each slot shows exactly one of the
