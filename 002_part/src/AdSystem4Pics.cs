@@ -32,7 +32,7 @@ public class AdSystem4Pics : MonoBehaviour
     /// MinValue means no interstitial has been shown yet, so the cooldown check passes on the first
     /// attempt.
     /// </summary>
-    private DateTime m_time_since_last_interstitial = DateTime.MinValue;
+    private DateTime m_last_interstitial_time = DateTime.MinValue;
     /// <summary>
     /// MinValue means no pause has been seen this run, so the resume delay never blocks the launch
     /// interstitial on a cold start.
@@ -83,7 +83,7 @@ public class AdSystem4Pics : MonoBehaviour
 			}
 			else
             {
-                PuzzleGroup.s_puzzle_group_unlocked += group_completed_listener;
+                PuzzleGroup.s_puzzle_group_unlocked += group_unlocked_listener;
             }
 
             // Must come before the spans below are set. determine_if_we_should_show_interstitials
@@ -105,12 +105,12 @@ public class AdSystem4Pics : MonoBehaviour
     /// Runs on each group unlock until the level is reached, then unsubscribes itself so banners
     /// are set up only once.
     /// </summary>
-    public void group_completed_listener(PuzzleGroup puzzle_group, PuzzleGroup.GroupUnlockMethod unlock_method, int coins_spent)
+    public void group_unlocked_listener(PuzzleGroup puzzle_group, PuzzleGroup.GroupUnlockMethod unlock_method, int coins_spent)
     {
         if (PuzzleGroupManager.PuzzlesCompleted >= ABVariables.BANNER_UNLOCK_LEVEL.Value)
         {
             setup_banner_ads();
-            PuzzleGroup.s_puzzle_group_unlocked -= group_completed_listener;
+            PuzzleGroup.s_puzzle_group_unlocked -= group_unlocked_listener;
         }
     }
 
@@ -200,7 +200,7 @@ public class AdSystem4Pics : MonoBehaviour
 
     private void offerwall_closed()
     {
-        //We only want to show whatever banner is available after a repper is closed
+        //We only want to show whatever banner is available after an offerwall is closed
         if (true == is_ad_disabler_purchased())
         {
             return;
@@ -424,7 +424,7 @@ public class AdSystem4Pics : MonoBehaviour
             return;
         }
 
-        if (DateTime.Now < (m_time_since_last_interstitial + TIME_BEFORE_WE_CAN_SHOW_INTERSTITIALS_AGAIN))
+        if (DateTime.Now < (m_last_interstitial_time + TIME_BEFORE_WE_CAN_SHOW_INTERSTITIALS_AGAIN))
         {
             return;
         }
@@ -435,7 +435,7 @@ public class AdSystem4Pics : MonoBehaviour
     void interstitial_shown_listener(string provider, string placement)
     {
         // The cooldown starts when an ad is actually displayed, not when it is requested.
-        m_time_since_last_interstitial = DateTime.Now;
+        m_last_interstitial_time = DateTime.Now;
 
         // Make sure to disable the Idle interstitial function from also showing an ad.
         // Do not enable, until User has interacted with the game

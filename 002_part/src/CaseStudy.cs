@@ -39,16 +39,15 @@ public class CaseStudy : MonoBehaviour
     /// </summary>
     public void init()
     {
-        Component[] all_cases = gameObject.GetComponentsInChildren<Case>();
+        Case[] all_cases = gameObject.GetComponentsInChildren<Case>();
         if (all_cases.Length == 0)
         {
             Debug.LogError(gameObject.name + ": no Case components found!");
         }
 
-        foreach( Component current_case in all_cases )
+        foreach( Case current_case in all_cases )
         {
-            Case case_study_type = current_case as Case;
-            m_all_cases.Add(case_study_type);
+            m_all_cases.Add(current_case);
         }
     }
 
@@ -228,7 +227,7 @@ public class CaseStudy : MonoBehaviour
         return null;
     }
 
-    public int get_num_case_studies()
+    public int get_num_cases()
     {
         return m_all_cases.Count;
     }

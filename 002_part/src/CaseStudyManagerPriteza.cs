@@ -36,12 +36,12 @@ public class CaseStudyManagerPriteza : CaseStudyManager
     {
         bool success = false;
 
-        CaseStudy m_case_study = CaseStudyManager.get_case_study(case_study_name);
-        if (m_case_study != null)
+        CaseStudy case_study = CaseStudyManager.get_case_study(case_study_name);
+        if (case_study != null)
         {
             for (int i = 0; i < m_all_case_studies.Length; ++i)
             {
-                if (m_all_case_studies[i] == m_case_study)
+                if (m_all_case_studies[i] == case_study)
                 {
                     success = m_all_case_studies[i].select_and_save_profile_case(case_parameter_name);
                     break;

@@ -233,31 +233,31 @@ public class DebugMenu : MonoBehaviour
 
 	private void hints_menu()
 	{
-		FunctionMenu coins_menu = new FunctionMenu(FunctionMenu.COINS_MENU);
+		FunctionMenu hints_menu = new FunctionMenu(FunctionMenu.COINS_MENU);
 		
-		coins_menu.insert_into_menu("+10 hints", delegate
+		hints_menu.insert_into_menu("+10 hints", delegate
 		{
 			add_hints(10);
 		});
 
-		coins_menu.insert_into_menu("+50 hints", delegate
+		hints_menu.insert_into_menu("+50 hints", delegate
 		{
 			add_hints(50);
 		});
 		
-		coins_menu.insert_into_menu("+100 hints", delegate
+		hints_menu.insert_into_menu("+100 hints", delegate
 		{
 			add_hints(100);
 		});
 		
-		coins_menu.insert_into_menu(MENU_SEPARATOR, null);
+		hints_menu.insert_into_menu(MENU_SEPARATOR, null);
 		
-		coins_menu.insert_into_menu("0 hints", delegate
+		hints_menu.insert_into_menu("0 hints", delegate
 		{
 			add_hints(-MonoBehaviourSingleton<PlayerResourceManager>.Instance.CurrentHints);
 		});
 		
-		open_sub_menu(coins_menu);
+		open_sub_menu(hints_menu);
 	}
 
 	private void powers_menu()
@@ -399,17 +399,17 @@ public class DebugMenu : MonoBehaviour
 
 	private void tapjoy_sale_menu()
 	{
-		FunctionMenu coin_sale_menu = new FunctionMenu("tapjoy_sale_menu");
+		FunctionMenu tapjoy_sale_menu = new FunctionMenu("tapjoy_sale_menu");
 
 		System.DateTime popup_cooldown_date = PopupTapjoySale.DateUntilCanShow.ToLocalTime();
 
-		coin_sale_menu.insert_into_menu(string.Format("Popup can show: {0} {1}", popup_cooldown_date.ToShortDateString(), popup_cooldown_date.ToLongTimeString()));
+		tapjoy_sale_menu.insert_into_menu(string.Format("Popup can show: {0} {1}", popup_cooldown_date.ToShortDateString(), popup_cooldown_date.ToLongTimeString()));
 
-		coin_sale_menu.insert_into_menu("Reset Popup Cooldown", delegate
+		tapjoy_sale_menu.insert_into_menu("Reset Popup Cooldown", delegate
 		{
 		});
 
-		open_sub_menu(coin_sale_menu);
+		open_sub_menu(tapjoy_sale_menu);
 	}
 
 	private void server_menu()
@@ -767,7 +767,7 @@ public class DebugMenu : MonoBehaviour
 
 	private void auto_complete_group(int puzzle_group_index)
 	{
-		StartCoroutine(wait_for_end_of_frame_to_complete(puzzle_group_index));
+		StartCoroutine(wait_for_group_load_to_complete(puzzle_group_index));
 	}
 
 	private void reset_group_complete_status(int puzzle_group_index)
@@ -811,10 +811,9 @@ public class DebugMenu : MonoBehaviour
 		}
 	}
 
-	private IEnumerator wait_for_end_of_frame_to_complete(int puzzle_group_index)
+	private IEnumerator wait_for_group_load_to_complete(int puzzle_group_index)
 	{
-		// A one-second wait, not the end-of-frame wait its name suggests, gives the group screen
-		// time to load before solving starts.
+		// A one-second wait gives the group screen time to load before solving starts.
 		yield return new WaitForSeconds(1f);
 
 		PuzzleGroup puzzle_group;

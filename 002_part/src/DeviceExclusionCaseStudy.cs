@@ -19,8 +19,8 @@ public class DeviceExclusionCaseStudy : CaseStudy
     {
         for (int i = 0; i < m_platforms_and_aspect_ratios_to_exclude.Length; ++i)
         {
-            PlatformAndAspectRatio platform = m_platforms_and_aspect_ratios_to_exclude[i];
-            if (platform.m_platform == Platforms.platform && platform.m_aspect_ratio == AspectRatios.GetAspectRatio())
+            PlatformAndAspectRatio excluded_pair = m_platforms_and_aspect_ratios_to_exclude[i];
+            if (excluded_pair.m_platform == Platforms.platform && excluded_pair.m_aspect_ratio == AspectRatios.GetAspectRatio())
             {
                 return false;
             }

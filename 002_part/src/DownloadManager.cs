@@ -8,14 +8,14 @@ public class DownloadManager : MonoBehaviour {
       
   private class TextureRequest
   {
-    private Action<string, Texture2D> m_text_response_handler;
+    private Action<string, Texture2D> m_texture_response_handler;
 
     protected string m_remote_url = string.Empty;
     
-    public TextureRequest(string remote_url, Action<string, Texture2D> text_response_handler)
+    public TextureRequest(string remote_url, Action<string, Texture2D> texture_response_handler)
     {
       m_remote_url = remote_url;
-      m_text_response_handler = text_response_handler;
+      m_texture_response_handler = texture_response_handler;
     }
 
     public IEnumerator get_texture_response_from_server(Action<string, Texture2D> response_handler)
@@ -55,11 +55,11 @@ public class DownloadManager : MonoBehaviour {
       }
     }
 
-    public virtual void on_response_received(string url, Texture2D text_response)
+    public virtual void on_response_received(string url, Texture2D texture_response)
     {
-      if (m_text_response_handler != null)
+      if (m_texture_response_handler != null)
       {
-        m_text_response_handler(url, text_response);
+        m_texture_response_handler(url, texture_response);
       }
       Instance.remove_texture_request_from_list(this);
     }
@@ -152,14 +152,14 @@ public class DownloadManager : MonoBehaviour {
   {
     protected string m_remote_url = string.Empty;
     private int m_bundle_version_number = 0;
-    private Action<float> m_download_progress_update_amount;
+    private Action<float> m_download_progress_update_handler;
     private Action<GameObject> m_asset_bundle_load_attempt_finished_handler;
 
     public AssetBundleRequest(string remote_url, int bundle_version, Action<float> download_progress_update_handler, Action<GameObject> asset_bundle_load_attempt_finished_handler)
     {
       m_remote_url = remote_url;
       m_bundle_version_number = bundle_version;
-      m_download_progress_update_amount = download_progress_update_handler;
+      m_download_progress_update_handler = download_progress_update_handler;
       m_asset_bundle_load_attempt_finished_handler = asset_bundle_load_attempt_finished_handler;
     }
 
@@ -189,9 +189,9 @@ public class DownloadManager : MonoBehaviour {
         float previous_progress = 0.0f;
         while (!www.isDone)
         {
-          if (m_download_progress_update_amount != null)
+          if (m_download_progress_update_handler != null)
           {
-            m_download_progress_update_amount(www.progress);
+            m_download_progress_update_handler(www.progress);
           }
 
           if (previous_progress != www.progress)
@@ -233,9 +233,9 @@ public class DownloadManager : MonoBehaviour {
           yield break;
         }
 
-        if (m_download_progress_update_amount != null)
+        if (m_download_progress_update_handler != null)
         {
-          m_download_progress_update_amount(1.0f);
+          m_download_progress_update_handler(1.0f);
         }
 
         if (response_handler != null)

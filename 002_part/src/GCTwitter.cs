@@ -9,7 +9,7 @@ using Prime31;
 public class GCTwitter : MonoBehaviour
 {
     private const string TWITTER_NAME_STRING = "Twit::login";
-    private static string s_twitter_user_id = string.Empty;
+    private static string s_twitter_user_name = string.Empty;
 
     public static event System.Action s_twitter_login_successful;
     public static event System.Action<string> s_twitter_login_failed;
@@ -17,7 +17,7 @@ public class GCTwitter : MonoBehaviour
     public void Start()
     {
         // Empty if never logged in, so a "<user>" placeholder is replaced with nothing.
-        s_twitter_user_id = PlayerPrefs.GetString(TWITTER_NAME_STRING);
+        s_twitter_user_name = PlayerPrefs.GetString(TWITTER_NAME_STRING);
 
         TwitterAndroid.init(AppIDs.TwitterConsumerKey, AppIDs.TwitterConsumerSecret, "twitterplugin");
 
@@ -33,8 +33,8 @@ public class GCTwitter : MonoBehaviour
         {
             // Takes the name from the plugin's "login successful: " message. A null message here
             // would throw.
-            s_twitter_user_id = msg.Replace("login successful: ", string.Empty);
-            PlayerPrefs.SetString(TWITTER_NAME_STRING, s_twitter_user_id);
+            s_twitter_user_name = msg.Replace("login successful: ", string.Empty);
+            PlayerPrefs.SetString(TWITTER_NAME_STRING, s_twitter_user_name);
 
             s_twitter_login_successful();
         }
@@ -76,13 +76,13 @@ public class GCTwitter : MonoBehaviour
     public static void post_to_twitter(string message)
     {
         // Every "<user>" in the text becomes the stored user name.
-        message = message.Replace("<user>", s_twitter_user_id);
+        message = message.Replace("<user>", s_twitter_user_name);
         TwitterAndroid.postStatusUpdate(message);
     }
 
     public static void post_to_twitter_with_image(string message, byte[] image)
     {
-        message = message.Replace("<user>", s_twitter_user_id);
+        message = message.Replace("<user>", s_twitter_user_name);
         TwitterAndroid.postStatusUpdate(message, image);
     }
 }

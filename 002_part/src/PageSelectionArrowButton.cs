@@ -27,9 +27,9 @@ public class PageSelectionArrowButton : MonoBehaviour
 
     // Event methods.
 
-    public void page_changed_listener(bool first_page_hit, bool prev_page_hit)
+    public void page_changed_listener(bool first_page_hit, bool final_page_hit)
     {
-        UnityHelper.set_active_and_tag(gameObject, !(m_is_prev_button && first_page_hit || m_is_next_button && prev_page_hit), "Untagged", "Keep Off");
+        UnityHelper.set_active_and_tag(gameObject, !(m_is_prev_button && first_page_hit || m_is_next_button && final_page_hit), "Untagged", "Keep Off");
     }
 
     public void ui_initialize_finished_listener()

@@ -102,10 +102,10 @@ public class PopupTapjoySale : PopupBase
 	{
 		if (PopupUIManager.Instance != null)
 		{
-			PopupError noInternetMessage = PopupUIManager.Instance.get_popup(PopupType.ErrorMessage) as PopupError;
-			if (noInternetMessage != null)
+			PopupError error_popup = PopupUIManager.Instance.get_popup(PopupType.ErrorMessage) as PopupError;
+			if (error_popup != null)
 			{
-				noInternetMessage.show(error_message);
+				error_popup.show(error_message);
 			}
 		}
 	}

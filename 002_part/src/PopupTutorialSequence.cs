@@ -12,7 +12,7 @@ public class PopupTutorialSequence : PopupTutorial
 
 	private List<UILetterButton> m_ui_letter_buttons = null;
 	private List<UILetterSocket> m_ui_letter_sockets = null;
-	private int CurrentValue { get { return m_fx_sequence_indices[Mathf.Clamp(m_current_index, 0, m_fx_sequence_indices.Length)]; } }
+	private int CurrentButtonIndex { get { return m_fx_sequence_indices[Mathf.Clamp(m_current_index, 0, m_fx_sequence_indices.Length)]; } }
 	private int m_current_index = 0;
     private Transform[] m_original_fx_parents;
 
@@ -98,7 +98,7 @@ public class PopupTutorialSequence : PopupTutorial
 		
 		m_current_index = 0;
 
-		change_to_button(CurrentValue);
+		change_to_button(CurrentButtonIndex);
 	}
 
 	/// <summary>
@@ -140,7 +140,7 @@ public class PopupTutorialSequence : PopupTutorial
 		}
 		else
 		{
-			change_to_button(CurrentValue);
+			change_to_button(CurrentButtonIndex);
 		}
 	}
 
@@ -148,7 +148,7 @@ public class PopupTutorialSequence : PopupTutorial
 	{
 		// A step counts only when the expected button lands in the socket whose index equals the
 		// step number.
-		if(socket_index == m_current_index && button == m_ui_letter_buttons[CurrentValue])
+		if(socket_index == m_current_index && button == m_ui_letter_buttons[CurrentButtonIndex])
 		{
             log_tracking_event();
 

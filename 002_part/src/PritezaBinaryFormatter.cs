@@ -41,10 +41,10 @@ public sealed class PritezaBinaryFormatter : DefaultSaveFormatterBinary
 
   public override DefaultSaveFile unformat(byte[] raw_bytes)
   {
-    uint[] extracted_bytes = new uint[4];
-    Buffer.BlockCopy(raw_bytes, 1     , extracted_bytes, 0, HEADER_SIZE);
+    uint[] header_values = new uint[4];
+    Buffer.BlockCopy(raw_bytes, 1     , header_values, 0, HEADER_SIZE);
 
-    PritezaSaveHelper.SaveFileCounter = extracted_bytes[3] + 1;
+    PritezaSaveHelper.SaveFileCounter = header_values[3] + 1;
 
     // Strip out the header data (may need to be updated if header ever changes sizes)
     byte[] stripped_data = new byte[raw_bytes.Length - (HEADER_SIZE + sizeof(byte))];

@@ -1524,21 +1524,21 @@ public class PuzzleGroupManager : MonoBehaviour
 	
 	public int get_total_no_timer_groups()
 	{
-		int group_index = 0;
+		int num_no_timer_groups = 0;
 		// This assumes a time gate setup exists. It counts the leading zero entries only:
 		// "0,0,5,0" gives 2.
 		foreach (float required_minutes in m_required_minutes_per_group)
 		{
 			if (required_minutes == 0)
 			{
-				group_index++;
+				num_no_timer_groups++;
 			}
 			else
 			{
 				break;
 			}
 		}
-		return group_index;
+		return num_no_timer_groups;
 	}
 	
 	public void unlock_all_groups()

@@ -6,7 +6,7 @@ public class SequentialSoundItem : SoundItem
 
     AudioClip m_current_sound = null;
 
-    int i = 0;
+    int m_next_clip_index = 0;
 
     #region ABSTRACT METHODS
     /// <summary>
@@ -14,13 +14,13 @@ public class SequentialSoundItem : SoundItem
     /// </summary>
     protected override AudioClip get_audio_clip()
     {
-        if(i >= m_sound_files.Length)
+        if(m_next_clip_index >= m_sound_files.Length)
         {
-            i = 0;
+            m_next_clip_index = 0;
         }
         if (m_sound_files.Length > 0)
         {
-            m_current_sound = m_sound_files[i++];
+            m_current_sound = m_sound_files[m_next_clip_index++];
             return m_current_sound;
         }
 

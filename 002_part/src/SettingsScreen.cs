@@ -28,14 +28,13 @@ public class SettingsScreen : MonoBehaviour
 				m_version_number_labels[i].text = "V" + app_version_str + "." + app_revision_str;
 			}
 		}
-		bool is_default_layout = true;
 		// Amazon builds keep the default layout; all other platforms keep the more-games layout.
 		// The other one is destroyed below.
-		is_default_layout = !Platforms.IsAmazon;
+		bool use_more_games_layout = !Platforms.IsAmazon;
 		update_facebook_button();
 		GCFacebookManager.on_login_complete_event += update_facebook_button;
 		GCFacebookManager.on_logout_complete_event += update_facebook_button;
-		Object.DestroyImmediate(is_default_layout ? m_default_layout : m_more_games_layout);
+		Object.DestroyImmediate(use_more_games_layout ? m_default_layout : m_more_games_layout);
 	}
 
 	private void OnEnable()

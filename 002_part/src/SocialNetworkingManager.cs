@@ -31,7 +31,7 @@ public class SocialNetworkingManager : MonoBehaviour
 
     private const string GAME_NAME_PRITEZA = "4 Pics 1 Song";
 
-    private PuzzleGroup m_active_puzzle = null;
+    private PuzzleGroup m_active_puzzle_group = null;
 
     private bool m_twitter_logging_in = false;
     private bool m_attempting_facebook_action = false;
@@ -100,15 +100,15 @@ public class SocialNetworkingManager : MonoBehaviour
 
         if (post_group != null)
         {
-            m_active_puzzle = post_group;
+            m_active_puzzle_group = post_group;
         }
         else if (PuzzleGroupManager.Instance.LastPuzzleGroupCompleted != null)
         {
-            m_active_puzzle = PuzzleGroupManager.Instance.LastPuzzleGroupCompleted;
+            m_active_puzzle_group = PuzzleGroupManager.Instance.LastPuzzleGroupCompleted;
         }
         else
         {
-            m_active_puzzle = null;
+            m_active_puzzle_group = null;
         }
 
         if (!GCTwitter.is_logged_in())
@@ -118,7 +118,7 @@ public class SocialNetworkingManager : MonoBehaviour
                 GCTwitter.s_twitter_login_successful += twitter_login_with_screenshot;
                 GCTwitter.s_twitter_login_failed += twitter_login_failed_with_screenshot;
             }
-            else if (m_active_puzzle != null)
+            else if (m_active_puzzle_group != null)
             {
                 GCTwitter.s_twitter_login_successful += twitter_login_without_screenshot;
                 GCTwitter.s_twitter_login_failed += twitter_login_failed_without_screenshot;
@@ -131,7 +131,7 @@ public class SocialNetworkingManager : MonoBehaviour
             m_twitter_logging_in = true;
             GCTwitter.login();
         }
-        else if (take_screenshot || m_active_puzzle != null)
+        else if (take_screenshot || m_active_puzzle_group != null)
         {
             twitter_login_successful(take_screenshot);
         }
@@ -177,9 +177,9 @@ public class SocialNetworkingManager : MonoBehaviour
                 // "I got [X] [Records/Stars] in group [Y]! Can you beat my best time of [ZZ:ZZ]? <MARKETPLACELINK> #4pics1song";
                 tweet = string.Format(TWITTER_STRING_SOCIAL_BRAG,
                 stars_or_records,
-                    PuzzleGroup.PLATINUM_RECORDS_TO_STRING_MAPPING[m_active_puzzle.CurrentPlatinumRecords].ToLower(), // x
-                    m_active_puzzle.GroupName, // y
-                    TimeHelper.format_time_without_hours(m_active_puzzle.BestPlatinumTime), // ZZ:ZZ
+                    PuzzleGroup.PLATINUM_RECORDS_TO_STRING_MAPPING[m_active_puzzle_group.CurrentPlatinumRecords].ToLower(), // x
+                    m_active_puzzle_group.GroupName, // y
+                    TimeHelper.format_time_without_hours(m_active_puzzle_group.BestPlatinumTime), // ZZ:ZZ
                     string.Empty,
                     string.Empty
                     );
@@ -259,9 +259,9 @@ public class SocialNetworkingManager : MonoBehaviour
 
         string tweet = string.Format(TWITTER_STRING_SOCIAL_BRAG,
             stars_or_records,
-            PuzzleGroup.PLATINUM_RECORDS_TO_STRING_MAPPING[m_active_puzzle.CurrentPlatinumRecords].ToLower(), // x
-            m_active_puzzle.GroupName, // y
-            TimeHelper.format_time_without_hours(m_active_puzzle.BestPlatinumTime), // ZZ:ZZ
+            PuzzleGroup.PLATINUM_RECORDS_TO_STRING_MAPPING[m_active_puzzle_group.CurrentPlatinumRecords].ToLower(), // x
+            m_active_puzzle_group.GroupName, // y
+            TimeHelper.format_time_without_hours(m_active_puzzle_group.BestPlatinumTime), // ZZ:ZZ
             MarketPlaceLink,
             HASHTAG_PRITEZA
             );
@@ -288,15 +288,15 @@ public class SocialNetworkingManager : MonoBehaviour
 
         if (post_group != null)
         {
-            m_active_puzzle = post_group;
+            m_active_puzzle_group = post_group;
         }
         else if (PuzzleGroupManager.Instance.LastPuzzleGroupCompleted != null)
         {
-            m_active_puzzle = PuzzleGroupManager.Instance.LastPuzzleGroupCompleted;
+            m_active_puzzle_group = PuzzleGroupManager.Instance.LastPuzzleGroupCompleted;
         }
         else
         {
-            m_active_puzzle = null;
+            m_active_puzzle_group = null;
         }
 
         if (!GameUIManager.Instance.is_internet_available())
@@ -394,7 +394,7 @@ public class SocialNetworkingManager : MonoBehaviour
         }
         else
         {
-            if (m_active_puzzle == null)
+            if (m_active_puzzle_group == null)
             {
                 return;
             }
@@ -408,14 +408,14 @@ public class SocialNetworkingManager : MonoBehaviour
 
             description = string.Format(TWITTER_STRING_SOCIAL_BRAG,
                 stars_or_records,
-                PuzzleGroup.PLATINUM_RECORDS_TO_STRING_MAPPING[m_active_puzzle.CurrentPlatinumRecords].ToLower(), // x
-                m_active_puzzle.GroupName, // y
-                TimeHelper.format_time_without_hours(m_active_puzzle.BestPlatinumTime), // ZZ:ZZ
+                PuzzleGroup.PLATINUM_RECORDS_TO_STRING_MAPPING[m_active_puzzle_group.CurrentPlatinumRecords].ToLower(), // x
+                m_active_puzzle_group.GroupName, // y
+                TimeHelper.format_time_without_hours(m_active_puzzle_group.BestPlatinumTime), // ZZ:ZZ
                 string.Empty,
                 string.Empty
             );
 
-            fb_image_url = m_active_puzzle.PlatinumFacebookImageURL;
+            fb_image_url = m_active_puzzle_group.PlatinumFacebookImageURL;
         }
 
         GCFacebookManager.on_feed_post_successful_event += facebook_post_complete;

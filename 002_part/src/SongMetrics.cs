@@ -86,7 +86,7 @@ public class SongMetrics : MonoBehaviour
         // IAPManager.Instance must already exist at this point.
         GameUIManager.s_game_ui_manager_has_inited += game_ui_manager_has_inited_listener;
         GameUIManager.s_switch_main_panels_event += switch_main_panels_event_listener;
-        GameUIManager.s_sub_screen_deactivated_event += sub_screen_deactivated_event;
+        GameUIManager.s_sub_screen_deactivated_event += sub_screen_deactivated_listener;
         ShopScreen.s_shop_screen_activated += shop_screen_activated_listener;
         PlayerResourceManager.s_coins_gained_event += coins_gained_event_listener;
         PlayerResourceManager.s_coins_spent_event += coins_spent_event_listener;
@@ -115,9 +115,9 @@ public class SongMetrics : MonoBehaviour
         ButtonMetricsCall.on_button_pressed_event += button_pressed_listener;
         PopupTutorial.s_tutorial_metric_event += tutorial_metric_event_listener;
         SongAdLogic.s_on_group_unlocked_event += on_video_group_unlocked_event_listener;
-        PopupRateUs.s_rate_us_dismissed_event += s_rate_us_dismissed_listener;
-        PopupRateUs.s_rate_us_clicked_event += s_rate_us_clicked_listener;
-        PopupRateUs.s_rate_us_dont_ask_clicked_event += s_rate_us_dont_ask_clicked_listener;
+        PopupRateUs.s_rate_us_dismissed_event += rate_us_dismissed_listener;
+        PopupRateUs.s_rate_us_clicked_event += rate_us_clicked_listener;
+        PopupRateUs.s_rate_us_dont_ask_clicked_event += rate_us_dont_ask_clicked_listener;
     }
     //=========================================================
     //=========================================================
@@ -190,7 +190,7 @@ public class SongMetrics : MonoBehaviour
     }
     //=========================================================
     //=========================================================
-    private void sub_screen_deactivated_event(GameUIManager.PanelScreenTypes screen)
+    private void sub_screen_deactivated_listener(GameUIManager.PanelScreenTypes screen)
     {
         if(screen == GameUIManager.PanelScreenTypes.ShopSubScreen)
         {
@@ -270,42 +270,42 @@ public class SongMetrics : MonoBehaviour
     }
     //=========================================================
     //=========================================================
-    private void coins_gained_event_listener(int balance_before_gained, PlayerResourceManager.CurrencyGainSource currency_gained)
+    private void coins_gained_event_listener(int balance_before_gained, PlayerResourceManager.CurrencyGainSource currency_gain_source)
     {
         track(new MetricEventData("Earned", CATEGORY_RESOURCES, CATEGORY_COINS, new Dictionary<string, string>
         {
-            { PARAM_TYPE, currency_gained.ToString() },
+            { PARAM_TYPE, currency_gain_source.ToString() },
             { PARAM_BALANCE, balance_before_gained.ToString() }
         }), MetricsLevel.AMPLITUDE);
     }
     //=========================================================
     //=========================================================
-    private void coins_spent_event_listener(int balance_before_spent, PlayerResourceManager.CurrencySpendSource currency_spent)
+    private void coins_spent_event_listener(int balance_before_spent, PlayerResourceManager.CurrencySpendSource currency_spend_source)
     {
         track(new MetricEventData("Spent", CATEGORY_RESOURCES, CATEGORY_COINS, new Dictionary<string, string>
         {
-            { PARAM_TYPE, currency_spent.ToString() },
+            { PARAM_TYPE, currency_spend_source.ToString() },
             { PARAM_BALANCE, balance_before_spent.ToString() },
             { PARAM_COIN_SALE_ACTIVE, SalesManager.Instance.is_sale_active(SalesManager.SaleType.CoinSale).ToString() }
         }), MetricsLevel.AMPLITUDE);
     }
     //=========================================================
     //=========================================================
-    private void hints_gained_event_listener(int balance_before_gained, PlayerResourceManager.HintGainSource hint_gained)
+    private void hints_gained_event_listener(int balance_before_gained, PlayerResourceManager.HintGainSource hint_gain_source)
     {
         track(new MetricEventData("Earned", CATEGORY_RESOURCES, CATEGORY_HINTS, new Dictionary<string, string>
         {
-            { PARAM_TYPE, hint_gained.ToString() },
+            { PARAM_TYPE, hint_gain_source.ToString() },
             { PARAM_BALANCE, balance_before_gained.ToString() }
         }), MetricsLevel.AMPLITUDE);
     }
     //=========================================================
     //=========================================================
-    private void hints_spent_event_listener(int balance_before_spent, PlayerResourceManager.HintSpendSource hint_spent)
+    private void hints_spent_event_listener(int balance_before_spent, PlayerResourceManager.HintSpendSource hint_spend_source)
     {
         track(new MetricEventData("Spent", CATEGORY_RESOURCES, CATEGORY_HINTS, new Dictionary<string, string>
         {
-            { PARAM_TYPE, hint_spent.ToString() },
+            { PARAM_TYPE, hint_spend_source.ToString() },
             { PARAM_BALANCE, balance_before_spent.ToString() },
             { PARAM_COIN_SALE_ACTIVE, SalesManager.Instance.is_sale_active(SalesManager.SaleType.CoinSale).ToString() }
         }), MetricsLevel.AMPLITUDE);
@@ -668,7 +668,7 @@ public class SongMetrics : MonoBehaviour
     }
     //=========================================================
     //=========================================================
-    void s_rate_us_dismissed_listener()
+    void rate_us_dismissed_listener()
     {
         track(new MetricEventData(
                                     "Complete",
@@ -681,7 +681,7 @@ public class SongMetrics : MonoBehaviour
     }
     //=========================================================
     //=========================================================
-    void s_rate_us_clicked_listener()
+    void rate_us_clicked_listener()
     {
         track(new MetricEventData(
                                     "Complete",
@@ -694,7 +694,7 @@ public class SongMetrics : MonoBehaviour
     }
     //=========================================================
     //=========================================================
-    void s_rate_us_dont_ask_clicked_listener()
+    void rate_us_dont_ask_clicked_listener()
     {
         track(new MetricEventData(
                                     "Complete",

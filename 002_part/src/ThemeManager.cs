@@ -189,7 +189,7 @@ public class ThemeManager : MonoBehaviour {
             if (ABVariables.THEMES_SYSTEM_ENABLED.Value != 0)
             {
                 // Unlock announcements only run when the themes system is switched on.
-                PopupUIManager.s_popup_dismiss_event += puzzle_group_completed_listener;
+                PopupUIManager.s_popup_dismiss_event += popup_dismissed_listener;
             }
         }
 		for (int i = 0;i < m_themes.Count;++i) {
@@ -197,7 +197,7 @@ public class ThemeManager : MonoBehaviour {
 		}
 	}
 	
-	private void puzzle_group_completed_listener(PopupBase popup) {
+	private void popup_dismissed_listener(PopupBase popup) {
 		if (popup.popup_type == PopupBase.PopupType.PlatinumStartOrFinish) {
 			// Once the all-themes offer has been bought, no unlock messages are shown.
 			if (m_iap_purchased) {
@@ -232,8 +232,8 @@ public class ThemeManager : MonoBehaviour {
 		set {
 			m_current_theme = value;
 		    // Setting the theme rebuilds the background on every registered anchor.
-		    for (int theme = 0; theme < m_background_anchors.Count; ++theme) {
-		        m_current_theme.load_background(m_background_anchors[theme]);
+		    for (int i = 0; i < m_background_anchors.Count; ++i) {
+		        m_current_theme.load_background(m_background_anchors[i]);
 		    }
 		}
 	}

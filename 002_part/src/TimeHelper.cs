@@ -27,9 +27,9 @@ public class TimeHelper
 	{
 		// new DateTime uses the local time by default (.Now)
 		DateTime old = new DateTime(year, month, day, hour, minutes, seconds);
-		DateTime new_str = System.DateTime.Now;
+		DateTime now = System.DateTime.Now;
 
-		System.TimeSpan time_diff = new_str - old;
+		System.TimeSpan time_diff = now - old;
 
 		return (int)time_diff.TotalSeconds;
 	}
@@ -40,9 +40,9 @@ public class TimeHelper
 		long binary_combined = (((long)binary_time.top_half) << 32) + (uint)binary_time.bottom_half;
 
 		DateTime old = DateTime.FromBinary(binary_combined);
-		DateTime new_str = System.DateTime.Now;
+		DateTime now = System.DateTime.Now;
 
-		System.TimeSpan time_diff = new_str - old;
+		System.TimeSpan time_diff = now - old;
 
 		return (int)time_diff.TotalSeconds;
 	}
@@ -79,9 +79,7 @@ public class TimeHelper
 	{
 		long binary_combined = (((long)time.top_half) << 32) + (uint)time.bottom_half;
 			
-		DateTime new_time = DateTime.FromBinary(binary_combined);
-
-		return new_time;
+		return DateTime.FromBinary(binary_combined);
 	}
 
 	public static TimeStruct get_midnight_tomorrow()
