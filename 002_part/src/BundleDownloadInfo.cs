@@ -67,9 +67,7 @@ public class BundleDownloadInfo {
 
 		root_node.Add(RootNodeName, info_objects);
 
-		string serialized_data = JSONUtility.encode_json(root_node);
-
-		return serialized_data;
+		return JSONUtility.encode_json(root_node);
 	} // serialize_data_to_json()
 
 	public void update_latest_downloadable_group() {

@@ -134,8 +134,7 @@ public class CoinRegenTimer : CoinRegenBase
 
         // Range(int, int) excludes the maximum, so the offset is -5 to 4. A bucket of 50 yields 45
         // to 54.
-        int range = UnityEngine.Random.Range(-5, 5);
-        reward_amount += range;
+        reward_amount += UnityEngine.Random.Range(-5, 5);
 
         // A non-positive result falls back to bucket A's default minus 6.
         if(reward_amount <= 0)

@@ -61,7 +61,6 @@ public class PopupPlatinumCompleteSubLayout : MonoBehaviour {
 	/// false.
 	/// </summary>
 	public bool init(bool show, PuzzleGroup puzzle_group, bool end_of_group) {
-		bool results = true;
 		if(!show)
 		{
 			gameObject.SetActive(false);
@@ -72,9 +71,9 @@ public class PopupPlatinumCompleteSubLayout : MonoBehaviour {
 
 		if(end_of_group)
 		{
-			// results is always true here, so this reads as "show records unless the alternate map
-			// is on without the vertical menu", the exact complement of the stars parent below.
-			m_records_parent.SetActive(!ABVariables.ALTERNATE_MAP_SCREEN.Value || ABVariables.VERTICAL_MAIN_MENU_ENABLED.Value == results);
+			// Records show unless the alternate map is on without the vertical menu, the exact
+			// complement of the stars parent below.
+			m_records_parent.SetActive(!ABVariables.ALTERNATE_MAP_SCREEN.Value || ABVariables.VERTICAL_MAIN_MENU_ENABLED.Value);
 			m_stars_parent.SetActive(ABVariables.ALTERNATE_MAP_SCREEN.Value && !ABVariables.VERTICAL_MAIN_MENU_ENABLED.Value);
 			if(m_description_label != null)
 			{
@@ -164,7 +163,7 @@ public class PopupPlatinumCompleteSubLayout : MonoBehaviour {
 
 			else
 			{
-				m_records_parent.SetActive(!ABVariables.ALTERNATE_MAP_SCREEN.Value || ABVariables.VERTICAL_MAIN_MENU_ENABLED.Value == results);
+				m_records_parent.SetActive(!ABVariables.ALTERNATE_MAP_SCREEN.Value || ABVariables.VERTICAL_MAIN_MENU_ENABLED.Value);
 				m_stars_parent.SetActive(ABVariables.ALTERNATE_MAP_SCREEN.Value && !ABVariables.VERTICAL_MAIN_MENU_ENABLED.Value);
 				if(m_description_label != null)
 				{
@@ -234,9 +233,7 @@ public class PopupPlatinumCompleteSubLayout : MonoBehaviour {
 	public void update_timer_text(float time_remaining, PuzzleGroup puzzle_group) {
 		if(m_retry_timer_label != null && puzzle_group == m_puzzle_group)
 		{
-			string output = TimeHelper.format_time_without_hours(time_remaining);
-
-			m_retry_timer_label.text = output;
+			m_retry_timer_label.text = TimeHelper.format_time_without_hours(time_remaining);
 		}
 	}
 

@@ -17,8 +17,7 @@ public class PopupSale : PopupBase {
 		}
 		m_sale_offer = SalesManager.CurrentSaleOffer;
 
-		string tmp = m_sale_offer.Price;
-		m_price_label.text = tmp + "!";
+		m_price_label.text = m_sale_offer.Price + "!";
 
         var consumables = m_sale_offer.consumable_info;
         // This value is overwritten, since TryGetValue sets its out value to the default even on

@@ -161,9 +161,7 @@ public class PopupSpecialIAP : PopupBase
 	/// </summary>
 	private void fill_in_price_information()
 	{
-		string price_as_string = s_iap_offer.Price;
-		
-		m_price_labels[IAP_TO_PRICE_LABEL_MAPPINGS[s_iap_offer.Name]].text = price_as_string + "!";
+		m_price_labels[IAP_TO_PRICE_LABEL_MAPPINGS[s_iap_offer.Name]].text = s_iap_offer.Price + "!";
 	}
 
 	/// <summary>

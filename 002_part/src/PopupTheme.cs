@@ -36,7 +36,6 @@ public class PopupTheme : PopupBase {
 	/// whether its coin price can be paid.
 	/// </summary>
 	public void show(string message, Theme theme, bool goto_theme_shop) {
-		bool SHOW_BUY_COINS = true;
 		show();
 		m_theme_ref = theme;
 		m_message_label.text = message;
@@ -59,8 +58,7 @@ public class PopupTheme : PopupBase {
 			m_title_label.text = theme.Name;
 			Theme.State state = m_theme_ref.get_state();
 			bool can_buy = PlayerResourceManager.Instance.can_spend_currency_amount(m_theme_ref.Price);
-			// SHOW_BUY_COINS is always true, so this reads as buyable and affordable.
-			m_confirm_button.SetActive(state == Theme.State.Buyable && can_buy == SHOW_BUY_COINS);
+			m_confirm_button.SetActive(state == Theme.State.Buyable && can_buy);
 			m_coins_button.SetActive(state == Theme.State.Buyable && !can_buy);
 			m_locked_button.SetActive(false);
 			if (m_iap_purchase_button != null) {

@@ -830,9 +830,7 @@ public class Puzzle : MonoBehaviour
 	{
 		get
 		{
-			string uri = "http://puzzle-images.example/";
-				
-			return uri + m_puzzle_data.facebook_image_filename;
+			return "http://puzzle-images.example/" + m_puzzle_data.facebook_image_filename;
 		}
 	}
 	

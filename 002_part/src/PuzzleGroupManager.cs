@@ -118,7 +118,7 @@ public class PuzzleGroupManager : MonoBehaviour
 		CurrentPuzzleTryAttempts = 1;
 		
 		//	set up time gates
-		string time_gate_setup = ((ABVariable<string>)ABVariables.TIME_GATE_SETUP).Value;
+		string time_gate_setup = ABVariables.TIME_GATE_SETUP.Value;
 		// A null or empty setting leaves the table null, and NewTimeGateSystemEnabled then reports
 		// false.
 		if (!string.IsNullOrEmpty(time_gate_setup))
@@ -229,7 +229,7 @@ public class PuzzleGroupManager : MonoBehaviour
 		int group_info_index = -1;
 		// Linear progression adds one to each downloaded group's required completions, matching
 		// the manifest load in generate_puzzle_groups.
-		int unlock_int = ((ABVariable<string>)ABVariables.GROUP_PROGRESSION_TYPE).Value == ABVariables.LINEAR_PROGRESSION_CASE_STUDY_VALUE ? 1 : 0;
+		int unlock_int = ABVariables.GROUP_PROGRESSION_TYPE.Value == ABVariables.LINEAR_PROGRESSION_CASE_STUDY_VALUE ? 1 : 0;
 
 		if (num_new_groups > 0)
 		{
@@ -307,7 +307,7 @@ public class PuzzleGroupManager : MonoBehaviour
 	{
 		// Mystery box requirements apply only on the alternate map screen. Otherwise premium
 		// groups need no completed groups.
-		if (!((ABVariable<bool>)ABVariables.ALTERNATE_MAP_SCREEN).Value) 
+		if (!ABVariables.ALTERNATE_MAP_SCREEN.Value) 
 		{
 			return 0;
 		}
@@ -337,7 +337,7 @@ public class PuzzleGroupManager : MonoBehaviour
 		m_puzzle_groups = new List<PuzzleGroup>(NumPackagedPuzzleGroups);
 		m_puzzle_pack_groups = new List<PuzzleGroup>(NumPackagedPuzzlePackGroups);
 
-		bool is_linear_case_study = ((ABVariable<string>)ABVariables.GROUP_PROGRESSION_TYPE).Value == ABVariables.LINEAR_PROGRESSION_CASE_STUDY_VALUE;
+		bool is_linear_case_study = ABVariables.GROUP_PROGRESSION_TYPE.Value == ABVariables.LINEAR_PROGRESSION_CASE_STUDY_VALUE;
 		int num_groups_total = 0;
 		int i = 1;
 		
@@ -1297,7 +1297,7 @@ public class PuzzleGroupManager : MonoBehaviour
 		
 		// The new hint flow spends one hint. Otherwise coins are spent at the per-image cost, and
 		// an index outside the price table costs 0.
-		if (((ABVariable<bool>)ABVariables.NEW_HINT_FLOW_ENABLED).Value)
+		if (ABVariables.NEW_HINT_FLOW_ENABLED.Value)
 		{
 			if (PlayerResourceManager.Instance.can_spend_hint())
 			{

@@ -401,8 +401,7 @@ public class PuzzleMapScreen : MonoBehaviour
     {
         // Divides by zero when a group has no puzzles, which gives NaN or infinity rather than an
         // exception.
-        float progress = (float)puzzle_group.NumberOfPuzzlesCompleted/(float)puzzle_group.TotalNumberOfPuzzles;
-        puzzle_spawn_point.Progress = progress;
+        puzzle_spawn_point.Progress = (float)puzzle_group.NumberOfPuzzlesCompleted/(float)puzzle_group.TotalNumberOfPuzzles;
     }
 
     private void puzzle_group_unlocked_listener(PuzzleGroup puzzle_group, PuzzleGroup.GroupUnlockMethod unlock_method, int coins_spent)

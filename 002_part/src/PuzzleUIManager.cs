@@ -242,8 +242,8 @@ public class PuzzleUIManager : MonoBehaviour
 									int[] platinum_mode_prices)
 	{
 		// Both A/B values pick which platinum progress widget is shown below.
-		bool use_alternate_map_screen = ((ABVariable<bool>)ABVariables.ALTERNATE_MAP_SCREEN).Value;
-		bool use_vertical_main_menu = ((ABVariable<bool>)ABVariables.VERTICAL_MAIN_MENU_ENABLED).Value;
+		bool use_alternate_map_screen = ABVariables.ALTERNATE_MAP_SCREEN.Value;
+		bool use_vertical_main_menu = ABVariables.VERTICAL_MAIN_MENU_ENABLED.Value;
 
 		// Only logged; the display loop below stops at the shorter array, and the shuffle assumes
 		// both have at least as many entries as m_texture_array.
@@ -411,7 +411,7 @@ public class PuzzleUIManager : MonoBehaviour
 					m_power_button_layouts[i].tag =
 						layout_requirements.are_layout_requirements_met(PuzzleGroupManager.PuzzleGroupsCompleted + 1 >= ABVariables.SOCIAL_HINT_LEVEL.Value,
 							is_cross_promotion_ready,
-							((ABVariable<bool>)ABVariables.NEW_HINT_FLOW_ENABLED).Value)
+							ABVariables.NEW_HINT_FLOW_ENABLED.Value)
 							? "Untagged"
 							: "Keep Off";
 

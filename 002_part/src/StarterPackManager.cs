@@ -75,8 +75,7 @@ static public class StarterPackManager
 	{
 		get
 		{
-			string pack_name = StarterPackName;
-			return IAPManager.Instance.get_offer_by_name(pack_name);
+			return IAPManager.Instance.get_offer_by_name(StarterPackName);
 		}
 	}
 	#endregion

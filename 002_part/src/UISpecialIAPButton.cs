@@ -24,9 +24,6 @@ public class UISpecialIAPButton : UIShopButton
 	
 	public override void refresh()
 	{
-		// Always true, so the purchased marker shows exactly when purchased is true.
-		bool purchased_condition = true;
-		
 		if(gameObject.activeInHierarchy)
 		{
 			base.refresh();
@@ -58,7 +55,7 @@ public class UISpecialIAPButton : UIShopButton
 			
 			NGUITools.SetActive(m_buy, !purchased);
 			
-			NGUITools.SetActive(m_purchased, purchased == purchased_condition);
+			NGUITools.SetActive(m_purchased, purchased);
 			
 			// Disabling the collider stops further clicks once an item is bought.
 			GetComponent<Collider>().enabled = !purchased;
