@@ -120,6 +120,8 @@ public abstract class PowerBase : MonoBehaviour {
 	}
 
 	protected void activate_power_use_event() {
+		// A used power has spent its half-cost offer, so PowerManager restores the costs.
+		m_is_power_use_half_cost = false;
 		if (s_power_used != null) {
 			s_power_used(this);
 		}

@@ -14,7 +14,6 @@ public class PowerClear : PowerBase {
 		if (SolutionUIManager.Instance != null && SolutionUIManager.Instance.are_there_non_permanent_letters_in_solution_area()) {
 			SolutionUIManager.Instance.clear_solution_letters();
 
-			m_is_power_use_half_cost = false;
 			activate_power_use_event();
 
 			return true;

@@ -12,7 +12,6 @@ public class PowerShuffle : PowerBase {
 			// Always counts as used when the manager exists, even if the shuffle changes nothing.
 			PuzzleGroupManager.Instance.shuffle_jumbled_letters();
 
-			m_is_power_use_half_cost = false;
 			activate_power_use_event();
 
 			return true;

@@ -41,7 +41,6 @@ public class PowerUnlockPlatinumPicture : PowerBase
 		if (can_use_power())
 		{
 			PuzzleGroupManager.Instance.CurrentPuzzle.fire_platinum_event(PuzzleGroupManager.Instance.CurrentPuzzle.CurrentPlatinumImage);
-			m_is_power_use_half_cost = false;
 			activate_power_use_event();
 			
 			return true;
