@@ -145,9 +145,11 @@ namespace DralaZa
 			
 			s_command_queue.enqueue(command);
 			
-			// The Pulse is done under the lock, which Monitor requires.
+			// The Pulse is done under the lock, which Monitor requires. The flag is set again there,
+			// in case the thread cleared it while the command was being queued.
 			lock (s_queue_lock)
 			{
+				IsWorking = true;
 				Monitor.Pulse(s_queue_lock);
 			}
 		}
@@ -161,14 +163,18 @@ namespace DralaZa
 			do
 			{
 				// The while loop checks Count again after each wake, so the thread never dequeues
-				// from an empty queue.
+				// from an empty queue. Count is checked again under the lock, so a Pulse sent
+				// between the two checks is not lost.
 				while ((s_command_queue.Count == 0))
 				{
 					lock (s_queue_lock)
 					{
-						// The flag is cleared only while idle and waiting.
-						IsWorking = false;
-						Monitor.Wait(s_queue_lock);
+						if (s_command_queue.Count == 0)
+						{
+							// The flag is cleared only while idle and waiting.
+							IsWorking = false;
+							Monitor.Wait(s_queue_lock);
+						}
 					}
 				}
 				
