@@ -93,8 +93,8 @@ public class PopupBase : MonoBehaviour
 	{
 		on_dismiss_start();
         
-		gameObject.SetActive(false);
 		m_dismissed = true;
+		gameObject.SetActive(false);
 		
 		if(m_popup_dismiss_event != null)
 		{

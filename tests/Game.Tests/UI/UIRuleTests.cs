@@ -107,6 +107,19 @@ namespace Game.Tests.UI
 		}
 
 		[Fact]
+		public void a_popup_dismissed_and_destroyed_raises_its_dismiss_once()
+		{
+			PopupBase popup = new GameObject("Popup").AddComponent<PopupBase>();
+			int dismissed = 0;
+			popup.m_popup_dismiss_event += _ => dismissed++;
+			popup.show();
+			popup.dismiss_and_destroy();
+			EngineDriver.step();
+			Assert.Equal(1, dismissed);
+			Assert.True(popup == null);
+		}
+
+		[Fact]
 		public void the_exit_screens_dismiss_hides_it_without_quitting()
 		{
 			main_screen();
