@@ -32,8 +32,8 @@ public sealed class PritezaSaveDataTarget : ISaveDataTargetSynchronous
 
 	public void delete_target_blocking()
 	{
-		System.IO.File.Delete(PritezaSaveHelper.get_path_from_appendix(SaveSystem.SaveFileName, PritezaSaveHelper.SaveFileAppendixType.Primary));
-		System.IO.File.Delete(PritezaSaveHelper.get_path_from_appendix(SaveSystem.SaveFileName, PritezaSaveHelper.SaveFileAppendixType.Secondary));
-		System.IO.File.Delete(PritezaSaveHelper.get_path_from_appendix(SaveSystem.SaveFileName, PritezaSaveHelper.SaveFileAppendixType.Tertiary));
+		System.IO.File.Delete(PritezaSaveHelper.get_path_from_appendix(m_save_file_name, PritezaSaveHelper.SaveFileAppendixType.Primary));
+		System.IO.File.Delete(PritezaSaveHelper.get_path_from_appendix(m_save_file_name, PritezaSaveHelper.SaveFileAppendixType.Secondary));
+		System.IO.File.Delete(PritezaSaveHelper.get_path_from_appendix(m_save_file_name, PritezaSaveHelper.SaveFileAppendixType.Tertiary));
 	}
 }

@@ -110,8 +110,11 @@ public class SaveSystem : MonoBehaviour {
 			// Attempt to load/decrypt/deserialize save data using our own serializer and the default server
 			//  data source.
 			m_save_file = SaveManager.load_blocking<DefaultSaveFile>(new PritezaSaveDataSource(), new PritezaBinaryFormatter());
-		} catch (Exception) {
+		} catch (Exception e) {
 			//if we cant load a saved file, just load a new empty file
+			if (!(e is PritezaSaveException_NoSaveData)) {
+				Debug.LogError("SaveSystem: the save file could not be loaded, so an empty one is used: " + e);
+			}
 
 			m_save_file = new DefaultSaveFile();
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Game.Tests.Start;
@@ -46,6 +47,12 @@ namespace Game.Tests.GameSave
 			Assert.Equal(new BitArray(new[] { true, false, true }), SaveSystem.get_bit_array("bits", 0));
 			Assert.False(SaveSystem.has_key("gone"));
 
+			SaveSystem.set_int("int", 43);
+			SaveSystem.save_game_state("Other");
+			SaveManager.delete_blocking(new PritezaSaveDataTarget("Other"));
+			Assert.Empty(Directory.GetFiles(m_dir, "Other*"));
+			Assert.True(File.Exists(save_path("A")));
+
 			SaveSystem.delete_all_save_data();
 			Assert.False(File.Exists(save_path("A")));
 		}
@@ -89,8 +96,11 @@ namespace Game.Tests.GameSave
 				File.WriteAllBytes(save_path("A"), primary);
 			}
 			fresh_process();
+			var errors = new List<string>();
+			Application.logMessageReceived += (message, trace, type) => { if (type == LogType.Error) errors.Add(message); };
 			open_save_system();
 			Assert.Equal(truncated ? 5 : 0, SaveSystem.get_int("value"));
+			Assert.Equal(!truncated, errors.Exists(message => message.StartsWith("SaveSystem:")));
 		}
 
 		[Fact]
