@@ -409,9 +409,10 @@ public class NetworkStateManager : MonoBehaviour
 			address = current_list[s_current_ip_address_index];
 		}
 
+		NetworkObject network_object = null;
 		try
 		{
-			NetworkObject network_object = new NetworkObject();
+			network_object = new NetworkObject();
 			network_object.IsConnectTest = is_connect_test;
 			network_object.Data = new byte[NTP_MESSAGE_SIZE];
 
@@ -432,7 +433,7 @@ public class NetworkStateManager : MonoBehaviour
 		}
 		catch (Exception e)
 		{
-			on_socket_exception(e);
+			on_socket_exception(e, network_object);
 			return;
 		}
 	}
@@ -466,7 +467,7 @@ public class NetworkStateManager : MonoBehaviour
 		}
 		catch (Exception e)
 		{
-			on_socket_exception(e);
+			on_socket_exception(e, async_result.AsyncState as NetworkObject);
 			return;
 		}
 	}
@@ -488,7 +489,7 @@ public class NetworkStateManager : MonoBehaviour
 		}
 		catch (Exception e)
 		{
-			on_socket_exception(e);
+			on_socket_exception(e, async_result.AsyncState as NetworkObject);
 			return;
 		}
 	}
@@ -503,13 +504,15 @@ public class NetworkStateManager : MonoBehaviour
 			if (Interlocked.CompareExchange(ref network_object.Flag, FLAG_RECEIVED, 0) != 0)
 				return;
 
-			int bytes_read = network_object.Socket.EndReceive(async_result);
+			network_object.BytesRead += network_object.Socket.EndReceive(async_result);
 
-			// A short read continues filling Data at the offset where it stopped.
-			if (bytes_read < NTP_MESSAGE_SIZE)
+			// A short read continues filling Data at the offset where it stopped, with Flag free
+			// again for the next reply or the timeout.
+			if (network_object.BytesRead < NTP_MESSAGE_SIZE)
 			{
-				network_object.Socket.BeginReceive(network_object.Data, bytes_read,
-					NTP_MESSAGE_SIZE - bytes_read, SocketFlags.None, on_receive_complete,
+				network_object.Flag = 0;
+				network_object.Socket.BeginReceive(network_object.Data, network_object.BytesRead,
+					NTP_MESSAGE_SIZE - network_object.BytesRead, SocketFlags.None, on_receive_complete,
 					network_object);
 			}
 			else
@@ -525,7 +528,7 @@ public class NetworkStateManager : MonoBehaviour
 		}
 		catch (Exception e)
 		{
-			on_socket_exception(e);
+			on_socket_exception(e, async_result.AsyncState as NetworkObject);
 			return;
 		}
 	}
@@ -538,9 +541,9 @@ public class NetworkStateManager : MonoBehaviour
 	/// Every exception counts as a failure. Unreachable network ends the attempt at once; any other
 	/// error tries the next address.
 	/// </summary>
-	protected static void on_socket_exception(Exception e)
+	protected static void on_socket_exception(Exception e, NetworkObject network_object = null)
 	{
-		on_failure();
+		on_failure(network_object);
 
 		// this error code tells us our device has no network access - no need to keep retrying
 		if (e is SocketException && (((SocketException)e).SocketErrorCode == SocketError.NetworkUnreachable))
@@ -653,17 +656,19 @@ public class NetworkStateManager : MonoBehaviour
 	#region ntp server data
 
 	/// <summary>
-	/// Runs on the main thread, so the event fires where Unity APIs can be used. It keeps waiting
-	/// for as long as no reply arrives.
+	/// Runs on the main thread, so the event fires where Unity APIs can be used. It waits until a
+	/// reply arrives or the attempt ends without one; then, as when offline, only a date already
+	/// received is sent again.
 	/// </summary>
 	protected static IEnumerator poll_data_coroutine()
 	{
-		while (s_ntp_data == null)
+		while (s_ntp_data == null && s_connection_test_in_progress)
 			yield return NTP_DATA_POLL_YIELD;
 
-		parse_ntp_data();
+		if (s_ntp_data != null)
+			parse_ntp_data();
 
-		if (on_date_set_event != null)
+		if (on_date_set_event != null && s_network_date != default(DateTime))
 			on_date_set_event(s_network_date);
 	}
 
@@ -744,6 +749,7 @@ public class NetworkStateManager : MonoBehaviour
 		/// FLAG_TIMEOUT.
 		/// </summary>
 		public int Flag;
+		public int BytesRead;
 		public bool IsConnectTest;
 	}
 

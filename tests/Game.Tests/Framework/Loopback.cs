@@ -40,6 +40,8 @@ namespace Game.Tests.Framework
 	{
 		readonly UdpClient m_client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
 		public DateTime Date;
+		/// <summary>The reply is sent as two datagrams split at this byte; 48 sends it whole.</summary>
+		public int Split = 48;
 		public int Port { get { return ((IPEndPoint)m_client.Client.LocalEndPoint).Port; } }
 
 		public NtpResponder(DateTime date)
@@ -60,7 +62,9 @@ namespace Game.Tests.Framework
 					ulong seconds = (ulong)(Date - new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
 					for (int i = 0; i < 4; i++)
 						reply[40 + i] = (byte)(seconds >> (24 - 8 * i));
-					m_client.Send(reply, reply.Length, from);
+					m_client.Send(reply, Split, from);
+					if (Split < reply.Length)
+						m_client.Send(reply[Split..], reply.Length - Split, from);
 				}
 			}
 			catch (Exception)

@@ -31,6 +31,17 @@ namespace Game.Tests.Framework
 				NetworkTime.update_network_date();
 				Assert.True(Loopback.run_until(() => refused, 10f));
 				Assert.False(NetworkTime.IsLoginDateSet);
+
+				ntp.Split = 40;
+				ntp.Date = date.AddHours(1);
+				NetworkTime.update_network_date();
+				Assert.True(Loopback.run_until(() => NetworkTime.IsLoginDateSet, 10f));
+				Assert.Equal(date.AddHours(1), NetworkTime.LastConfirmedDate);
+
+				refused = false;
+				ntp.Dispose();
+				NetworkTime.update_network_date();
+				Assert.True(Loopback.run_until(() => refused, 10f));
 			}
 			Environment.SetEnvironmentVariable("PRITEZA_HOST_MAP", TestRun.HOST_MAP);
 		}
