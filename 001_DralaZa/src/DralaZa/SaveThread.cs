@@ -163,18 +163,15 @@ namespace DralaZa
 			do
 			{
 				// The while loop checks Count again after each wake, so the thread never dequeues
-				// from an empty queue. Count is checked again under the lock, so a Pulse sent
-				// between the two checks is not lost.
-				while ((s_command_queue.Count == 0))
+				// from an empty queue. It checks under the lock, so a Pulse sent just before the
+				// wait is not lost.
+				lock (s_queue_lock)
 				{
-					lock (s_queue_lock)
+					while ((s_command_queue.Count == 0))
 					{
-						if (s_command_queue.Count == 0)
-						{
-							// The flag is cleared only while idle and waiting.
-							IsWorking = false;
-							Monitor.Wait(s_queue_lock);
-						}
+						// The flag is cleared only while idle and waiting.
+						IsWorking = false;
+						Monitor.Wait(s_queue_lock);
 					}
 				}
 				
